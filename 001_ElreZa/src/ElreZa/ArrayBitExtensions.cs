@@ -1,0 +1,12 @@
+public static class ArrayBitExtensions
+{
+    public static bool IsWithinLimit(this ActivationRecord record, int index, int count)
+    {
+        if (index < 0 || index >= record.LimitCount)
+        {
+            return false;
+        }
+
+        return 1 <= count && count <= record.Limits[index];
+    }
+}

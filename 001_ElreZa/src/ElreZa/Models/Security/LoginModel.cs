@@ -1,0 +1,7 @@
+namespace ElreZa.Models.Security
+{
+    public class LoginModel
+    {
+        public string Passcode { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ElreZa.Models.Security
+{
+    public class TokenResponse
+    {
+        public string Token { get; set; }
+    }
+}

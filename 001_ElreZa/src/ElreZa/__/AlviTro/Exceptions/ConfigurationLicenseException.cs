@@ -1,0 +1,8 @@
+public class ConfigurationLicenseException : LicenseException
+{
+	public ConfigurationLicenseException(string message)
+	: base(message)
+	{
+		this.Kind = LicenseErrorKind.Expired2;
+	}
+}

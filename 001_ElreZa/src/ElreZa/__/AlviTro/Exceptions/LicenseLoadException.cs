@@ -1,0 +1,8 @@
+using System;
+
+public class LicenseLoadException : Exception
+{
+	public LicenseLoadException(string message)
+	: base(message)
+	{ }
+}

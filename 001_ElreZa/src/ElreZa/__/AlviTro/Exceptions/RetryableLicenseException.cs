@@ -1,0 +1,8 @@
+public class RetryableLicenseException : LicenseException
+{
+	public RetryableLicenseException(string message)
+	: base(message)
+	{
+		this.Kind = LicenseErrorKind.Denied;
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+public abstract class NativeLibraryLoader
+{
+    private static string libraryPath;
+    private static IntPtr libraryHandle;
+    private static readonly object syncRoot = new object();
+
+    [DllImport("kernel32", EntryPoint = "LoadLibrary", CharSet = CharSet.Ansi, SetLastError = true)]
+    private static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string path);
+
+    [DllImport("kernel32", EntryPoint = "GetProcAddress", CharSet = CharSet.Ansi, ExactSpelling = true, SetLastError = true)]
+    private static extern IntPtr GetProcAddress(IntPtr module, string procedureName);
+
+    public NativeLibraryLoader(string libraryName)
+    {
+        string codeBase = Path.GetDirectoryName(Assembly.GetEntryAssembly().CodeBase);
+        if (codeBase.StartsWith("file:\\"))
+            codeBase = codeBase.Substring(6);
+
+        NativeLibraryLoader.libraryPath = Path.Combine(codeBase, libraryName + "44.10.7.dll");
+    }
+    protected TDelegate GetDelegate<TDelegate>(string procedureName)
+    {
+        if (NativeLibraryLoader.libraryHandle == IntPtr.Zero)
+        {
+            object lockObj = NativeLibraryLoader.syncRoot;
+            bool lockTaken = false;
+            try
+            {
+                Monitor.Enter(lockObj, ref lockTaken);
+                if (NativeLibraryLoader.libraryHandle == IntPtr.Zero)
+                    NativeLibraryLoader.libraryHandle = NativeLibraryLoader.LoadLibrary(NativeLibraryLoader.libraryPath);
+            }
+            finally
+            {
+                if (lockTaken)
+                    Monitor.Exit(lockObj);
+            }
+        }
+        return Marshal.GetDelegateForFunctionPointer<TDelegate>(NativeLibraryLoader.GetProcAddress(NativeLibraryLoader.libraryHandle, procedureName));
+    }
+}

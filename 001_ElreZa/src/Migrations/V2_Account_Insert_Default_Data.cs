@@ -1,0 +1,23 @@
+namespace ElreZa.Migrations.MySql;
+
+public class V2_Account_Insert_Default_Data : Migration
+{
+	public void Execute(Database db)
+	{
+		db.InsertInto(
+			"Account",
+			"Guid", GetRandomString(32),
+			"IdNumber", "TestingEngineer",
+			"Name", "测试工程师",
+			"Password", Sha512(NumberFormat.Format09(new Date(new DateTime(2024, 03, 03)))),
+			"Email", null,
+			"Mobile", null,
+			"Telephone", null,
+			"SecurityStamp", GetRandomString(32),
+			"CreationTime", DateTime.Now,
+			"GroupGuid", null,
+			"EnableWebLogin", false,
+			"AnyIpCanConnectToServer", false
+		);
+	}
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+using Microsoft.Extensions.Logging;
+
+using PellaRix;
+
+public class ResilientFileStore
+{
+	private readonly ILicenseLegacyServerConfiguration licenseConfiguration;
+	private readonly ILogger<LicenseServerLogCategory> logger;
+
+	public ResilientFileStore(ILicenseLegacyServerConfigurationEffective configuration, ILogger<LicenseServerLogCategory> logger)
+	{
+		licenseConfiguration = configuration;
+		this.logger = logger;
+	}
+
+	public ILicenseLegacyServerConfiguration LicenseConfiguration { get { return licenseConfiguration; } }
+
+	public ILogger Logger { get { return logger; } }
+
+	public bool TryDeleteFile(string path, TimeSpan timeout)
+	{
+		bool result;
+		if (File.Exists(path))
+		{
+			result = Retry(timeout, () =>
+			{
+				File.Delete(path);
+				return true;
+			});
+		}
+		else
+		{
+			result = true;
+		}
+		LogHelper.Write(Logger, new EventId(1030000270), new object[] { path, result });
+		return result;
+	}
+
+	public byte[] TryReadFile(string path, TimeSpan timeout)
+	{
+		byte[] contents = null;
+		bool success = Retry(timeout, () =>
+		{
+			using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+			{
+				contents = new byte[stream.Length];
+				stream.Read(contents, 0, (int)stream.Length);
+			}
+			return true;
+		});
+		LogHelper.Write(Logger, new EventId(1030000280), new object[] { path, contents != null });
+		return success ? contents : null;
+	}
+
+	public bool TryWriteFile(string path, byte[] data, TimeSpan timeout)
+	{
+		bool success = Retry(timeout, () =>
+		{
+			using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+			{
+				stream.Write(data, 0, data.Length);
+			}
+			return true;
+		});
+		LogHelper.Write(Logger, new EventId(1030000290), new object[] { path, data.Length, success });
+		return success;
+	}
+
+	public FileStream TryWriteFileStream(string path, byte[] data, TimeSpan timeout)
+	{
+		FileStream stream = null;
+		bool success = Retry(timeout, () =>
+		{
+			stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read);
+			stream.Write(data, 0, data.Length);
+			stream.Flush();
+			return true;
+		});
+		LogHelper.Write(Logger, new EventId(1030000300), new object[] { path, data.Length, success });
+		return success ? stream : null;
+	}
+
+	public byte[] ReadFile(string path)
+	{
+		byte[] contents = null;
+		try
+		{
+			using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+			{
+				contents = new byte[stream.Length];
+				stream.Read(contents, 0, (int)stream.Length);
+			}
+		}
+		catch (Exception)
+		{
+		}
+		LogHelper.Write(Logger, new EventId(1030000350), new object[] { path, contents != null ? contents.Length : 0, contents != null });
+		return contents;
+	}
+
+	public bool WriteFile(string path, byte[] data)
+	{
+		bool success = false;
+		try
+		{
+			using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+			{
+				stream.Write(data, 0, data.Length);
+			}
+			success = true;
+		}
+		catch (Exception)
+		{
+		}
+		LogHelper.Write(Logger, new EventId(1030000340), new object[] { path, data.Length, success });
+		return success;
+	}
+
+	private bool Retry(TimeSpan timeout, Func<bool> operation)
+	{
+		double interval = timeout.TotalMilliseconds > 200d
+			? timeout.TotalMilliseconds / 100d
+			: timeout.TotalMilliseconds / 10d;
+		TimeSpan delay = TimeSpan.FromMilliseconds(interval);
+		Exception lastError = null;
+		DateTime start = DateTime.UtcNow;
+		while (DateTime.UtcNow - start < timeout)
+		{
+			try
+			{
+				if (operation())
+				{
+					return true;
+				}
+			}
+			catch (Exception ex)
+			{
+				lastError = ex;
+			}
+			Thread.Sleep(delay);
+		}
+		if (lastError != null)
+		{
+			Trace.WriteLine(ResourceStrings.GetString(8099) + lastError.ToString());
+		}
+		return false;
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base type for license helpers.
+/// </summary>
+public class LicenseHelperBase
+{
+}

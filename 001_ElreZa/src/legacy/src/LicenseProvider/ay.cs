@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PellaRix;
+using IxteNix;
+
+/// <summary>
+/// Implements the <see cref="ILicenseSettingsStore"/> interface by using the <see cref="ConfigStore"/> instance
+/// to store the legacy server settings.
+/// </summary>
+public class LegacyServerSettingsStorage : DeferredReportBase, ILicenseSettingsStore
+{
+    /// <summary>
+    /// Name of the settings section.
+    /// </summary>
+    public const string SettingsSectionName = "LegacyServerSettings";
+
+    /// <summary>
+    /// Routing key component delimiter.
+    /// </summary>
+    public const string KeySeparator = "_";
+
+    /// <summary>
+    /// Tag for the setting.
+    /// </summary>
+    public const string IsLegacyServerEnabledKey = "IsLegacyServerEnabled";
+
+    /// <summary>
+    /// Tag for the setting.
+    /// </summary>
+    public const string LicenseFilesFolderPathKey = "LicenseFilesFolderPath";
+
+    /// <summary>
+    /// Tag for the setting.
+    /// </summary>
+    public const string ClientTolerancePeriodKey = "ClientTolerancePeriod";
+
+    private readonly PellaRix.ILicenseLegacyServerConfiguration legacyConfiguration;
+
+    /// <summary>Initializes a new instance of the <see cref="LegacyServerSettingsStorage"/> class.</summary>
+    /// <param name="database">Database abstraction instance.</param>
+    /// <param name="configuration">Configuration coming from the basic application configuration.</param>
+    /// <param name="logger">Logging agent.</param>
+    public LegacyServerSettingsStorage(ConfigStore database, Microsoft.Extensions.Options.IOptions<LicenseLegacyServerConfiguration> configuration, IExpirable logger) : base(database, logger, "REGISTRY")
+    {
+        this.legacyConfiguration = configuration.Value;
+    }
+
+    /// <inheritdoc />
+    public PellaRix.ILicenseLegacyServerConfiguration Configuration => this.legacyConfiguration;
+
+    /// <inheritdoc />
+    public virtual PellaRix.ILicenseLegacyServerSettings CreateSnapshot() => new LicenseLegacyServerSettings
+    {
+        IsLegacyServerEnabled = this.Configuration.IsLegacyServerEnabled,
+        LicenseFilesFolderPath = this.Configuration.LicenseFilesFolderPath,
+        ClientTolerancePeriod = this.Configuration.ClientTolerancePeriod
+    };
+
+    /// <inheritdoc />
+    public virtual PellaRix.ILicenseLegacyServerSettings LoadSettings()
+    {
+        this.EnsureSaved();
+
+        return new LicenseLegacyServerSettings
+        {
+            IsLegacyServerEnabled = StoreExtensions.f(this.Store, SettingsSectionName, KeySeparator, IsLegacyServerEnabledKey, new Func<bool>(this.GetDefaultIsLegacyServerEnabled)),
+            LicenseFilesFolderPath = this.Store.jo(SettingsSectionName, KeySeparator, LicenseFilesFolderPathKey, new Func<string>(this.GetDefaultLicenseFilesFolderPath)),
+            ClientTolerancePeriod = StoreExtensions.n(this.Store, SettingsSectionName, KeySeparator, ClientTolerancePeriodKey, new Func<System.TimeSpan>(this.GetDefaultClientTolerancePeriod)),
+        };
+    }
+
+    /// <inheritdoc />
+    public virtual void SaveSettings(PellaRix.ILicenseLegacyServerSettings settings)
+    {
+        this.EnsureSaved();
+
+        StoreExtensions.e(this.Store, SettingsSectionName, KeySeparator, IsLegacyServerEnabledKey, settings.IsLegacyServerEnabled);
+        this.Store.jp(SettingsSectionName, KeySeparator, LicenseFilesFolderPathKey, settings.LicenseFilesFolderPath);
+        StoreExtensions.m(this.Store, SettingsSectionName, KeySeparator, ClientTolerancePeriodKey, settings.ClientTolerancePeriod);
+    }
+
+    protected override IEnumerable<(string Column, Func<IEnumerable<(string, string, string)>> CreateRecords)> BuildEntries() =>
+    [
+        ("REGISTRY", () => { return Enumerable.Empty<(string,string,string)>(); }),
+    ];
+
+    private bool GetDefaultIsLegacyServerEnabled() => this.Configuration.IsLegacyServerEnabled;
+    private string GetDefaultLicenseFilesFolderPath() => this.Configuration.LicenseFilesFolderPath;
+    private TimeSpan GetDefaultClientTolerancePeriod() => this.Configuration.ClientTolerancePeriod;
+}

@@ -1,0 +1,66 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+#nullable enable
+
+[JsonObject(MemberSerialization.OptIn)]
+[JsonConverter(typeof(RegisteredJsonConverter<LicenseBundle2>))]
+public class LicenseBundle2
+{
+	private string? _title;
+	private IEnumerable<ItemList>? _permissions;
+	private IEnumerable<LicenseDetails>? _rules;
+
+	public LicenseBundle2() { }
+
+	[JsonConstructor]
+	public LicenseBundle2([JsonProperty("b")] IEnumerable<ItemList> permissions, [JsonProperty("c")] IEnumerable<LicenseDetails> rules)
+	{
+		Permissions = permissions;
+		Rules = rules;
+	}
+
+	[JsonProperty("a")]
+	public string? Title
+	{
+		get => _title;
+		set => _title = value;
+	}
+
+	[JsonProperty("b")]
+	public IEnumerable<ItemList>? Permissions
+	{
+		get => _permissions;
+		set => _permissions = value;
+	}
+
+	[JsonProperty("c")]
+	public IEnumerable<LicenseDetails>? Rules
+	{
+		get => this._rules;
+		set => this._rules = value;
+	}
+
+	public static void Serialize(LicenseBundle2 dto, JObject jobj)
+	{
+		jobj[nameof(dto.Title)] = dto.Title;
+		jobj[nameof(dto.Permissions)] = JsonMapper.ToJArray<ItemList>(dto.Permissions?.Cast<ItemList>().ToArray(), ItemList.ToJsonObject);
+		jobj[nameof(dto.Rules)] = JsonMapper.ToJArray<LicenseDetails>(dto.Rules?.Cast<LicenseDetails>().ToArray(), LicenseDetails.ToJson);
+	}
+
+	public static LicenseBundle2 Deserialize(JObject jobj) => new LicenseBundle2(
+		JsonMapper.GetList<ItemList>(jobj, nameof(LicenseBundle2.Permissions), ItemList.FromJsonObject),
+		JsonMapper.GetList<LicenseDetails>(jobj, nameof(LicenseBundle2.Rules), LicenseDetails.FromJson)) {
+		Title = JsonMapper.GetValueAs<string?>(jobj, nameof(LicenseBundle2.Title))
+	};
+
+	public static void Populate(LicenseBundle2 dto, JObject jobj)
+	{
+		dto.Title = JsonMapper.GetValueAs<string?>(jobj, nameof(dto.Title));
+		dto.Permissions = JsonMapper.GetList<ItemList>(jobj, nameof(dto.Permissions), ItemList.FromJsonObject);
+		dto.Rules = JsonMapper.GetList<LicenseDetails>(jobj, nameof(dto.Rules), LicenseDetails.FromJson);
+	}
+}

@@ -1,0 +1,8 @@
+public class LicenseTamperedException : LicenseException
+{
+	public LicenseTamperedException(string message)
+		: base(message)
+	{
+		ErrorKind = LicenseEventCode.Tampered;
+	}
+}

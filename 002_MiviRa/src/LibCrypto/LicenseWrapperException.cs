@@ -1,0 +1,9 @@
+using System;
+
+public class LicenseWrapperException : Exception
+{
+	public LicenseWrapperException(string message)
+		: base(message)
+	{
+	}
+}

@@ -1,0 +1,8 @@
+public class ServerErrorException : LicenseException
+{
+	public ServerErrorException(string message)
+		: base(message)
+	{
+		ErrorKind = LicenseEventCode.ServerError;
+	}
+}

@@ -1,0 +1,11 @@
+using System.CodeDom.Compiler;
+using System.Configuration;
+namespace MiviRa.Properties;
+
+[GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "17.8.0.0")]
+internal sealed class Settings : ApplicationSettingsBase
+{
+    private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
+
+    public static Settings Default => defaultInstance;
+}

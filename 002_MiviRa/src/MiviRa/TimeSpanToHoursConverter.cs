@@ -1,0 +1,9 @@
+using System.Windows.Data;
+
+namespace MiviRa
+{
+    public partial class TimeSpanToHoursConverter : IValueConverter
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Data;
+
+namespace MiviRa
+{
+    public partial class TimeSpanToSecondsConverter : IValueConverter
+    {
+    }
+}

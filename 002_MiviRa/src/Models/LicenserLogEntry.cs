@@ -1,0 +1,10 @@
+using System;
+using Microsoft.Extensions.Logging;
+
+public class LogRecord : ISnapshot
+{
+    public DateTime      Timestamp { get; set; }
+    public LogLevel      Level     { get; set; }
+    public int           EventId   { get; set; }
+    public string        Message   { get; set; }
+}

@@ -1,0 +1,14 @@
+namespace PellaRix
+{
+    public interface ILicenseLegacyServerSettings
+    {
+
+    bool IsLegacyServerEnabled { get; }
+
+    string LicenseFilesFolderPath { get; }
+
+    System.TimeSpan ClientTolerancePeriod { get; }
+
+    } // End of Interface ILicenseLegacyServerSettings
+
+} // End of Namespace for PellaRix

@@ -1,0 +1,12 @@
+#nullable disable
+
+namespace PellaRix
+{
+
+	public enum LicenseResourceType
+	{
+		User,
+		Printer,
+		EOutput
+	}
+}

@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+public static partial class SignedPayloadVerifier
+{
+    #region Public methods
+
+    /// <summary>
+    /// Copies the source into the target and applies (or removes) the masks
+    /// </summary>
+    public static void ApplyMasks(byte[] target, byte[] source, int offset, bool decode)
+    {
+        Array.Copy(source, target, target.Length);
+
+        if (decode)
+        {
+            UnmaskBytes(target, offset, s_thirdMask, s_thirdMask.Length);
+            UnmaskBytes(target, offset, s_secondMask, s_secondMask.Length);
+            UnmaskBytes(target, offset, s_firstMask, s_firstMask.Length);
+        }
+        else
+        {
+            MaskBytes(target, offset, s_firstMask, s_firstMask.Length);
+            MaskBytes(target, offset, s_secondMask, s_secondMask.Length);
+            MaskBytes(target, offset, s_thirdMask, s_thirdMask.Length);
+        }
+    }
+
+    /// <summary>
+    /// Computes a weighted check digit over the first bytes of the data
+    /// </summary>
+    public static byte ComputeCheckDigit(byte[] data, int length)
+    {
+        int sum = data[0];
+        uint weight = 1;
+
+        for (var i = 1; i < length; i++, weight++)
+        {
+            if (data[i] != 255)
+                sum += data[i] * (int)weight;
+        }
+
+        return (byte)(sum % 103);
+    }
+
+    /// <summary>
+    /// Verifies the RSA signature of a package and returns its payload
+    /// </summary>
+    public static byte[] VerifySignedData(byte[] package, string publicKeyXml)
+    {
+        var header = PackageHeader.Parse(package);
+        var signedLength = PackageHeader.HeaderLength + header.SignatureLength;
+        var signedData = ByteArrayExtensions.Slice(package, 0, signedLength);
+        var signature = ByteArrayExtensions.Slice(package, signedLength, -1);
+
+        using var rsa = new RSACryptoServiceProvider();
+        RsaKeyExtensions.FromXmlString(rsa, publicKeyXml);
+
+        if (!rsa.VerifyData(signedData, SHA256.Create(), signature))
+            throw new InvalidDataException(StringTable.Get(39013));
+
+        return ByteArrayExtensions.Slice(signedData, PackageHeader.HeaderLength, -1);
+    }
+
+    #endregion
+
+    #region Private variables
+
+    private static byte[] s_firstMask = new byte[11];
+    private static byte[] s_secondMask = new byte[13];
+    private static byte[] s_thirdMask = new byte[17];
+
+    #endregion
+}
