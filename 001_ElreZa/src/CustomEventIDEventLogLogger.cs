@@ -15,7 +15,7 @@ public class WindowsEventLogProvider : NotificationRuleBase
     public const string WriteEventLogOperation = "WriteWindowsEventLog";
     public const string LicenseServerName = "ElreZa";
     public override string RuleType => ResourceStrings.GetString(74);
-    public override void WriteLog(LogLevel logLevel, int eventId, string message)
+    public override void Notify(LogLevel logLevel, int eventId, string message)
     {
         try
         {

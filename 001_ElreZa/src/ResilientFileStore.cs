@@ -151,3 +151,32 @@ public class ResilientFileStore
 		return false;
 	}
 }
+
+/// <summary>
+/// Leaves a file that the server created readable and writable for every user of the machine
+/// </summary>
+public static class FileAttributeSetter
+{
+	public static void Apply(FileInfo file)
+	{
+		file.Attributes &= ~FileAttributes.ReadOnly;
+		if (!OperatingSystem.IsWindows())
+		{
+			file.UnixFileMode |= UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.GroupRead | UnixFileMode.GroupWrite | UnixFileMode.OtherRead | UnixFileMode.OtherWrite;
+		}
+	}
+}
+
+/// <summary>
+/// Leaves a folder that the server created open to every user of the machine
+/// </summary>
+public static class DirectoryAttributeSetter
+{
+	public static void Apply(DirectoryInfo directory)
+	{
+		if (!OperatingSystem.IsWindows())
+		{
+			directory.UnixFileMode |= UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute | UnixFileMode.GroupRead | UnixFileMode.GroupWrite | UnixFileMode.GroupExecute | UnixFileMode.OtherRead | UnixFileMode.OtherWrite | UnixFileMode.OtherExecute;
+		}
+	}
+}

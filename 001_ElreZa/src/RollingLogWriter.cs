@@ -106,7 +106,7 @@ public class RollingLogWriter
         // 不存在则创建
         if (!Directory.Exists(DirectoryPath))
         {
-            DirectoryAttributeSetter.a(Directory.CreateDirectory(DirectoryPath));
+            DirectoryAttributeSetter.Apply(Directory.CreateDirectory(DirectoryPath));
             result = Directory.Exists(DirectoryPath);
         }
 
@@ -234,7 +234,7 @@ public class RollingLogWriter
 
     protected string BuildFileName(DateTime now)
     {
-        string nstr = DateFormatter.d(now).Replace(ResourceStrings.GetString(22053), ResourceStrings.GetString(22049));
+        string nstr = DateFormatter.FormatDate(now).Replace(ResourceStrings.GetString(22053), ResourceStrings.GetString(22049));
         return FilePrefix + nstr + ResourceStrings.GetString(22051);
     }
 

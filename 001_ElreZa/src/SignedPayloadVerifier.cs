@@ -25,14 +25,36 @@ public static partial class SignedPayloadVerifier
         Array.Copy(newArray, srckey, srckey.Length);
         if (!ignore_version_info)
         {
-            SignedPayloadVerifier.b(srckey, len, firstKey, firstKey.Length);
-            SignedPayloadVerifier.b(srckey, len, secondKey, secondKey.Length);
-            SignedPayloadVerifier.b(srckey, len, thirdKey, thirdKey.Length);
+            SignedPayloadVerifier.MaskBytes(srckey, len, firstKey, firstKey.Length);
+            SignedPayloadVerifier.MaskBytes(srckey, len, secondKey, secondKey.Length);
+            SignedPayloadVerifier.MaskBytes(srckey, len, thirdKey, thirdKey.Length);
             return;
         }
-        SignedPayloadVerifier.c(srckey, len, thirdKey, thirdKey.Length);
-        SignedPayloadVerifier.c(srckey, len, secondKey, secondKey.Length);
-        SignedPayloadVerifier.c(srckey, len, firstKey, firstKey.Length);
+        SignedPayloadVerifier.UnmaskBytes(srckey, len, thirdKey, thirdKey.Length);
+        SignedPayloadVerifier.UnmaskBytes(srckey, len, secondKey, secondKey.Length);
+        SignedPayloadVerifier.UnmaskBytes(srckey, len, firstKey, firstKey.Length);
+    }
+
+    /// <summary>
+    /// 用key逐字节加扰数据块的前len个字节
+    /// </summary>
+    public static void MaskBytes(byte[] data, int len, byte[] key, int keyLen)
+    {
+        for (int i = 0; i < len; i++)
+        {
+            data[i] = (byte)(data[i] + key[i % keyLen]);
+        }
+    }
+
+    /// <summary>
+    /// 还原MaskBytes加扰的数据块
+    /// </summary>
+    public static void UnmaskBytes(byte[] data, int len, byte[] key, int keyLen)
+    {
+        for (int i = 0; i < len; i++)
+        {
+            data[i] = (byte)(data[i] - key[i % keyLen]);
+        }
     }
 
     /// <summary> 
@@ -68,14 +90,14 @@ public static partial class SignedPayloadVerifier
             throw new InvalidDataException(ResourceStrings.GetString(20515));
         }
         int metaLength = PayloadHeader.HeaderSize + info.SignatureLength;
-        byte[] metaData = ByteArraySlicer.g(licenseData, 0, metaLength);
-        byte[] signData = ByteArraySlicer.g(licenseData, metaLength);
+        byte[] metaData = ByteArrayExtensions.Slice(licenseData, 0, metaLength);
+        byte[] signData = ByteArrayExtensions.Slice(licenseData, metaLength);
 
         // 初始化RSA加密服务提供程序  
         using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
         {
             // 设置公钥
-            RsaKeyLoader.a(rsa, publicKey);
+            RsaKeyExtensions.FromXmlString(rsa, publicKey);
 
             // 校验数据真实性
             if (!rsa.VerifyData(metaData, SHA256.Create(), signData))
@@ -83,7 +105,7 @@ public static partial class SignedPayloadVerifier
                 throw new InvalidDataException(ResourceStrings.GetString(20547));
             }
 
-            return ByteArraySlicer.g(metaData, PayloadHeader.HeaderSize);
+            return ByteArrayExtensions.Slice(metaData, PayloadHeader.HeaderSize);
         }
     }
 }

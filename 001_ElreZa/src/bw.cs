@@ -559,7 +559,7 @@ public class LicenseData : LicenseBase3
 				return new int[1] { SelectedResource };
 			}
 			return new int[1];
-		case LicenseResourceType.None:
+		case LicenseResourceType.User:
 			break;
 		}
 		return Resources;
@@ -588,7 +588,7 @@ public class LicenseData : LicenseBase3
 		{
 			return CompareResult.Different;
 		}
-		if (SelectedResource != other.SelectedResource || !ArrayComparer.AreEqual<int>(Resources, other.Resources))
+		if (SelectedResource != other.SelectedResource || !ArrayHelpers.ArraysEqual<int>(Resources, other.Resources))
 		{
 			return CompareResult.ResourcesChanged;
 		}
@@ -628,9 +628,9 @@ public class LicenseData : LicenseBase3
 	{
 		return new LicenseInfo4
 		{
-			Edition = Edition,
-			Level = Level,
-			Revision = Revision
+			Usage = Edition,
+			Version = Level,
+			EOutput = Revision
 		};
 	}
 

@@ -7,6 +7,18 @@ using System.Linq;
 using CalviVia;
 using PellaRix;
 
+/// <summary>
+/// Settings of the dongle licence providers, by provider id
+/// </summary>
+public interface ProviderSettingsStorage
+{
+	ILicenseProviderSettings CreateSettingsSnapshot();
+	ILicenseProviderSettings GetSettings(string licenseProviderID);
+	void SaveSettings(string licenseProviderID, ILicenseProviderSettings providerSettings);
+	/// <summary>Deletes the stored settings of the configured provider: reads fall back to the configuration.</summary>
+	void Save();
+}
+
 public class ElvoRixLicenseProvider : DeferredReportBase, ProviderSettingsStorage
 {
 	#region LicenseProvider
@@ -46,35 +58,35 @@ public class ElvoRixLicenseProvider : DeferredReportBase, ProviderSettingsStorag
 		EnsureSaved();
 		return new LicenseProviderSettings()
 		{
-			DongleCheckStartupDelay = StoreExtensions.ReadTimeSpan(Store, SettingsSectionName, licenseProviderID, DongleCheckStartupDelayKey, () => ProviderConfiguration.DongleCheckStartupDelay),
-			ClientTolerancePeriod = StoreExtensions.ReadTimeSpan(Store, SettingsSectionName, licenseProviderID, ClientTolerancePeriodKey, () => ProviderConfiguration.ClientTolerancePeriod),
-			DonglePort = Store.ReadString(SettingsSectionName, licenseProviderID, DonglePortKey, () => ProviderConfiguration.DonglePort),
-			IsInactiveUserReleaseEnabled = StoreExtensions.ReadBoolean(Store, SettingsSectionName, licenseProviderID, IsInactiveUserReleaseEnabledKey, () => ProviderConfiguration.IsInactiveUserReleaseEnabled),
-			InactiveUserThreshold = StoreExtensions.ReadTimeSpan(Store, SettingsSectionName, licenseProviderID, InactiveUserThresholdKey, () => ProviderConfiguration.InactiveUserThreshold)
+			DongleCheckStartupDelay = StoreExtensions.GetTimeSpan(Store, SettingsSectionName, licenseProviderID, DongleCheckStartupDelayKey, () => ProviderConfiguration.DongleCheckStartupDelay),
+			ClientTolerancePeriod = StoreExtensions.GetTimeSpan(Store, SettingsSectionName, licenseProviderID, ClientTolerancePeriodKey, () => ProviderConfiguration.ClientTolerancePeriod),
+			DonglePort = Store.Get(SettingsSectionName, licenseProviderID, DonglePortKey, () => ProviderConfiguration.DonglePort),
+			IsInactiveUserReleaseEnabled = StoreExtensions.GetBool(Store, SettingsSectionName, licenseProviderID, IsInactiveUserReleaseEnabledKey, () => ProviderConfiguration.IsInactiveUserReleaseEnabled),
+			InactiveUserThreshold = StoreExtensions.GetTimeSpan(Store, SettingsSectionName, licenseProviderID, InactiveUserThresholdKey, () => ProviderConfiguration.InactiveUserThreshold)
 		};
 	}
 
 	public virtual void SaveSettings(string licenseProviderID, ILicenseProviderSettings providerSettings)
 	{
 		EnsureSaved();
-		StoreExtensions.WriteTimeSpan(Store, SettingsSectionName, licenseProviderID, DongleCheckStartupDelayKey, providerSettings.DongleCheckStartupDelay);
-		StoreExtensions.WriteTimeSpan(Store, SettingsSectionName, licenseProviderID, ClientTolerancePeriodKey, providerSettings.ClientTolerancePeriod);
-		Store.WriteString(SettingsSectionName, licenseProviderID, DonglePortKey, providerSettings.DonglePort);
-		StoreExtensions.WriteBoolean(Store, SettingsSectionName, licenseProviderID, IsInactiveUserReleaseEnabledKey, providerSettings.IsInactiveUserReleaseEnabled);
-		StoreExtensions.WriteTimeSpan(Store, SettingsSectionName, licenseProviderID, InactiveUserThresholdKey, providerSettings.InactiveUserThreshold);
+		StoreExtensions.SetTimeSpan(Store, SettingsSectionName, licenseProviderID, DongleCheckStartupDelayKey, providerSettings.DongleCheckStartupDelay);
+		StoreExtensions.SetTimeSpan(Store, SettingsSectionName, licenseProviderID, ClientTolerancePeriodKey, providerSettings.ClientTolerancePeriod);
+		Store.TryAdd(SettingsSectionName, licenseProviderID, DonglePortKey, providerSettings.DonglePort);
+		StoreExtensions.SetBool(Store, SettingsSectionName, licenseProviderID, IsInactiveUserReleaseEnabledKey, providerSettings.IsInactiveUserReleaseEnabled);
+		StoreExtensions.SetTimeSpan(Store, SettingsSectionName, licenseProviderID, InactiveUserThresholdKey, providerSettings.InactiveUserThreshold);
 	}
 
 	public override void Save()
 	{
 		EnsureSaved();
-		Store.Register(storageKey, ProviderConfiguration.LicenseProviderID);
+		Store.Delete(SettingsSectionName, ProviderConfiguration.LicenseProviderID);
 	}
 
 	protected override IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> BuildEntries()
 	{
 		return new (string, Func<IEnumerable<(string, string, string)>>)[]
 		{
-			(ResourceStrings.GetString(2324), () => Enumerable.Empty<(string, string, string)>())
+			(SettingsSectionName, () => Enumerable.Empty<(string, string, string)>())
 		};
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Newtonsoft.Json;
+using Microsoft.Extensions.Logging;
 
 public struct DiagnosticRecord
 {
@@ -51,5 +52,138 @@ public struct DiagnosticRecord
         }
 
         return sb.ToString();
+    }
+}
+
+/// <summary>
+/// Escribe los registros del servidor: un código de evento y sus valores (DiagnosticRecord),
+/// o un mensaje con formato para los registros que ve el administrador
+/// </summary>
+public static class LogHelper
+{
+    /// <summary>
+    /// Reloj de los registros
+    /// </summary>
+    public static IExpirable Instance { get; set; }
+
+    /// <summary>
+    /// Ámbito que marca una operación del servidor
+    /// </summary>
+    public class MarkerScope
+    {
+        public MarkerScope(EventId eventId)
+        {
+            EventId = eventId;
+        }
+
+        public EventId EventId { get; }
+
+        public override string ToString()
+        {
+            return EventId.ToString();
+        }
+    }
+
+    public static IDisposable BeginScope(ILogger logger, EventId eventId)
+    {
+        return logger.BeginScope(eventId);
+    }
+
+    public static IDisposable BeginOperation(ILogger logger, EventId eventId)
+    {
+        return logger.BeginScope(new MarkerScope(eventId));
+    }
+
+    public static void Log(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Debug, eventId, null, args);
+    }
+
+    public static void Write(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Debug, eventId, null, args);
+    }
+
+    public static void LogEvent(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Debug, eventId, null, args);
+    }
+
+    public static void Trace(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Trace, eventId, null, args);
+    }
+
+    public static void Debug(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Debug, eventId, null, args);
+    }
+
+    public static void DebugException(ILogger logger, Exception exception, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Debug, eventId, exception, args);
+    }
+
+    public static void LogInformation(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Information, eventId, null, args);
+    }
+
+    public static void WriteInformation(ILogger logger, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Information, eventId, null, args);
+    }
+
+    public static void LogError(ILogger logger, Exception exception, EventId eventId, params object[] args)
+    {
+        Record(logger, LogLevel.Error, eventId, exception, args);
+    }
+
+    public static void Info(ILogger logger, EventId eventId, string format, params object[] args)
+    {
+        Message(logger, LogLevel.Information, eventId, format, args);
+    }
+
+    public static void Information(ILogger logger, EventId eventId, string format, params object[] args)
+    {
+        Message(logger, LogLevel.Information, eventId, format, args);
+    }
+
+    public static void LogMessage(ILogger logger, EventId eventId, string format, params object[] args)
+    {
+        Message(logger, LogLevel.Information, eventId, format, args);
+    }
+
+    public static void Warning(ILogger logger, EventId eventId, string format, params object[] args)
+    {
+        Message(logger, LogLevel.Warning, eventId, format, args);
+    }
+
+    public static void WarningFor(ILogger logger, EventId eventId, OptionalString subject, string format, params object[] args)
+    {
+        using (logger.BeginScope(subject.Text))
+        {
+            Message(logger, LogLevel.Warning, eventId, format, args);
+        }
+    }
+
+    private static void Record(ILogger logger, LogLevel level, EventId eventId, Exception exception, object[] args)
+    {
+        if (logger == null || !logger.IsEnabled(level))
+        {
+            return;
+        }
+        var record = new DiagnosticRecord(Instance?.CurrentTime ?? DateTime.UtcNow, eventId.Id, args);
+        logger.Log(level, eventId, record, exception, (state, error) => state.ToString());
+    }
+
+    private static void Message(ILogger logger, LogLevel level, EventId eventId, string format, object[] args)
+    {
+        if (logger == null || !logger.IsEnabled(level))
+        {
+            return;
+        }
+        var text = string.Format(format, args ?? Array.Empty<object>());
+        logger.Log(level, eventId, text, null, (state, error) => state);
     }
 }

@@ -9,7 +9,7 @@ public class ResourceAccessor
     {
         resources = new LocalizedResources<PellaRix.Properties.Resources>(
             ResourceStrings.GetString(9574),
-            PathHelper.GetLocationPath(typeof(ResourceAccessor)),
+            TypeExtensions.GetAssemblyDirectory(typeof(ResourceAccessor)),
             () => new PellaRix.Properties.Resources(),
             () => PellaRix.Properties.Resources.ResourceManager);
     }

@@ -85,7 +85,7 @@ public class WritableSettingsFile : IDisposable
         {
             if (this.IsNewFile == true)
             {
-                FileAttributeSetter.a(new System.IO.FileInfo(this.FilePath));
+                FileAttributeSetter.Apply(new System.IO.FileInfo(this.FilePath));
             }
         }
     }

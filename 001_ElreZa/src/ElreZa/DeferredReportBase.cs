@@ -20,7 +20,7 @@ public abstract class DeferredReportBase
     public virtual void Save()
     {
         EnsureSaved();
-        Store.Persist(storageKey);
+        Store.Delete(storageKey);
     }
 
     protected virtual void EnsureSaved()

@@ -42,7 +42,7 @@ public class LogCondition : ILogCondition
 		if (LogLevel.HasValue && LogLevel.Value != (int)eventType)
 			return false;
 
-		return !IsWithinWindow(timestamp, cutoff);
+		return IsWithinWindow(timestamp, cutoff);
 	}
 
 	protected bool IsWithinWindow(DateTime timestamp, DateTime cutoff)

@@ -6,6 +6,20 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+/// <summary>
+/// Notification rules of the server and the time each was last executed
+/// </summary>
+public interface IServiceConfigurationStore
+{
+	ConfigStore Host { get; }
+	IEnumerable<LicenseInfo> LoadRules();
+	LicenseInfo ParseRule(string key);
+	LicenseInfo ParseRule(JObject data);
+	void SaveRule(LicenseInfo action);
+	DateTime GetLastExecuted(string key, Func<DateTime> getDefaultValue);
+	void SetLastExecuted(string key, DateTime lastExecuted);
+}
+
 public class ActionRuleStore : DeferredReportBase, IServiceConfigurationStore
 {
 	public const string ActionsSectionName = "Actions";
@@ -24,7 +38,7 @@ public class ActionRuleStore : DeferredReportBase, IServiceConfigurationStore
 	{
 		EnsureSaved();
 
-		foreach (var (Key, Title, Template) in Store.ReadTriples(ActionsSectionName))
+		foreach (var (Key, Title, Template) in Store.GetAll(ActionsSectionName))
 		{
 			if (Title == JsonFormat)
 				yield return ParseRule(JsonConvert.DeserializeObject<JObject>(Template));
@@ -34,7 +48,7 @@ public class ActionRuleStore : DeferredReportBase, IServiceConfigurationStore
 	public virtual LicenseInfo ParseRule(string key)
 	{
 		EnsureSaved();
-		string json = Store.GetOrCreate(ActionsSectionName, key, JsonFormat, () => null);
+		string json = Store.Get(ActionsSectionName, key, JsonFormat, () => null);
 		if (!string.IsNullOrEmpty(json))
 		{
 			JObject data = JsonConvert.DeserializeObject<JObject>(json);
@@ -65,35 +79,35 @@ public class ActionRuleStore : DeferredReportBase, IServiceConfigurationStore
 	{
 		EnsureSaved();
 
-		Store.InsertEntry(KeySeparator, action.Name, JsonFormat, JsonConvert.SerializeObject(action));
+		Store.TryAdd(ActionsSectionName, action.Name, JsonFormat, JsonConvert.SerializeObject(action));
 	}
 
 	public virtual DateTime GetLastExecuted(string key, Func<DateTime> getDefaultValue)
 	{
 		EnsureSaved();
 
-		return Store.Get(LastExecutedKey, KeySeparator, key, getDefaultValue);
+		return StoreExtensions.GetDateTime(Store, LastExecutedKey, KeySeparator, key, getDefaultValue);
 	}
 
 	public virtual void SetLastExecuted(string key, DateTime lastExecuted)
 	{
 		EnsureSaved();
 
-		Store.Set(LastExecutedKey, KeySeparator, key, Clock.CurrentTime);
+		StoreExtensions.SetDateTime(Store, LastExecutedKey, KeySeparator, key, Clock.CurrentTime);
 	}
 
-	protected override IEnumerable<(string Name, Func<IEnumerable<(string Key, string Title, string Template)>> Values)> BuildEntries()
+	protected override IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> BuildEntries()
 	{
-		return new[]
+		return new (string, Func<IEnumerable<(string, string, string)>>)[]
 		{
 			(ResourceStrings.GetString(22435), () => LoadRuleRecords()),
-			(ResourceStrings.GetString(22443), () => Enumerable.Empty<(string Key, string Title, string Template)>())
+			(ResourceStrings.GetString(22443), () => Enumerable.Empty<(string, string, string)>())
 		};
 	}
 
 	public static IEnumerable<(string Key, string Title, string Template)> LoadRuleRecords()
 	{
-		ItemCollection items = JsonConvert.DeserializeObject<ItemCollection>(File.ReadAllText(Path.Combine(PathHelper.GetAssemblyDirectory(typeof(ActionRuleStore)), ResourceStrings.GetString(124))));
+		ItemCollection items = JsonConvert.DeserializeObject<ItemCollection>(File.ReadAllText(Path.Combine(TypeExtensions.GetAssemblyDirectory(typeof(ActionRuleStore)), ResourceStrings.GetString(124))));
 
 		foreach (LicenseInfo action in items.Items)
 		{

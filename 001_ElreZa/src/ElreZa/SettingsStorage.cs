@@ -38,16 +38,16 @@ public class SettingsAccessor
 	{
 		string retVal = name switch
 		{
-			LicenseFilesFolderPathKey => _licenseLegacyServerSettings.Get().LicenseFilesFolderPath,
-			DonglePortKey => _licenseProviderSettings.Get(ProviderSectionName).DonglePort,
-			ClientTolerancePeriodKey => _licenseProviderSettings.Get(ProviderSectionName).ClientTolerancePeriod.ToString(),
-			DongleCheckStartupDelayKey => _licenseProviderSettings.Get(ProviderSectionName).DongleCheckStartupDelay.ToString(),
-			PortNumberKey => _webServerSettings.Get().PortNumber.ToString(),
-			UseHttpsKey => _webServerSettings.Get().UseHttps.ToString(),
-			SslCertificateKey => _webServerSettings.Get().SslCertificate.ToString(),
-			IsInactiveUserReleaseEnabledKey => _licenseProviderSettings.Get(ProviderSectionName).IsInactiveUserReleaseEnabled.ToString(),
-			InactiveUserThresholdKey => _licenseProviderSettings.Get(ProviderSectionName).InactiveUserThreshold.ToString(),
-			IsLegacyServerEnabledKey => _licenseLegacyServerSettings.Get().IsLegacyServerEnabled.ToString(),
+			LicenseFilesFolderPathKey => _licenseLegacyServerSettings.LoadSettings().LicenseFilesFolderPath,
+			DonglePortKey => _licenseProviderSettings.GetSettings(ProviderSectionName).DonglePort,
+			ClientTolerancePeriodKey => _licenseProviderSettings.GetSettings(ProviderSectionName).ClientTolerancePeriod.ToString(),
+			DongleCheckStartupDelayKey => _licenseProviderSettings.GetSettings(ProviderSectionName).DongleCheckStartupDelay.ToString(),
+			PortNumberKey => _webServerSettings.LoadSettings().PortNumber.ToString(),
+			UseHttpsKey => _webServerSettings.LoadSettings().UseHttps.ToString(),
+			SslCertificateKey => _webServerSettings.LoadSettings().SslCertificate.ToString(),
+			IsInactiveUserReleaseEnabledKey => _licenseProviderSettings.GetSettings(ProviderSectionName).IsInactiveUserReleaseEnabled.ToString(),
+			InactiveUserThresholdKey => _licenseProviderSettings.GetSettings(ProviderSectionName).InactiveUserThreshold.ToString(),
+			IsLegacyServerEnabledKey => _licenseLegacyServerSettings.LoadSettings().IsLegacyServerEnabled.ToString(),
 			_ => ""
 		};
 		return retVal;
@@ -62,67 +62,67 @@ public class SettingsAccessor
 		switch (name)
 		{
 			case LicenseFilesFolderPathKey:
-				SettingsSnapshot legacyServerSettingsUpdater1 = new SettingsSnapshot(_licenseLegacyServerSettings.Get());
+				SettingsSnapshot legacyServerSettingsUpdater1 = new SettingsSnapshot(_licenseLegacyServerSettings.LoadSettings());
 				legacyServerSettingsUpdater1.LicenseFilesFolderPath = value;
-				_licenseLegacyServerSettings.Set(legacyServerSettingsUpdater1);
+				_licenseLegacyServerSettings.SaveSettings(legacyServerSettingsUpdater1);
 				break;
 			case DonglePortKey:
-				SettingsSnapshot licenseProviderSettingsUpdater1 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
+				SettingsSnapshot licenseProviderSettingsUpdater1 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
 				licenseProviderSettingsUpdater1.DonglePort = value;
-				_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater1);
+				_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater1);
 				break;
 			case IsInactiveUserReleaseEnabledKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater4 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
+					SettingsSnapshot licenseProviderSettingsUpdater4 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
 					licenseProviderSettingsUpdater4.IsInactiveUserReleaseEnabled = bool.Parse(value);
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater4);
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater4);
 					break;
 				}
 			case InactiveUserThresholdKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater5 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
+					SettingsSnapshot licenseProviderSettingsUpdater5 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
 					licenseProviderSettingsUpdater5.InactiveUserThreshold = TimeSpan.Parse(value);
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater5);
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater5);
 					break;
 				}
 			case ClientTolerancePeriodKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater2 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
+					SettingsSnapshot licenseProviderSettingsUpdater2 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
 					licenseProviderSettingsUpdater2.ClientTolerancePeriod = TimeSpan.Parse(value);
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater2);
-					SettingsSnapshot legacyServerSettingsUpdater2 = new SettingsSnapshot(_licenseLegacyServerSettings.Get());
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater2);
+					SettingsSnapshot legacyServerSettingsUpdater2 = new SettingsSnapshot(_licenseLegacyServerSettings.LoadSettings());
 					legacyServerSettingsUpdater2.ClientTolerancePeriod = TimeSpan.Parse(value);
-					_licenseLegacyServerSettings.Set(legacyServerSettingsUpdater2);
+					_licenseLegacyServerSettings.SaveSettings(legacyServerSettingsUpdater2);
 					break;
 				}
 			case DongleCheckStartupDelayKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater3 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
+					SettingsSnapshot licenseProviderSettingsUpdater3 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
 					licenseProviderSettingsUpdater3.DongleCheckStartupDelay = TimeSpan.Parse(value);
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater3);
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater3);
 					break;
 				}
 			case PortNumberKey:
 				{
-					SettingsSnapshot webServerSettingsUpdater1 = new SettingsSnapshot(_webServerSettings.Get());
+					SettingsSnapshot webServerSettingsUpdater1 = new SettingsSnapshot(_webServerSettings.LoadSettings());
 					webServerSettingsUpdater1.PortNumber = int.Parse(value);
-					_webServerSettings.Set(webServerSettingsUpdater1);
+					_webServerSettings.SaveSettings(webServerSettingsUpdater1);
 					break;
 				}
 			case UseHttpsKey:
-				SettingsSnapshot webServerSettingsUpdater2 = new SettingsSnapshot(_webServerSettings.Get());
+				SettingsSnapshot webServerSettingsUpdater2 = new SettingsSnapshot(_webServerSettings.LoadSettings());
 				webServerSettingsUpdater2.UseHttps = bool.Parse(value);
-				_webServerSettings.Set(webServerSettingsUpdater2);
+				_webServerSettings.SaveSettings(webServerSettingsUpdater2);
 				break;
 			case SslCertificateKey:
-				SettingsSnapshot webServerSettingsUpdater3 = new SettingsSnapshot(_webServerSettings.Get());
+				SettingsSnapshot webServerSettingsUpdater3 = new SettingsSnapshot(_webServerSettings.LoadSettings());
 				webServerSettingsUpdater3.SslCertificate = value;
-				_webServerSettings.Set(webServerSettingsUpdater3);
+				_webServerSettings.SaveSettings(webServerSettingsUpdater3);
 				break;
 			case IsLegacyServerEnabledKey:
-				SettingsSnapshot legacyServerSettingsUpdater3 = new SettingsSnapshot(_licenseLegacyServerSettings.Get());
+				SettingsSnapshot legacyServerSettingsUpdater3 = new SettingsSnapshot(_licenseLegacyServerSettings.LoadSettings());
 				legacyServerSettingsUpdater3.IsLegacyServerEnabled = String.Compare(value, "True", ignoreCase: true) == 0;
-				_licenseLegacyServerSettings.Set(legacyServerSettingsUpdater3);
+				_licenseLegacyServerSettings.SaveSettings(legacyServerSettingsUpdater3);
 				break;
 		}
 	}
@@ -135,67 +135,67 @@ public class SettingsAccessor
 		switch (name)
 		{
 			case LicenseFilesFolderPathKey:
-				SettingsSnapshot legacyServerSettingsUpdater1 = new SettingsSnapshot(_licenseLegacyServerSettings.Get());
-				legacyServerSettingsUpdater1.LicenseFilesFolderPath = _licenseLegacyServerSettings.GetOld().LicenseFilesFolderPath;
-				_licenseLegacyServerSettings.Set(legacyServerSettingsUpdater1);
+				SettingsSnapshot legacyServerSettingsUpdater1 = new SettingsSnapshot(_licenseLegacyServerSettings.LoadSettings());
+				legacyServerSettingsUpdater1.LicenseFilesFolderPath = _licenseLegacyServerSettings.CreateSnapshot().LicenseFilesFolderPath;
+				_licenseLegacyServerSettings.SaveSettings(legacyServerSettingsUpdater1);
 				break;
 			case DonglePortKey:
-				SettingsSnapshot licenseProviderSettingsUpdater1 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
-				licenseProviderSettingsUpdater1.DonglePort = _licenseProviderSettings.GetOld().DonglePort;
-				_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater1);
+				SettingsSnapshot licenseProviderSettingsUpdater1 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
+				licenseProviderSettingsUpdater1.DonglePort = _licenseProviderSettings.CreateSettingsSnapshot().DonglePort;
+				_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater1);
 				break;
 			case IsInactiveUserReleaseEnabledKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater4 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
-					licenseProviderSettingsUpdater4.IsInactiveUserReleaseEnabled = _licenseProviderSettings.GetOld().IsInactiveUserReleaseEnabled;
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater4);
+					SettingsSnapshot licenseProviderSettingsUpdater4 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
+					licenseProviderSettingsUpdater4.IsInactiveUserReleaseEnabled = _licenseProviderSettings.CreateSettingsSnapshot().IsInactiveUserReleaseEnabled;
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater4);
 					break;
 				}
 			case InactiveUserThresholdKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater5 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
-					licenseProviderSettingsUpdater5.InactiveUserThreshold = _licenseProviderSettings.GetOld().InactiveUserThreshold;
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater5);
+					SettingsSnapshot licenseProviderSettingsUpdater5 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
+					licenseProviderSettingsUpdater5.InactiveUserThreshold = _licenseProviderSettings.CreateSettingsSnapshot().InactiveUserThreshold;
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater5);
 					break;
 				}
 			case ClientTolerancePeriodKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater2 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
-					licenseProviderSettingsUpdater2.ClientTolerancePeriod = _licenseProviderSettings.GetOld().ClientTolerancePeriod;
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater2);
-					SettingsSnapshot legacyServerSettingsUpdater2 = new SettingsSnapshot(_licenseLegacyServerSettings.Get());
-					legacyServerSettingsUpdater2.ClientTolerancePeriod = _licenseLegacyServerSettings.GetOld().ClientTolerancePeriod;
-					_licenseLegacyServerSettings.Set(legacyServerSettingsUpdater2);
+					SettingsSnapshot licenseProviderSettingsUpdater2 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
+					licenseProviderSettingsUpdater2.ClientTolerancePeriod = _licenseProviderSettings.CreateSettingsSnapshot().ClientTolerancePeriod;
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater2);
+					SettingsSnapshot legacyServerSettingsUpdater2 = new SettingsSnapshot(_licenseLegacyServerSettings.LoadSettings());
+					legacyServerSettingsUpdater2.ClientTolerancePeriod = _licenseLegacyServerSettings.CreateSnapshot().ClientTolerancePeriod;
+					_licenseLegacyServerSettings.SaveSettings(legacyServerSettingsUpdater2);
 					break;
 				}
 			case DongleCheckStartupDelayKey:
 				{
-					SettingsSnapshot licenseProviderSettingsUpdater3 = new SettingsSnapshot(_licenseProviderSettings.Get(ProviderSectionName));
-					licenseProviderSettingsUpdater3.DongleCheckStartupDelay = _licenseProviderSettings.GetOld().DongleCheckStartupDelay;
-					_licenseProviderSettings.Set(ProviderSectionName, licenseProviderSettingsUpdater3);
+					SettingsSnapshot licenseProviderSettingsUpdater3 = new SettingsSnapshot(_licenseProviderSettings.GetSettings(ProviderSectionName));
+					licenseProviderSettingsUpdater3.DongleCheckStartupDelay = _licenseProviderSettings.CreateSettingsSnapshot().DongleCheckStartupDelay;
+					_licenseProviderSettings.SaveSettings(ProviderSectionName, licenseProviderSettingsUpdater3);
 					break;
 				}
 			case PortNumberKey:
 				{
-					SettingsSnapshot webServerSettingsUpdater1 = new SettingsSnapshot(_webServerSettings.Get());
-					webServerSettingsUpdater1.PortNumber = _webServerSettings.GetOld().PortNumber;
-					_webServerSettings.Set(webServerSettingsUpdater1);
+					SettingsSnapshot webServerSettingsUpdater1 = new SettingsSnapshot(_webServerSettings.LoadSettings());
+					webServerSettingsUpdater1.PortNumber = _webServerSettings.CreateSettings().PortNumber;
+					_webServerSettings.SaveSettings(webServerSettingsUpdater1);
 					break;
 				}
 			case UseHttpsKey:
-				SettingsSnapshot webServerSettingsUpdater2 = new SettingsSnapshot(_webServerSettings.Get());
-				webServerSettingsUpdater2.UseHttps = _webServerSettings.GetOld().UseHttps;
-				_webServerSettings.Set(webServerSettingsUpdater2);
+				SettingsSnapshot webServerSettingsUpdater2 = new SettingsSnapshot(_webServerSettings.LoadSettings());
+				webServerSettingsUpdater2.UseHttps = _webServerSettings.CreateSettings().UseHttps;
+				_webServerSettings.SaveSettings(webServerSettingsUpdater2);
 				break;
 			case SslCertificateKey:
-				SettingsSnapshot webServerSettingsUpdater3 = new SettingsSnapshot(_webServerSettings.Get());
-				webServerSettingsUpdater3.SslCertificate = _webServerSettings.GetOld().SslCertificate;
-				_webServerSettings.Set(webServerSettingsUpdater3);
+				SettingsSnapshot webServerSettingsUpdater3 = new SettingsSnapshot(_webServerSettings.LoadSettings());
+				webServerSettingsUpdater3.SslCertificate = _webServerSettings.CreateSettings().SslCertificate;
+				_webServerSettings.SaveSettings(webServerSettingsUpdater3);
 				break;
 			case IsLegacyServerEnabledKey:
-				SettingsSnapshot legacyServerSettingsUpdater3 = new SettingsSnapshot(_licenseLegacyServerSettings.Get());
-				legacyServerSettingsUpdater3.IsLegacyServerEnabled = _licenseLegacyServerSettings.GetOld().IsLegacyServerEnabled;
-				_licenseLegacyServerSettings.Set(legacyServerSettingsUpdater3);
+				SettingsSnapshot legacyServerSettingsUpdater3 = new SettingsSnapshot(_licenseLegacyServerSettings.LoadSettings());
+				legacyServerSettingsUpdater3.IsLegacyServerEnabled = _licenseLegacyServerSettings.CreateSnapshot().IsLegacyServerEnabled;
+				_licenseLegacyServerSettings.SaveSettings(legacyServerSettingsUpdater3);
 				break;
 		}
 	}

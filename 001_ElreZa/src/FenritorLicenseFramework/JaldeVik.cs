@@ -126,14 +126,14 @@ public class LicenseInfo2: LicenseBase4
     }
 
     [JsonProperty("m")]
-    public bool IsDemo
+    public override bool IsDemo
     {
         get => _isDemo;
         set => _isDemo = value;
     }
 
     [JsonProperty("n")]
-    public bool IsOffline
+    public override bool IsOffline
     {
         get => _isOffline;
         set => _isOffline = value;

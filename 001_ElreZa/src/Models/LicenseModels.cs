@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PellaRix;
 
 [JsonObject(MemberSerialization.OptIn)]
 [JsonConverter(typeof(MappedConverter<LicenseBundle>))]

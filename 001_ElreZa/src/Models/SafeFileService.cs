@@ -148,11 +148,11 @@ public partial class LicenseFileManager2 {
                 using var compatMemory = new MemoryStream(existingBinaryData);
                 using var compatReader = new BinaryReader(compatMemory);
 
-                var formatVersion = ByteArraySlicer.GetUInt32(existingBinaryData, 0);
+                var formatVersion = ByteArrayExtensions.ReadUInt32(existingBinaryData, 0);
                 if ((formatVersion == 102u)
-                    && ((ByteArraySlicer.GetUInt32(existingBinaryData, 1) == 1u)
-                        || (ByteArraySlicer.GetUInt32(existingBinaryData, 1) == 0u)
-                        || (ByteArraySlicer.GetUInt32(existingBinaryData, 1) == uint.MaxValue))) {
+                    && ((ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == 1u)
+                        || (ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == 0u)
+                        || (ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == uint.MaxValue))) {
                     readCountInitial = compatReader.ReadInt32();
                     readCountConfigured = compatReader.ReadInt32();
                     holderOwnerElapsed = compatReader.ReadInt32();
@@ -167,9 +167,9 @@ public partial class LicenseFileManager2 {
                             ResourceStrings.GetString(7083));
                     }
                 } else if ((formatVersion == 101u)
-                    && ((ByteArraySlicer.GetUInt32(existingBinaryData, 1) == 1u)
-                        || (ByteArraySlicer.GetUInt32(existingBinaryData, 1) == 0u)
-                        || (ByteArraySlicer.GetUInt32(existingBinaryData, 1) == uint.MaxValue))) {
+                    && ((ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == 1u)
+                        || (ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == 0u)
+                        || (ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == uint.MaxValue))) {
                     readCountInitial = compatReader.ReadInt32();
                     readCountConfigured = compatReader.ReadInt32();
                     holderOwnerElapsed = compatReader.ReadInt32();
@@ -179,9 +179,9 @@ public partial class LicenseFileManager2 {
                     holderOwnerHostName = BinaryStringReader.ReadString(compatReader);
                     holderOwnerHostLeaseApp = BinaryStringReader.ReadString(compatReader);
                 } else if ((formatVersion == 100u)
-                    && ((ByteArraySlicer.GetUInt32(existingBinaryData, 1) == 1u)
-                        || (ByteArraySlicer.GetUInt32(existingBinaryData, 1) == 0u)
-                        || (ByteArraySlicer.GetUInt32(existingBinaryData, 1) == uint.MaxValue))) {
+                    && ((ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == 1u)
+                        || (ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == 0u)
+                        || (ByteArrayExtensions.ReadUInt32(existingBinaryData, 1) == uint.MaxValue))) {
                     readCountInitial = compatReader.ReadInt32();
                     readCountConfigured = compatReader.ReadInt32();
                     holderOwnerElapsed = compatReader.ReadInt32();
@@ -200,9 +200,9 @@ public partial class LicenseFileManager2 {
             if (!ADontEliminateExpired) {
                 if ((readCountInitial == 100) || (readCountInitial == 101) || (readCountInitial == 102)) {
                     if (readCountConfigured == 1) {
-                        ByteArraySlicer.SetUInt32(existingBinaryData, 1, 0u);
-                        ByteArraySlicer.SetUInt32(existingBinaryData, 2, (uint)timeCurrent);
-                        ByteArraySlicer.SetUInt32(existingBinaryData, 3, (uint)Configuration.ClientTolerancePeriod.TotalSeconds);
+                        ByteArrayExtensions.WriteUInt32(existingBinaryData, 1, 0u);
+                        ByteArrayExtensions.WriteUInt32(existingBinaryData, 2, (uint)timeCurrent);
+                        ByteArrayExtensions.WriteUInt32(existingBinaryData, 3, (uint)Configuration.ClientTolerancePeriod.TotalSeconds);
                         Store.TryWriteFile(ASlotMaskLeaseFile.FullName, existingBinaryData, ShortTimeout);
                     } else if (((holderOwnerOffset == 0) || (holderOwnerOffset > 0) && (holderOwnerElapsed + holderOwnerOffset) < timeCurrent)
                                && Store.TryDeleteFile(ASlotMaskLeaseFile.FullName, ShortTimeout)) {

@@ -2,6 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+/// <summary>
+/// Backup hashes of the legacy licence files, kept in the server's store
+/// </summary>
+public interface ConfigCommitter
+{
+    ConfigStore Context { get; }
+}
+
 public class LegacyLicenseStorage : DeferredReportBase, ConfigCommitter
 {
     public const string StorageFolderName = "LicenseLegacyServerStorage";
@@ -18,25 +26,25 @@ public class LegacyLicenseStorage : DeferredReportBase, ConfigCommitter
     public virtual byte[] ReadBytes()
     {
         EnsureSaved();
-        return StoreExtensions.ReadValue(Store, BytesName, BackupHashName, ResourceStrings.GetString(6535), () => Array.Empty<byte>());
+        return StoreExtensions.GetBytes(Store, BackupHashName, BytesName, ResourceStrings.GetString(6535), () => Array.Empty<byte>());
     }
 
     public virtual void WriteBytes(byte[] hashBase16)
     {
         EnsureSaved();
-        StoreExtensions.WriteValue(Store, BackupHashName, ResourceStrings.GetString(6237), ResourceStrings.GetString(6239), hashBase16);
+        StoreExtensions.SetBytes(Store, BackupHashName, ResourceStrings.GetString(6237), ResourceStrings.GetString(6239), hashBase16);
     }
 
     public virtual IEnumerable<(string, byte[])> ReadAllEntries()
     {
         EnsureSaved();
-        return StoreExtensions.ReadValues(Store, BytesName, BackupHashName, () => null);
+        return StoreExtensions.EnumerateBytes(Store, BackupHashName, BytesName, () => null);
     }
 
     public virtual void WriteEntry(string key, byte[] hashBase16)
     {
         EnsureSaved();
-        StoreExtensions.WriteValue(Store, BackupHashName, key, ResourceStrings.GetString(6395), hashBase16);
+        StoreExtensions.SetBytes(Store, BackupHashName, ResourceStrings.GetString(6395), key, hashBase16);
     }
 
     public virtual void ClearStorage()
@@ -47,12 +55,10 @@ public class LegacyLicenseStorage : DeferredReportBase, ConfigCommitter
 
     #region JsonParsing
 
-    protected override IEnumerable<(string, Func<IEnumerable<(string keyField, string jsonFieldPath, string value)>>)> BuildEntries() =>
+    protected override IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> BuildEntries() =>
     new (string version, Func<IEnumerable<(string keyField, string jsonFieldPath, string value)>> oldKeysFields)[]
     {
-            ("0", Enumerable.Empty<(string keyField, string jsonFieldPath, string value)>
-            ),
-            ("1", Enumerable.Empty<(string keyField, string jsonFieldPath, string value)>
+            (BackupHashName, Enumerable.Empty<(string keyField, string jsonFieldPath, string value)>
             )
     };
     #endregion

@@ -158,7 +158,7 @@ public class ProductInfo
     /// </summary>
     public static bool MatchesKey(ProductInfo client, IRecord server)
     {
-        return String.Compare(client.Name, server.p, true) == 0 && String.Compare(client.Edition, server.r, true) == 0;
+        return String.Compare(client.Name, server.Code, true) == 0 && String.Compare(client.Edition, server.Tag, true) == 0;
     }
 
     /// <summary>
@@ -244,7 +244,7 @@ public class LicenseRecord
     /// </summary>
     public static void Serialize(LicenseRecord obj, JObject o)
     {
-        o[nameof(Info)] = JsonMapper.ToJsonObject<LicenseInfo4>(obj.Info, LicenseInfo4.a);
+        o[nameof(Info)] = JsonMapper.ToJsonObject<LicenseInfo4>(obj.Info, LicenseInfo4.ToJson);
         o[nameof(Product)] = JsonMapper.ToJsonObject<ProductInfo>(obj.Product, ProductInfo.Serialize);
         o[nameof(ResourceType)] = (int)obj.ResourceType;
         o[nameof(Quantity)] = obj.Quantity;
@@ -258,7 +258,7 @@ public class LicenseRecord
     public static LicenseRecord Deserialize(JObject o)
     {
         return new LicenseRecord(
-            JsonMapper.GetObject<LicenseInfo4>(o, nameof(Info), LicenseInfo4.b),
+            JsonMapper.GetObject<LicenseInfo4>(o, nameof(Info), LicenseInfo4.FromJson),
             JsonMapper.GetObject<ProductInfo>(o, nameof(Product), ProductInfo.Deserialize),
             JsonMapper.GetObject<ContactInfo>(o, nameof(Contact), ContactInfo.Deserialize))
         {
@@ -273,7 +273,7 @@ public class LicenseRecord
     /// </summary>
     public static void Populate(LicenseRecord obj, JObject o)
     {
-        obj.Info = JsonMapper.GetObject<LicenseInfo4>(o, nameof(Info), LicenseInfo4.b);
+        obj.Info = JsonMapper.GetObject<LicenseInfo4>(o, nameof(Info), LicenseInfo4.FromJson);
         obj.Product = JsonMapper.GetObject<ProductInfo>(o, nameof(Product), ProductInfo.Deserialize);
         obj.ResourceType = JsonMapper.GetValue<LicenseResourceType>(o, nameof(ResourceType));
         obj.Quantity = JsonMapper.GetValue<int>(o, nameof(Quantity));
@@ -395,4 +395,257 @@ public class ContactInfo
         obj.PostalCode = JsonMapper.GetValue<System.String>(o, nameof(PostalCode));
     }
     public ContactInfo() { }
+}
+// ----------------------------------------------------------------------------------------
+/// <summary>
+/// License check-out request of a client
+/// </summary>
+[JsonObject(MemberSerialization.OptIn), JsonConverter(typeof(MappedConverter<LicenseResource2>))]
+public class LicenseResource2
+{
+    private ProductInfo mOwner;
+    private LicenseInfo4 mHeader;
+    private LicenseResourceType mResourceType;
+    private string mKey;
+    private string mSecret;
+    private string mSignature;
+    private uint mRevision;
+    private uint[] mFeatures;
+    private int mMaxSeats;
+    private int mLifetime;
+
+    [JsonProperty("a")] public ProductInfo Owner { get => mOwner; set => mOwner = value; }
+    [JsonProperty("b")] public LicenseInfo4 Header { get => mHeader; set => mHeader = value; }
+    [JsonProperty("c")] public LicenseResourceType ResourceType { get => mResourceType; set => mResourceType = value; }
+    [JsonProperty("d")] public string Key { get => mKey; set => mKey = value; }
+    [JsonProperty("e")] public string Secret { get => mSecret; set => mSecret = value; }
+    [JsonProperty("f")] public string Signature { get => mSignature; set => mSignature = value; }
+    [JsonProperty("g")] public uint Revision { get => mRevision; set => mRevision = value; }
+    [JsonProperty("h")] public uint[] Features { get => mFeatures; set => mFeatures = value; }
+    [JsonProperty("i")] public int MaxSeats { get => mMaxSeats; set => mMaxSeats = value; }
+    [JsonProperty("j")] public int Lifetime { get => mLifetime; set => mLifetime = value; }
+
+    /// <summary>
+    /// Serialize check-out request to json object
+    /// </summary>
+    public static void WriteJson(LicenseResource2 obj, JObject o)
+    {
+        o[nameof(Owner)] = JsonMapper.ToJsonObject<ProductInfo>(obj.Owner, ProductInfo.Serialize);
+        o[nameof(Header)] = JsonMapper.ToJsonObject<LicenseInfo4>(obj.Header, LicenseInfo4.ToJson);
+        o[nameof(ResourceType)] = (int)obj.ResourceType;
+        o[nameof(Key)] = obj.Key;
+        o[nameof(Secret)] = obj.Secret;
+        o[nameof(Signature)] = obj.Signature;
+        o[nameof(Revision)] = obj.Revision;
+        o[nameof(Features)] = obj.Features != null ? new JArray(obj.Features) : null;
+        o[nameof(MaxSeats)] = obj.MaxSeats;
+        o[nameof(Lifetime)] = obj.Lifetime;
+    }
+    /// <summary>
+    /// DeSerialize check-out request from json object
+    /// </summary>
+    public static LicenseResource2 ReadJson(JObject o)
+    {
+        var obj = new LicenseResource2();
+        FillFromJson(obj, o);
+        return obj;
+    }
+    /// <summary>
+    /// DeSerialize check-out request to existing object
+    /// </summary>
+    public static void FillFromJson(LicenseResource2 obj, JObject o)
+    {
+        obj.Owner = JsonMapper.GetObject<ProductInfo>(o, nameof(Owner), ProductInfo.Deserialize);
+        obj.Header = JsonMapper.GetObject<LicenseInfo4>(o, nameof(Header), LicenseInfo4.FromJson);
+        obj.ResourceType = JsonMapper.GetValue<LicenseResourceType>(o, nameof(ResourceType));
+        obj.Key = JsonMapper.GetValue<System.String>(o, nameof(Key));
+        obj.Secret = JsonMapper.GetValue<System.String>(o, nameof(Secret));
+        obj.Signature = JsonMapper.GetValue<System.String>(o, nameof(Signature));
+        obj.Revision = JsonMapper.GetValue<uint>(o, nameof(Revision));
+        obj.Features = JsonMapper.GetValue<System.UInt32[]>(o, nameof(Features));
+        obj.MaxSeats = JsonMapper.GetValue<int>(o, nameof(MaxSeats));
+        obj.Lifetime = JsonMapper.GetValue<int>(o, nameof(Lifetime));
+    }
+}
+// ----------------------------------------------------------------------------------------
+/// <summary>
+/// Result of a check-out: the license, its session token and the free count
+/// </summary>
+[JsonObject(MemberSerialization.OptIn), JsonConverter(typeof(MappedConverter<ActivationRequest>))]
+public class ActivationRequest
+{
+    private ActivationRecord mIdentity;
+    private string mToken;
+    private int mVersion;
+    private int mFlags;
+
+    [JsonProperty("a")] public ActivationRecord Identity { get => mIdentity; set => mIdentity = value; }
+    [JsonProperty("b")] public string Token { get => mToken; set => mToken = value; }
+    [JsonProperty("c")] public int Version { get => mVersion; set => mVersion = value; }
+    [JsonProperty("d")] public int Flags { get => mFlags; set => mFlags = value; }
+
+    public static void WriteJson(ActivationRequest obj, JObject o)
+    {
+        o[nameof(Identity)] = JsonMapper.ToJsonObject<LicenseData2>(obj.Identity as LicenseData2, LicenseData2.ToJson);
+        o[nameof(Token)] = obj.Token;
+        o[nameof(Version)] = obj.Version;
+        o[nameof(Flags)] = obj.Flags;
+    }
+    public static ActivationRequest ReadJson(JObject o)
+    {
+        var obj = new ActivationRequest();
+        FillFromJson(obj, o);
+        return obj;
+    }
+    public static void FillFromJson(ActivationRequest obj, JObject o)
+    {
+        obj.Identity = JsonMapper.GetObject<LicenseData2>(o, nameof(Identity), LicenseData2.FromJson);
+        obj.Token = JsonMapper.GetValue<System.String>(o, nameof(Token));
+        obj.Version = JsonMapper.GetValue<int>(o, nameof(Version));
+        obj.Flags = JsonMapper.GetValue<int>(o, nameof(Flags));
+    }
+}
+// ----------------------------------------------------------------------------------------
+/// <summary>
+/// Answer of a check-out or check request
+/// </summary>
+[JsonObject(MemberSerialization.OptIn), JsonConverter(typeof(MappedConverter<ClientRequest>))]
+public class ClientRequest
+{
+    private ActivationRequest mRequest;
+    private LicenseErrorKind mPolicy;
+    private ErrorKind mScope;
+    private int mTimeout;
+    private bool mEnabled;
+
+    [JsonProperty("a")] public ActivationRequest Request { get => mRequest; set => mRequest = value; }
+    [JsonProperty("b")] public LicenseErrorKind Policy { get => mPolicy; set => mPolicy = value; }
+    [JsonProperty("c")] public ErrorKind Scope { get => mScope; set => mScope = value; }
+    [JsonProperty("d")] public int Timeout { get => mTimeout; set => mTimeout = value; }
+    [JsonProperty("e")] public bool Enabled { get => mEnabled; set => mEnabled = value; }
+
+    public static void WriteJson(ClientRequest obj, JObject o)
+    {
+        o[nameof(Request)] = JsonMapper.ToJsonObject<ActivationRequest>(obj.Request, ActivationRequest.WriteJson);
+        o[nameof(Policy)] = (int)obj.Policy;
+        o[nameof(Scope)] = (int)obj.Scope;
+        o[nameof(Timeout)] = obj.Timeout;
+        o[nameof(Enabled)] = obj.Enabled;
+    }
+    public static ClientRequest ReadJson(JObject o)
+    {
+        var obj = new ClientRequest();
+        FillFromJson(obj, o);
+        return obj;
+    }
+    public static void FillFromJson(ClientRequest obj, JObject o)
+    {
+        obj.Request = JsonMapper.GetObject<ActivationRequest>(o, nameof(Request), ActivationRequest.ReadJson);
+        obj.Policy = JsonMapper.GetValue<LicenseErrorKind>(o, nameof(Policy));
+        obj.Scope = JsonMapper.GetValue<ErrorKind>(o, nameof(Scope));
+        obj.Timeout = JsonMapper.GetValue<int>(o, nameof(Timeout));
+        obj.Enabled = JsonMapper.GetValue<bool>(o, nameof(Enabled));
+    }
+}
+// ----------------------------------------------------------------------------------------
+/// <summary>
+/// Check-in request: the session to release
+/// </summary>
+[JsonObject(MemberSerialization.OptIn), JsonConverter(typeof(MappedConverter<ProductRequest>))]
+public class ProductRequest
+{
+    private string mName;
+    private bool mIsEnabled;
+
+    [JsonProperty("a")] public string Name { get => mName; set => mName = value; }
+    [JsonProperty("b")] public bool IsEnabled { get => mIsEnabled; set => mIsEnabled = value; }
+
+    public static void WriteJson(ProductRequest obj, JObject o)
+    {
+        o[nameof(Name)] = obj.Name;
+        o[nameof(IsEnabled)] = obj.IsEnabled;
+    }
+    public static ProductRequest ReadJson(JObject o)
+    {
+        var obj = new ProductRequest();
+        FillFromJson(obj, o);
+        return obj;
+    }
+    public static void FillFromJson(ProductRequest obj, JObject o)
+    {
+        obj.Name = JsonMapper.GetValue<System.String>(o, nameof(Name));
+        obj.IsEnabled = JsonMapper.GetValue<bool>(o, nameof(IsEnabled));
+    }
+}
+// ----------------------------------------------------------------------------------------
+/// <summary>
+/// Answer of a check-in request
+/// </summary>
+[JsonObject(MemberSerialization.OptIn), JsonConverter(typeof(MappedConverter<HostInfo>))]
+public class HostInfo
+{
+    private int mCode;
+    private LicenseErrorKind mStatus;
+
+    [JsonProperty("a")] public int Code { get => mCode; set => mCode = value; }
+    [JsonProperty("b")] public LicenseErrorKind Status { get => mStatus; set => mStatus = value; }
+
+    public static void WriteJson(HostInfo obj, JObject o)
+    {
+        o[nameof(Code)] = obj.Code;
+        o[nameof(Status)] = (int)obj.Status;
+    }
+    public static HostInfo ReadJson(JObject o)
+    {
+        var obj = new HostInfo();
+        FillFromJson(obj, o);
+        return obj;
+    }
+    public static void FillFromJson(HostInfo obj, JObject o)
+    {
+        obj.Code = JsonMapper.GetValue<int>(o, nameof(Code));
+        obj.Status = JsonMapper.GetValue<LicenseErrorKind>(o, nameof(Status));
+    }
+}
+// ----------------------------------------------------------------------------------------
+/// <summary>
+/// Answer of a consumable availability check
+/// </summary>
+[JsonObject(MemberSerialization.OptIn), JsonConverter(typeof(MappedConverter<ClientSettings>))]
+public class ClientSettings
+{
+    private bool mIsActive;
+    private LicenseErrorKind mMode;
+    private ErrorKind mRegion;
+    private int mMaxRetries;
+    private bool mVerbose;
+
+    [JsonProperty("a")] public bool IsActive { get => mIsActive; set => mIsActive = value; }
+    [JsonProperty("b")] public LicenseErrorKind Mode { get => mMode; set => mMode = value; }
+    [JsonProperty("c")] public ErrorKind Region { get => mRegion; set => mRegion = value; }
+    [JsonProperty("d")] public int MaxRetries { get => mMaxRetries; set => mMaxRetries = value; }
+    [JsonProperty("e")] public bool Verbose { get => mVerbose; set => mVerbose = value; }
+
+    public static void WriteJson(ClientSettings obj, JObject o)
+    {
+        o[nameof(IsActive)] = obj.IsActive;
+        o[nameof(Mode)] = (int)obj.Mode;
+        o[nameof(Region)] = (int)obj.Region;
+        o[nameof(MaxRetries)] = obj.MaxRetries;
+        o[nameof(Verbose)] = obj.Verbose;
+    }
+    public static ClientSettings ReadJson(JObject o)
+    {
+        var obj = new ClientSettings();
+        FillFromJson(obj, o);
+        return obj;
+    }
+    public static void FillFromJson(ClientSettings obj, JObject o)
+    {
+        obj.IsActive = JsonMapper.GetValue<bool>(o, nameof(IsActive));
+        obj.Mode = JsonMapper.GetValue<LicenseErrorKind>(o, nameof(Mode));
+        obj.Region = JsonMapper.GetValue<ErrorKind>(o, nameof(Region));
+        obj.MaxRetries = JsonMapper.GetValue<int>(o, nameof(MaxRetries));
+        obj.Verbose = JsonMapper.GetValue<bool>(o, nameof(Verbose));
+    }
 }

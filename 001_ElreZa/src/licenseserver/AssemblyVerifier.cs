@@ -84,7 +84,7 @@ public class AssemblyVerifier
 
         X509Certificate signer = X509Certificate.CreateFromSignedFile(path);
         X509Certificate2 certificate = new(signer);
-        byte[] thumbprint = LicenseValidator.HexToBytes(certificate.Thumbprint);
+        byte[] thumbprint = StringExtensions.FromHex(certificate.Thumbprint);
 
         return thumbprint.SequenceEqual(trustedThumbprint);
     }

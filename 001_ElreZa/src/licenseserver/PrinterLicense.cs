@@ -340,7 +340,7 @@ public class PrinterLicense : LicenseBase2
         if (state.Rules.Length > limit)
         {
             LogHelper.LogInformation(Host2.Logger, 1020001860);
-            state.Rules = ArrayComparer.Truncate<LicenseSummary>(state.Rules, limit);
+            state.Rules = ArrayHelpers.Resize<LicenseSummary>(state.Rules, limit);
         }
         LogHelper.LogInformation(Host2.Logger, 1020001870, state.Rules.Length);
     }

@@ -1,2 +1,2 @@
-public sealed class PlaceholderMarker {
+public sealed class LicenseServerLogCategory {
 }

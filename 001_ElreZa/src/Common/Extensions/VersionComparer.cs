@@ -2,13 +2,13 @@ public static class VersionComparer
 {
     public static bool IsCompatibleWith(this LicenseInfo4 source, LicenseInfo4 other)
     {
-        if (source.Major != other.Major || source.Minor != other.Minor)
+        if (source.Usage != other.Usage || source.Version != other.Version)
         {
             return false;
         }
-        return source.Build >= other.Build
-            || source.Build == -32768
-            || source.Build == -32767
-            || source.Build == -32766;
+        return source.EOutput >= other.EOutput
+            || source.EOutput == -32768
+            || source.EOutput == -32767
+            || source.EOutput == -32766;
     }
 }

@@ -11,6 +11,23 @@ using PellaRix;
 
 using static System.IO.Path;
 
+/// <summary>
+/// Store of the server's settings (tables of scope, name and value rows) and of its log.
+/// </summary>
+public abstract class ConfigStore
+{
+	public abstract void Register (string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions);
+	public abstract IEnumerable<(string name, string value)> GetAll (string type, string filterValue);
+	public abstract IEnumerable<(string position, string key, string value)> GetAll (string type);
+	public abstract string Get (string type, string attribute, string key, Func<string> buildInitialValue);
+	public abstract void TryAdd (string type, string attribute, string key, string value);
+	public abstract void Delete (string type, string attribute);
+	public abstract void Delete (string type);
+	public abstract IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel);
+	public abstract void WriteLogEntry (ITimestamped log);
+	public abstract void PruneLogEntries (DateTime beforeTimestamp);
+}
+
 public class LicenseDatabase : ConfigStore
 {
 	#region Constructors
@@ -45,7 +62,7 @@ public class LicenseDatabase : ConfigStore
 	#endregion
 
 	#region Instance methods
-	public virtual void InitializeTables (string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions)
+	public override void Register (string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions)
 	{
 		LogHelper.Write (this.Logger, 1010000200, componentName);
 
@@ -75,7 +92,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			using (var dataReader = SqliteCommandHelper.ExecuteReader (dataConnection, ResourceStrings.GetString (3629) + tableName + ResourceStrings.GetString (3812),
+			using (var dataReader = DbConnectionExtensions.ExecuteReader (dataConnection, ResourceStrings.GetString (3629) + tableName + ResourceStrings.GetString (3812),
 				ResourceStrings.GetString (3749), filterValue)) {
 				while (dataReader.Read ()) {
 					LogHelper.Write (this.Logger, 1010000240, dataReader[0].ToString ());
@@ -93,7 +110,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			using (var dataReader = SqliteCommandHelper.ExecuteReader (dataConnection, ResourceStrings.GetString (4046) + tableName + ResourceStrings.GetString (3981))) {
+			using (var dataReader = DbConnectionExtensions.ExecuteReader (dataConnection, ResourceStrings.GetString (4046) + tableName + ResourceStrings.GetString (3981))) {
 				while (dataReader.Read ()) {
 					LogHelper.Write (this.Logger, 1010000260, dataReader[0].ToString (), dataReader[1].ToString ());
 					yield return (dataReader[0].ToString (), dataReader[1].ToString ());
@@ -102,7 +119,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public virtual IEnumerable<(string name, string value)> ReadFilteredPairs (string type, string filterValue)
+	public override IEnumerable<(string name, string value)> GetAll (string type, string filterValue)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000270, type, filterValue);
@@ -110,7 +127,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			using (var dataReader = SqliteCommandHelper.ExecuteReader (dataConnection, ResourceStrings.GetString (3875) + tableName + ResourceStrings.GetString (3842),
+			using (var dataReader = DbConnectionExtensions.ExecuteReader (dataConnection, ResourceStrings.GetString (3875) + tableName + ResourceStrings.GetString (3842),
 				ResourceStrings.GetString (4076), filterValue)) {
 				while (dataReader.Read ()) {
 					LogHelper.Write (this.Logger, 1010000275, dataReader[0].ToString (), dataReader[1].ToString ());
@@ -120,7 +137,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public virtual IEnumerable<(string position, string key, string value)> ReadTriples (string type)
+	public override IEnumerable<(string position, string key, string value)> GetAll (string type)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000280, type);
@@ -128,7 +145,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			using (var dataReader = SqliteCommandHelper.ExecuteReader (dataConnection, ResourceStrings.GetString (10081) + tableName + ResourceStrings.GetString (10051))) {
+			using (var dataReader = DbConnectionExtensions.ExecuteReader (dataConnection, ResourceStrings.GetString (10081) + tableName + ResourceStrings.GetString (10051))) {
 				while (dataReader.Read ()) {
 					LogHelper.Write (this.Logger, 1010000290, dataReader[0].ToString (), dataReader[1].ToString (), dataReader[2].ToString ());
 					var position = dataReader[0] == DBNull.Value ? null : dataReader[0].ToString ();
@@ -138,7 +155,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public virtual string GetOrCreate (string type, string attribute, string key, Func<string> buildInitialValue)
+	public override string Get (string type, string attribute, string key, Func<string> buildInitialValue)
 	{
 		LogHelper.Write (this.Logger, 1010000300, type, attribute, key);
 		var tableName = this.GetTableName (type);
@@ -146,7 +163,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			using (var dataReader = SqliteCommandHelper.ExecuteReader (dataConnection, ResourceStrings.GetString (2991) + tableName + ResourceStrings.GetString (2970),
+			using (var dataReader = DbConnectionExtensions.ExecuteReader (dataConnection, ResourceStrings.GetString (2991) + tableName + ResourceStrings.GetString (2970),
 				ResourceStrings.GetString (2657), attribute, ResourceStrings.GetString (2667), key)) {
 				if (dataReader.Read ()) {
 					LogHelper.Write (this.Logger, 1010000310, dataReader[0].ToString ());
@@ -160,7 +177,7 @@ public class LicenseDatabase : ConfigStore
 		return value;
 	}
 
-	public virtual void InsertEntry (string type, string attribute, string key, string value)
+	public override void TryAdd (string type, string attribute, string key, string value)
 	{
 		LogHelper.Write (this.Logger, 1010000330, type, attribute, key, value);
 		var tableName = this.GetTableName (type);
@@ -168,7 +185,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			var affectedRows = SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (2610) + tableName + ResourceStrings.GetString (2602),
+			var affectedRows = DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (2610) + tableName + ResourceStrings.GetString (2602),
 				ResourceStrings.GetString (2571), attribute, ResourceStrings.GetString (2813), key, ResourceStrings.GetString (2810), value);
 			LogHelper.Write (this.Logger, 1010000340, affectedRows);
 		}
@@ -182,13 +199,13 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			var affectedRows = SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (2785) + tableName + ResourceStrings.GetString (2259),
+			var affectedRows = DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (2785) + tableName + ResourceStrings.GetString (2259),
 				ResourceStrings.GetString (2234), key, ResourceStrings.GetString (2220), value);
 			LogHelper.Write (this.Logger, 1010000360, affectedRows);
 		}
 	}
 
-	public virtual void UpdateValue (string type, string value)
+	public override void Delete (string type, string value)
 	{
 		LogHelper.Write (this.Logger, 1010000370, type, value);
 		var tableName = this.GetTableName (type);
@@ -196,13 +213,13 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			var affectedRows = SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (2198) + tableName + ResourceStrings.GetString (14175),
+			var affectedRows = DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (2198) + tableName + ResourceStrings.GetString (14175),
 				ResourceStrings.GetString (14129), value);
 			LogHelper.Write (this.Logger, 1010000380, affectedRows);
 		}
 	}
 
-	public virtual void DeleteByKey (string type)
+	public override void Delete (string type)
 	{
 		LogHelper.Write (this.Logger, 1010000390, type);
 		var tableName = this.GetTableName (type);
@@ -210,12 +227,12 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			var affectedRows = SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (14104) + tableName);
+			var affectedRows = DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (14104) + tableName);
 			LogHelper.Write (this.Logger, 1010000400, affectedRows);
 		}
 	}
 
-	public virtual IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel)
+	public override IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000410, DateFormatter.Format (afterTimestamp), minLogLevel.ToString ());
@@ -226,12 +243,12 @@ public class LicenseDatabase : ConfigStore
 			dataConnection.Open ();
 
 			var count = 0;
-			using (var dataReader = SqliteCommandHelper.ExecuteReader (dataConnection, ResourceStrings.GetString (3399),
+			using (var dataReader = DbConnectionExtensions.ExecuteReader (dataConnection, ResourceStrings.GetString (3399),
 				ResourceStrings.GetString (3485), minLogLevel, ResourceStrings.GetString (2994), afterTimestamp)) {
 				while (dataReader.Read ()) {
 					var log = new MutableLogEntry () {
 						Timestamp = dataReader.GetDateTime (0),
-						LogLevel = (LogLevel) dataReader.GetInt32 (1),
+						Level = (LogLevel) dataReader.GetInt32 (1),
 						EventId = dataReader.GetInt32 (2),
 						Message = dataReader.GetString (3)
 					};
@@ -243,24 +260,24 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public virtual void WriteLogEntry (ITimestamped log)
+	public override void WriteLogEntry (ITimestamped log)
 	{
 		try {
 			this.EnsureInitialized ();
 			using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 				dataConnection.Open ();
-				SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (14290),
+				DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (14290),
 					ResourceStrings.GetString (13927), log.Timestamp,
-					ResourceStrings.GetString (13958), (int) log.LogLevel,
+					ResourceStrings.GetString (13958), (int) log.Level,
 					ResourceStrings.GetString (13960), log.EventId,
-					ResourceStrings.GetString (13681), LicenseValidator.Truncate (log.Message, 500));
+					ResourceStrings.GetString (13681), StringExtensions.Truncate (log.Message, 500));
 			}
 		} catch (Exception) {
-			LogHelper.Write (this.Logger, 1010000440, log.LogLevel.ToString (), log.Message);
+			LogHelper.Write (this.Logger, 1010000440, log.Level.ToString (), log.Message);
 		}
 	}
 
-	public virtual void PruneLogEntries (DateTime beforeTimestamp)
+	public override void PruneLogEntries (DateTime beforeTimestamp)
 	{
 		LogHelper.Write (this.Logger, 1010000450, DateFormatter.Format (beforeTimestamp));
 
@@ -268,7 +285,7 @@ public class LicenseDatabase : ConfigStore
 		using (var dataConnection = new SQLiteConnection (this.ConnectionString)) {
 			LogHelper.Write (this.Logger, 1010000210, this.ConnectionString);
 			dataConnection.Open ();
-			var affectedRows = SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (13690),
+			var affectedRows = DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (13690),
 				ResourceStrings.GetString (13643), beforeTimestamp);
 			LogHelper.Write (this.Logger, 1010000460, affectedRows);
 		}
@@ -310,19 +327,19 @@ public class LicenseDatabase : ConfigStore
 	protected virtual void CreateTable (SQLiteConnection dataConnection, string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)
 	{
 		var fullTableName = this.GetTableName (tableName);
-		if (SqliteSchema.TableExists (dataConnection, fullTableName)) {
+		if (SqliteConnectionExtensions.HasTable (dataConnection, fullTableName)) {
 			return;
 		}
 
 		LogHelper.Write (this.Logger, 1010000500, fullTableName);
 		var cmd = $"{ResourceStrings.GetString (13626)}{fullTableName}{ResourceStrings.GetString (13588)}{ResourceStrings.GetString (13591)}{MaxNameLength}{ResourceStrings.GetString (13569)}{ResourceStrings.GetString (13814)}{MaxValueLength}{ResourceStrings.GetString (13569)}{ResourceStrings.GetString (13819)}{ResourceStrings.GetString (13803)}";
-		SqliteCommandHelper.ExecuteNonQuery (dataConnection, cmd);
+		DbConnectionExtensions.ExecuteNonQuery (dataConnection, cmd);
 
 		using (var dataCommand = dataConnection.CreateCommand ()) {
 			dataCommand.CommandText = ResourceStrings.GetString (13771) + fullTableName + ResourceStrings.GetString (13752);
 
 			foreach (var (internalName, publicName, position) in buildInitialValuesList ()) {
-				SqliteParameterBinder.Bind (dataCommand,
+				DbCommandExtensions.AddParameters (dataCommand,
 					ResourceStrings.GetString (13423), internalName,
 					ResourceStrings.GetString (13323), publicName,
 					ResourceStrings.GetString (13552), position);
@@ -333,12 +350,12 @@ public class LicenseDatabase : ConfigStore
 
 	protected virtual void CommandParameterBinder (SQLiteConnection dataConnection)
 	{
-		if (SqliteSchema.TableExists (dataConnection, ResourceStrings.GetString (13561))) {
+		if (SqliteConnectionExtensions.HasTable (dataConnection, ResourceStrings.GetString (13561))) {
 			return;
 		}
 		LogHelper.Write (this.Logger, 1010000510);
-		SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (13543));
-		SqliteCommandHelper.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (13149));
+		DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (13543));
+		DbConnectionExtensions.ExecuteNonQuery (dataConnection, ResourceStrings.GetString (13149));
 	}
 
 	protected virtual string GetTableName (string type)

@@ -31,28 +31,28 @@ public class LicenseInfo4
     override public string ToString() => 
         $"{{{this.Usage}, {this.Version}, {this.EOutput}: {this.Sign ?? ""}}}";
 
-    static public void RawToJ(LicenseInfo4 src, JObject jDest)
+    static public void ToJson(LicenseInfo4 src, JObject jDest)
     {
         jDest[ResourceStrings.GetString(14471)] = src.Usage;
         jDest[ResourceStrings.GetString(14479)] = src.Version;
         jDest[ResourceStrings.GetString(14473)] = src.EOutput;
         jDest[ResourceStrings.GetString(9936)] = src.Sign;
     }
-    static public LicenseInfo4 RawFromJ(JObject jSrc)
+    static public LicenseInfo4 FromJson(JObject jSrc)
     {
         return new LicenseInfo4()
         {
-            Usage = JsonMapper.GetValue<int>(jSrc, ".."),
-            Version = JsonMapper.GetValue<int>(jSrc, "."),
-            EOutput = JsonMapper.GetValue<int>(jSrc, "_"),
-            Sign = JsonMapper.GetValue<string>(jSrc, "")
+            Usage = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(14471)),
+            Version = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(14479)),
+            EOutput = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(14473)),
+            Sign = JsonMapper.GetValue<string>(jSrc, ResourceStrings.GetString(9936))
         };
     }
-    static public void JFromRaw(LicenseInfo4 dest, JObject jSrc)
+    static public void PopulateFrom(LicenseInfo4 dest, JObject jSrc)
     {
-        dest.Usage = JsonMapper.GetValue<int>(jSrc, ".");
-        dest.Version = JsonMapper.GetValue<int>(jSrc, "_");
-        dest.EOutput = JsonMapper.GetValue<int>(jSrc, "");
-        dest.Sign = JsonMapper.GetValue<string>(jSrc, "1");
+        dest.Usage = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(14471));
+        dest.Version = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(14479));
+        dest.EOutput = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(14473));
+        dest.Sign = JsonMapper.GetValue<string>(jSrc, ResourceStrings.GetString(9936));
     }
 }

@@ -9,7 +9,7 @@ public class MutableLogEntry : ITimestamped
         get;
         set;
     }
-    public LogLevel Verbocity
+    public LogLevel Level
     {
         get;
         set;

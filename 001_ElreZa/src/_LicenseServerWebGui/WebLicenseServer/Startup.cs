@@ -62,7 +62,7 @@ namespace ElreZa
                 .AddSingleton<ISettingsStorage, LicenseServerSettingsProvider>()
                 .AddSingleton<ProviderSettingsStorage, ElvoRixLicenseProvider>()
                 .AddSingleton<ILicenseSettingsStore, LegacyServerSettingsStorage>()
-                .AddSingleton<IActionRuleStore, ActionRuleStore>()
+                .AddSingleton<IServiceConfigurationStore, ActionRuleStore>()
                 .AddSingleton<ILicenseRequester, LicenseDataLoader>()
                 .AddSingleton<ILicenseEvents, ResourceFile>()
                 .Configure<LicenseServerConfiguration>(Configuration.GetSection("LicenseServer"))

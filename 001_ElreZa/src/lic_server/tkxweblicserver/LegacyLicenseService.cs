@@ -50,7 +50,7 @@ public class LegacyLicenseService : eu, IDisposable
 
     public virtual void Start( IServerContract contract, ServerContextBase context )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000100), new Object[] { ((ILicenseCarrier)context).dv(false, false) });
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000100), new Object[] { ((ILicenseCarrier)context).dv(false, false) });
         Catalog = context;
 
         Server.SetLicense( context );
@@ -58,7 +58,7 @@ public class LegacyLicenseService : eu, IDisposable
 
         if ( ServerConfiguration.IsLegacyServerEnabled )
         {
-            LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000110), Array.Empty< Object >() );
+            LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000110), Array.Empty< Object >() );
             Catalog.m += this.OnLicenseRequested;
             Catalog.r += this.OnLicenseReturned;
             Catalog.af += this.OnLicenseChanged;
@@ -80,21 +80,21 @@ public class LegacyLicenseService : eu, IDisposable
 
     public virtual void Pause()
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000120), Array.Empty<Object>() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000120), Array.Empty<Object>() );
         Server.lr();
         ResourceService.lr();
     }
 
     public virtual void Resume()
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000130), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000130), Array.Empty< Object >() );
         Server.lt();
         ResourceService.lt();
     }
 
     public virtual void Shutdown()
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000310), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000310), Array.Empty< Object >() );
         Server.RequestRestart();
         Server.ls();
     }
@@ -102,7 +102,7 @@ public class LegacyLicenseService : eu, IDisposable
 
     protected virtual void OnLicenseRequested( object sender, fs args )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000140), new Object[] { args.f.GetState( false ) } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000140), new Object[] { args.f.GetState( false ) } );
 
         SlotItem item = new SlotItem
         {
@@ -125,12 +125,12 @@ public class LegacyLicenseService : eu, IDisposable
             args.g = false;
         }
 
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000150), new Object[] { args.g } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000150), new Object[] { args.g } );
     }
 
     protected virtual void OnLicenseReturned( object sender, ft args )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000160), new Object[] { args.g } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000160), new Object[] { args.g } );
         var item = (SlotItem)args.h;
         DataService.Add( item );
     }
@@ -141,7 +141,7 @@ public class LegacyLicenseService : eu, IDisposable
 
     protected virtual void OnLicenseReleased( object sender, fv args )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000170), new Object[] { args.e.GetState( false ), args.f } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000170), new Object[] { args.e.GetState( false ), args.f } );
 
         SlotItem item = DataService.TakeAt( args.e.TotalCount,args.e.AvailableCount );
 
@@ -160,14 +160,14 @@ public class LegacyLicenseService : eu, IDisposable
 
     protected void SyncLicenses( object sender, FilesChangedEventArgs args )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000360), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000360), Array.Empty< Object >() );
 
         var licenseItems = args.Files.Where( r => r.Bin == Bin.a ).ToArray();
         var validItems = licenseItems.Where( this.IsWithinSlotRange ).ToArray();
 
         if( validItems.Length < licenseItems.Length )
         {
-            LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000430), new Object[] { licenseItems.Length, validItems.Length } );
+            LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000430), new Object[] { licenseItems.Length, validItems.Length } );
         }
 
         using var lockHandle = LockProvider.kg();
@@ -177,7 +177,7 @@ public class LegacyLicenseService : eu, IDisposable
 
     protected void LoadLicenses()
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000370), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000370), Array.Empty< Object >() );
 
         foreach( ILicenseSession session in Catalog.bk.SelectMany( s => s ).Where( s => s.Mode == LicenseMode.Single ) )
         {
@@ -198,7 +198,7 @@ public class LegacyLicenseService : eu, IDisposable
 
     protected void SaveLicenses()
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000380), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000380), Array.Empty< Object >() );
 
         for( int index = 0; index < Catalog.ay.es; ++index )
         {
@@ -216,7 +216,7 @@ public class LegacyLicenseService : eu, IDisposable
 
     protected void DisableLegacyServer()
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000440), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000440), Array.Empty< Object >() );
         ExpiryService.DeleteLicenseFiles( SlotLimit );
         ExpiryService.DetectFileFormat( true );
         FileService.PurgeAll( SlotLimit );
@@ -235,18 +235,18 @@ public class LegacyLicenseService : eu, IDisposable
             }
 
             bool exists = System.IO.File.Exists( iniPath );
-            LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000760), new Object[] { iniPath,folderPath,exists } );
+            LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000760), new Object[] { iniPath,folderPath,exists } );
 
             IniFileReader.b( iniPath,ResourceStrings.GetString(8150),ResourceStrings.GetString(8118),folderPath );
 
             if( !exists )
             {
-                FileAttributeSetter.a( new FileInfo( iniPath ) );
+                FileAttributeSetter.Apply( new FileInfo( iniPath ) );
             }
         }
         catch( Exception ex )
         {
-            LogHelper.g( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000770), Array.Empty< Object >() );
+            LogHelper.LogError( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000770), Array.Empty< Object >() );
         }
     }
 
@@ -304,13 +304,13 @@ public partial class ApiRequestProcessor
 
     public void SetConfiguration( IServerContract contract )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000610), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000610), Array.Empty< Object >() );
         Configuration = contract;
     }
 
     public LicenseDocument Process( ServerEnvelope envelope )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000620), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000620), Array.Empty< Object >() );
 
         try
         {
@@ -322,15 +322,15 @@ public partial class ApiRequestProcessor
             var query = System.Web.HttpUtility.ParseQueryString( urlParts.Length >= 2 ? urlParts[1] : "" );
             string key = envelope.Method.ToLower() + ResourceStrings.GetString(1321) + path.ToLower();
 
-            LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000630), new Object[] { key } );
+            LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000630), new Object[] { key } );
 
             if( handlers.TryGetValue( key, out Func< System.Collections.Specialized.NameValueCollection,string,string > handler ) )
             {
-                LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000640), Array.Empty< Object >() );
+                LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000640), Array.Empty< Object >() );
                 string requestBody = !string.IsNullOrEmpty( envelope.Payload ) ? System.Text.Encoding.UTF8.GetString( Convert.FromBase64String( envelope.Payload ) ) : null;
                 string responseBody = handler( query, requestBody );
                 string encodedResponse = !string.IsNullOrEmpty( responseBody ) ? Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( responseBody ) ) : null;
-                LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000650), Array.Empty< Object >() );
+                LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000650), Array.Empty< Object >() );
 
                 return new LicenseDocument
                 {
@@ -345,7 +345,7 @@ public partial class ApiRequestProcessor
         }
         catch (HttpStatusException ex)
         {
-            LogHelper.g( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000660), Array.Empty< Object >() );
+            LogHelper.LogError( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000660), Array.Empty< Object >() );
             return new LicenseDocument
             {
                 Status = (int)ex.StatusCode
@@ -353,7 +353,7 @@ public partial class ApiRequestProcessor
         }
         catch (Exception ex)
         {
-            LogHelper.g( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000670), Array.Empty< Object >() );
+            LogHelper.LogError( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000670), Array.Empty< Object >() );
             return new LicenseDocument
             {
                 Status = (int)System.Net.HttpStatusCode.InternalServerError
@@ -363,19 +363,19 @@ public partial class ApiRequestProcessor
 
     protected string ExecuteSettingsQuery( System.Collections.Specialized.NameValueCollection query,string body )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000680), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000680), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< LicenseResource2 >(body);
         string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.iu(request) );
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000690), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000690), Array.Empty< Object >() );
         return response;
     }
 
     protected string ExecuteDetailsQuery( System.Collections.Specialized.NameValueCollection query,string body )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000700), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000700), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< ProductRequest >(body);
         string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.iw(request) );
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000710), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000710), Array.Empty< Object >() );
         return response;
     }
 
@@ -387,7 +387,7 @@ public partial class ApiRequestProcessor
         string productEdition;
         string clientVersion;
 
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000720), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000720), Array.Empty< Object >() );
 
         try
         {
@@ -396,11 +396,11 @@ public partial class ApiRequestProcessor
             productVersion = query[ ResourceStrings.GetString(14021) ];
             productEdition = query[ ResourceStrings.GetString(14004) ];
             clientVersion = query[ ResourceStrings.GetString(14013) ];
-            LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000740), new Object[] { resourceType,clientName,productVersion,productEdition,clientVersion } );
+            LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000740), new Object[] { resourceType,clientName,productVersion,productEdition,clientVersion } );
         }
         catch( Exception ex )
         {
-            LogHelper.g( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000730), Array.Empty< Object >() );
+            LogHelper.LogError( Logger, ex, new Microsoft.Extensions.Logging.EventId(1030000730), Array.Empty< Object >() );
             throw new HttpStatusException( ResourceStrings.GetString(13985),System.Net.HttpStatusCode.BadRequest );
         }
 
@@ -465,13 +465,13 @@ public partial class ApiRequestProcessor
         bundle.Resources = resources.ToArray();
         string response = Newtonsoft.Json.JsonConvert.SerializeObject(bundle);
 
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000750), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000750), Array.Empty< Object >() );
         return response;
     }
 
     protected string ExecuteActivateQuery( System.Collections.Specialized.NameValueCollection query,string body )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000780), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000780), Array.Empty< Object >() );
         JsonModel24 request = Newtonsoft.Json.JsonConvert.DeserializeObject< JsonModel24 >(body);
         LicenseErrorKind result = Configuration.iy(request);
 
@@ -480,13 +480,13 @@ public partial class ApiRequestProcessor
             throw new HttpStatusException( ResourceStrings.GetString(13395),result );
         }
 
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000790), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000790), Array.Empty< Object >() );
         return null;
     }
 
     protected string ExecuteDeactivateQuery( System.Collections.Specialized.NameValueCollection query,string body )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000800), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000800), Array.Empty< Object >() );
         ClientInfo request = Newtonsoft.Json.JsonConvert.DeserializeObject< ClientInfo >(body);
         LicenseErrorKind result = Configuration.iz(request);
 
@@ -495,25 +495,25 @@ public partial class ApiRequestProcessor
             throw new HttpStatusException( ResourceStrings.GetString(13348),result );
         }
 
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000810), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000810), Array.Empty< Object >() );
         return null;
     }
 
     protected string ExecuteStatusQuery( System.Collections.Specialized.NameValueCollection query,string body )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000900), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000900), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< LicenseDetails >(body);
         string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.ja(request) );
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000910), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000910), Array.Empty< Object >() );
         return response;
     }
 
     protected string ExecuteHealthQuery( System.Collections.Specialized.NameValueCollection query,string body )
     {
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000920), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000920), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< LicenseRecord >(body);
         string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.jb(request) );
-        LogHelper.f( Logger, new Microsoft.Extensions.Logging.EventId(1030000930), Array.Empty< Object >() );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000930), Array.Empty< Object >() );
         return response;
     }
 }

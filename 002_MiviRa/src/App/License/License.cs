@@ -22,7 +22,7 @@ public partial class LicenseStore : ILicenseGuard
 
 	#endregion
 
-	public LicenseStore(ILogger<PlaceholderMarker> log)
+	public LicenseStore(ILogger<LicenseServerLogCategory> log)
 	{
 		entries = new Dictionary<int, ResourceEntry>();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Extensions.Logging;
 
 public interface ILicenseSession
 {
@@ -56,6 +57,7 @@ public interface ILicenseSessionState
 public interface ITimestamped
 {
     DateTime Timestamp { get; }
+    LogLevel Level { get; }
     int EventId { get; }
     string Message { get; }
 }
@@ -451,4 +453,196 @@ public static class LicenseRoleValues
     public const string None = "None";
     public const string LicenseClient = "LicenseClient";
     public const string Controller = "Controller";
+}
+
+public enum LicenseErrorKind
+{
+    Ok = 0,
+    Unknown = 1,
+    Denied = 2,
+    Expired2 = 3,
+    Forced = 4,
+    Unreachable = 5,
+    Unknown2 = 6,
+    Invalid = 7,
+}
+
+public static class LicenseErrorKindExtensions
+{
+    public static int GetStatusCode(this LicenseErrorKind kind)
+    {
+        switch (kind)
+        {
+            case LicenseErrorKind.Ok:
+                return 200;
+            case LicenseErrorKind.Invalid:
+                return 400;
+            case LicenseErrorKind.Expired2:
+                return 403;
+            case LicenseErrorKind.Unreachable:
+                return 404;
+            case LicenseErrorKind.Unknown2:
+                return 408;
+            case LicenseErrorKind.Forced:
+                return 409;
+            case LicenseErrorKind.Denied:
+                return 503;
+            default:
+                return 500;
+        }
+    }
+}
+
+public enum ErrorKind
+{
+    None = 0,
+    LimitReached = 1,
+    Inactive = 2,
+    Forced = 3,
+}
+
+public enum CheckInReason
+{
+    Normal = 0,
+    Shutdown = 1,
+    Restart = 2,
+    Forced = 3,
+    Abandoned = 4,
+    Expired = 5,
+    InactiveUser = 6,
+    ClearBorrow = 7,
+}
+
+public enum LicenseStatus
+{
+    doesnt_have_license = 0,
+    Floating = 1,
+    Reserved = 2,
+}
+
+public enum LicenseSource
+{
+    NotSet = 0,
+    Local = 1,
+    Network = 2,
+    Cloud = 3,
+    Dongle = 4,
+    Restored = 5,
+}
+
+public enum LicenseFileFormat
+{
+    None = 0,
+    Short = 1,
+    Full = 2,
+}
+
+public enum Edition
+{
+    NotSet = 0,
+    Unknown = NotSet,
+    Default = 1,
+    Starting = Default,
+    Active = 2,
+    Checked = Active,
+}
+
+public enum CompareResult
+{
+    Equal = 0,
+    Same = Equal,
+    EqualTo = Equal,
+    NoStateChange = Equal,
+    Different = 1,
+    FullStateChange = Different,
+    Newer = Different,
+    ResourcesChanged = 2,
+    MinorStateChange = ResourcesChanged,
+    Older = ResourcesChanged,
+    StateChanged = 3,
+    PartialStateChange = StateChanged,
+    Changed = StateChanged,
+    DetailsChanged = 4,
+    Unspecified = DetailsChanged,
+    Replaced = DetailsChanged,
+}
+
+public enum ExceptionCode
+{
+    None = 0,
+    Overuse = 1,
+}
+
+public enum ErrorCode
+{
+    Error1 = 1,
+    Error2 = 2,
+    Error3 = 3,
+    Error4 = 4,
+    Error5 = 5,
+    Error6 = 6,
+    Error7 = 7,
+    Error8 = 8,
+    Error9 = 9,
+    Error10 = 10,
+    Error11 = 11,
+    Error12 = 12,
+    Error13 = 13,
+    Error14 = 14,
+    Error15 = 15,
+}
+
+public interface ILicenseUsage
+{
+}
+
+public interface ILicenseStatus
+{
+}
+
+public interface ILicenseGroup
+{
+}
+
+public abstract class ActivationRecord
+{
+}
+
+public abstract class LicenseBase3
+{
+}
+
+public abstract class LicenseBase4
+{
+    public abstract bool IsDemo { get; set; }
+    public abstract bool IsOffline { get; set; }
+}
+
+public abstract class FeatureEntry
+{
+}
+
+public abstract class ServerContextBase
+{
+}
+
+public abstract class AddressRule
+{
+}
+
+public interface IRecord
+{
+    string Code { get; }
+    string Tag { get; }
+}
+
+public abstract class LicenseBase
+{
+    /// <summary>
+    /// A cleanup period never ends before the tolerance period of the client
+    /// </summary>
+    public static TimeSpan ReadDuration(TimeSpan period, TimeSpan tolerancePeriod)
+    {
+        return period > tolerancePeriod ? period : tolerancePeriod;
+    }
 }

@@ -74,7 +74,7 @@ public class JsonModel25
         };
     }
 
-    public static void Populate(JsonModel25 dest, JObject jSrc)
+    public static void PopulateFrom(JsonModel25 dest, JObject jSrc)
     {
         dest.LicenseID = JsonMapper.GetValue<string>(jSrc, ResourceStrings.GetString(22104));
         dest.Vendor = JsonMapper.GetValue<int>(jSrc, ResourceStrings.GetString(22084));

@@ -54,7 +54,7 @@ public class JsonModel24
         };
     }
 
-    public static void Populate(JsonModel24 dest, JObject jSrc)
+    public static void PopulateFrom(JsonModel24 dest, JObject jSrc)
     {
         dest.Scope = JsonMapper.GetObject<ProductInfo>(jSrc, ResourceStrings.GetString(14453), ProductInfo.Deserialize);
         dest.Settings = JsonMapper.GetValue<string>(jSrc, ResourceStrings.GetString(14413));

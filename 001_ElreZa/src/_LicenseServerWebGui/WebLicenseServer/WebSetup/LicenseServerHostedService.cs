@@ -89,7 +89,7 @@ public class CertificateExpiryMonitor : IHostedService, IDisposable
             var now = Provider.CurrentTime;
             var date1 = serverCertificate.NotBefore.ToUniversalTime();
             var date2 = serverCertificate.NotAfter.ToUniversalTime();
-            Logger.LogDebug(new EventId(1090000160), date1, date2, now);
+            LogHelper.Debug(Logger, new EventId(1090000160), date1, date2, now);
             if ((now < date1) || (date2 < now))
             {
                 var list = string.Join(", ", CertificateFinder.GetExtensionValues(serverCertificate));

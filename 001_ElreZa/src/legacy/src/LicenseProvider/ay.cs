@@ -5,6 +5,18 @@ using PellaRix;
 using IxteNix;
 
 /// <summary>
+/// Settings of the legacy (file channel) server.
+/// </summary>
+public interface ILicenseSettingsStore
+{
+    PellaRix.ILicenseLegacyServerSettings CreateSnapshot();
+    PellaRix.ILicenseLegacyServerSettings LoadSettings();
+    void SaveSettings(PellaRix.ILicenseLegacyServerSettings settings);
+    /// <summary>Deletes the stored settings: reads fall back to the configuration.</summary>
+    void Save();
+}
+
+/// <summary>
 /// Implements the <see cref="ILicenseSettingsStore"/> interface by using the <see cref="ConfigStore"/> instance
 /// to store the legacy server settings.
 /// </summary>
@@ -41,7 +53,7 @@ public class LegacyServerSettingsStorage : DeferredReportBase, ILicenseSettingsS
     /// <param name="database">Database abstraction instance.</param>
     /// <param name="configuration">Configuration coming from the basic application configuration.</param>
     /// <param name="logger">Logging agent.</param>
-    public LegacyServerSettingsStorage(ConfigStore database, Microsoft.Extensions.Options.IOptions<LicenseLegacyServerConfiguration> configuration, IExpirable logger) : base(database, logger, "REGISTRY")
+    public LegacyServerSettingsStorage(ConfigStore database, Microsoft.Extensions.Options.IOptions<LicenseLegacyServerConfiguration> configuration, IExpirable logger) : base(database, logger, SettingsSectionName)
     {
         this.legacyConfiguration = configuration.Value;
     }
@@ -64,9 +76,9 @@ public class LegacyServerSettingsStorage : DeferredReportBase, ILicenseSettingsS
 
         return new LicenseLegacyServerSettings
         {
-            IsLegacyServerEnabled = StoreExtensions.f(this.Store, SettingsSectionName, KeySeparator, IsLegacyServerEnabledKey, new Func<bool>(this.GetDefaultIsLegacyServerEnabled)),
-            LicenseFilesFolderPath = this.Store.jo(SettingsSectionName, KeySeparator, LicenseFilesFolderPathKey, new Func<string>(this.GetDefaultLicenseFilesFolderPath)),
-            ClientTolerancePeriod = StoreExtensions.n(this.Store, SettingsSectionName, KeySeparator, ClientTolerancePeriodKey, new Func<System.TimeSpan>(this.GetDefaultClientTolerancePeriod)),
+            IsLegacyServerEnabled = StoreExtensions.GetBool(this.Store, SettingsSectionName, KeySeparator, IsLegacyServerEnabledKey, new Func<bool>(this.GetDefaultIsLegacyServerEnabled)),
+            LicenseFilesFolderPath = this.Store.Get(SettingsSectionName, KeySeparator, LicenseFilesFolderPathKey, new Func<string>(this.GetDefaultLicenseFilesFolderPath)),
+            ClientTolerancePeriod = StoreExtensions.GetTimeSpan(this.Store, SettingsSectionName, KeySeparator, ClientTolerancePeriodKey, new Func<System.TimeSpan>(this.GetDefaultClientTolerancePeriod)),
         };
     }
 
@@ -75,14 +87,14 @@ public class LegacyServerSettingsStorage : DeferredReportBase, ILicenseSettingsS
     {
         this.EnsureSaved();
 
-        StoreExtensions.e(this.Store, SettingsSectionName, KeySeparator, IsLegacyServerEnabledKey, settings.IsLegacyServerEnabled);
-        this.Store.jp(SettingsSectionName, KeySeparator, LicenseFilesFolderPathKey, settings.LicenseFilesFolderPath);
-        StoreExtensions.m(this.Store, SettingsSectionName, KeySeparator, ClientTolerancePeriodKey, settings.ClientTolerancePeriod);
+        StoreExtensions.SetBool(this.Store, SettingsSectionName, KeySeparator, IsLegacyServerEnabledKey, settings.IsLegacyServerEnabled);
+        this.Store.TryAdd(SettingsSectionName, KeySeparator, LicenseFilesFolderPathKey, settings.LicenseFilesFolderPath);
+        StoreExtensions.SetTimeSpan(this.Store, SettingsSectionName, KeySeparator, ClientTolerancePeriodKey, settings.ClientTolerancePeriod);
     }
 
-    protected override IEnumerable<(string Column, Func<IEnumerable<(string, string, string)>> CreateRecords)> BuildEntries() =>
+    protected override IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> BuildEntries() =>
     [
-        ("REGISTRY", () => { return Enumerable.Empty<(string,string,string)>(); }),
+        (SettingsSectionName, () => { return Enumerable.Empty<(string,string,string)>(); }),
     ];
 
     private bool GetDefaultIsLegacyServerEnabled() => this.Configuration.IsLegacyServerEnabled;

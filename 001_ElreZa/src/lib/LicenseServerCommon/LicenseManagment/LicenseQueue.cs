@@ -114,12 +114,12 @@ public class ResourceRegistry
             Owner = field.DeclaringType.Name
         };
 
-        var metadata = field.GetCustomAttribute<FieldMetadataAttribute>();
+        var metadata = field.GetCustomAttribute<DebugTraceAttribute>();
 
         if (metadata != null)
         {
-            entry.Category = metadata.Category;
-            entry.Signature = metadata.Signature;
+            entry.Category = metadata.TraceName;
+            entry.Signature = metadata.TraceArgs;
         }
 
         return entry;
@@ -142,7 +142,7 @@ public class ResourceRegistry
             // Without a required type only simple values may be passed
             if (required_types[i] == null)
             {
-                if (PathHelper.IsSimpleType(given_type))
+                if (TypeExtensions.IsSimpleType(given_type))
                 {
                     continue;
                 }
@@ -150,7 +150,7 @@ public class ResourceRegistry
                 throw new InvalidOperationException($"hide and seek talents needed: '{i + 1}' argument mismatch '{entry.Owner}.{entry.Name}" + ResourceStrings.GetString(14095));
             }
 
-            if (required_types[i] == typeof(LicenseDefaults) || (!PathHelper.IsSimpleType(given_type) && required_types[i].IsAssignableFrom(given_type)))
+            if (required_types[i] == typeof(LicenseDefaults) || (!TypeExtensions.IsSimpleType(given_type) && required_types[i].IsAssignableFrom(given_type)))
             {
                 continue;
             }
@@ -172,7 +172,7 @@ public class ResourceRegistry
             }
             System.Type given_type = args[i].GetType();
 
-            if (PathHelper.IsSimpleType(given_type))
+            if (TypeExtensions.IsSimpleType(given_type))
             {
                 continue;
             }
@@ -188,7 +188,7 @@ public class ResourceRegistry
                         // Always check for type too
                         Type item_type = arr.GetValue(ii).GetType();
 
-                        if (!PathHelper.IsSimpleType(item_type) && !HasJsonProperties(item_type))
+                        if (!TypeExtensions.IsSimpleType(item_type) && !HasJsonProperties(item_type))
                         {
                             throw new InvalidOperationException("the last deadline will happen and every patch note message is a stopper: " + (ii + 1) + " prevented target arguments in method: " + (i + 1) + " was un assemebled wrong method: " + entry.Owner + "." + entry.Name + " found:");
                         }

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using CalviVia.Properties;
+using PellaRix;
 
 public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, ILicenseCarrier
 {

@@ -37,7 +37,7 @@ namespace MiviRa
                 new LoggerSettings { FilePath = @"OBTETRA\WebLicenseController\Logs\log.txt" },
                 new LogFormatter());
             loggerFactory.AddProvider(fileLoggerProvider);
-            Logger = loggerFactory.CreateLogger<PlaceholderMarker>();
+            Logger = loggerFactory.CreateLogger<LicenseServerLogCategory>();
 
             LogState.LogStructured(Logger, 1099000000);
 

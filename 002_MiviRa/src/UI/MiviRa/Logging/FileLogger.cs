@@ -202,7 +202,7 @@ public class ScopedLogger : ILogger
 
     protected string NormalizeCategory(string category)
     {
-        if (category == typeof(PlaceholderMarker).FullName)
+        if (category == typeof(LicenseServerLogCategory).FullName)
         {
             category = "LSSVCCTRL";
         }
@@ -309,7 +309,7 @@ public class ScopedLogger : ILogger
         public bool HasScopes { get; set; }
 
         /// <summary>Test if the logs come from the internal server log</summary>
-        public bool IsSystemCategory => (Category == typeof(PlaceholderMarker).FullName);
+        public bool IsSystemCategory => (Category == typeof(LicenseServerLogCategory).FullName);
         public override string ToString()
         {
             return base.ToString()+(this.Message ?? "");

@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Logging;
 
-public static class LogState
+public static partial class LogState
 {
     /// <summary>Scope state carrying an event id</summary>
     public struct EventIdState

@@ -59,7 +59,7 @@ public class LicenseState2
     public static void ToJson(LicenseState2 _, JObject jo)
     {
         jo["a"] = (int)_.ResourceType;
-        jo["b"] = JsonMapper.ToJsonObject<LicenseInfo4>(_.LicenseRecord, LicenseInfo4.Set);
+        jo["b"] = JsonMapper.ToJsonObject<LicenseInfo4>(_.LicenseRecord, LicenseInfo4.ToJson);
         jo["c"] = JsonMapper.ToJsonObject<ProductSettings>(_.LicenseDetails as ProductSettings, ProductSettings.SaveToJson);
         jo["d"] = JsonMapper.ToJsonObject<LicenseData2>(_.Activation as LicenseData2, LicenseData2.ToJson);
         jo["e"] = (int)_.Limits;
@@ -74,7 +74,7 @@ public class LicenseState2
     public static LicenseState2 FromJson(JObject jo)
     {
         return new LicenseState2(
-            JsonMapper.GetObject<LicenseInfo4>(jo, "b", LicenseInfo4.Get),
+            JsonMapper.GetObject<LicenseInfo4>(jo, "b", LicenseInfo4.FromJson),
             JsonMapper.GetObject<ProductSettings>(jo, "c", ProductSettings.FromJson),
             JsonMapper.GetObject<LicenseData2>(jo, "d", LicenseData2.FromJson))
         {
@@ -92,7 +92,7 @@ public class LicenseState2
     public static void ReadInto(LicenseState2 _, JObject jo)
     {
         _.ResourceType = JsonMapper.GetValue<LicenseResourceType>(jo, "a");
-        _.LicenseRecord = JsonMapper.GetObject<LicenseInfo4>(jo, "b", LicenseInfo4.Get);
+        _.LicenseRecord = JsonMapper.GetObject<LicenseInfo4>(jo, "b", LicenseInfo4.FromJson);
         _.LicenseDetails = JsonMapper.GetObject<ProductSettings>(jo, "c", ProductSettings.FromJson);
         _.Activation = JsonMapper.GetObject<LicenseData2>(jo, "d", LicenseData2.FromJson);
         _.Limits = JsonMapper.GetValue<Edition>(jo, "e");

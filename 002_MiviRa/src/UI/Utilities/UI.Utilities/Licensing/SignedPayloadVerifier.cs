@@ -28,23 +28,6 @@ public static partial class SignedPayloadVerifier
     }
 
     /// <summary>
-    /// Computes a weighted check digit over the first bytes of the data
-    /// </summary>
-    public static byte ComputeCheckDigit(byte[] data, int length)
-    {
-        int sum = data[0];
-        uint weight = 1;
-
-        for (var i = 1; i < length; i++, weight++)
-        {
-            if (data[i] != 255)
-                sum += data[i] * (int)weight;
-        }
-
-        return (byte)(sum % 103);
-    }
-
-    /// <summary>
     /// Verifies the RSA signature of a package and returns its payload
     /// </summary>
     public static byte[] VerifySignedData(byte[] package, string publicKeyXml)

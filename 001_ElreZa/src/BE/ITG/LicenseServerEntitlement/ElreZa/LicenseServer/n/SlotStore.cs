@@ -30,7 +30,7 @@ public class SlotStore
 
         lock (this.syncLock)
         {
-            ListHelper.e(ListHelper.d(this.Rows, item.Row, () => new List<SlotItem>()), index, item);
+            ListExtensions.SetPadded(ListExtensions.GetOrCreate(this.Rows, item.Row, () => new List<SlotItem>()), index, item);
         }
     }
 

@@ -75,7 +75,7 @@ public class LicenseFileWatcher : li
     /// <param name="contract">contract for entitlement server</param>
     public void Handle(IServerContract contract)
     {
-        hb.f(
+        LogHelper.Log(
             this.Logger,
             (EventId)1030000450
             );
@@ -88,7 +88,7 @@ public class LicenseFileWatcher : li
     /// </summary>
     protected override void Start()
     {
-        hb.f(
+        LogHelper.Log(
             this.Logger,
             (EventId)1030000460
             );
@@ -115,7 +115,7 @@ public class LicenseFileWatcher : li
     {
         foreach(var path in Storage.ListFilePaths(this.Configuration.LicenseFilesFolderPath))
         {
-            hb.f(
+            LogHelper.Log(
                 this.Logger, 
                 (EventId)1030000470, 
                 path
@@ -123,7 +123,7 @@ public class LicenseFileWatcher : li
 
             if (this.IsProcessed(path))
             {
-                hb.f(
+                LogHelper.Log(
                     this.Logger,
                     (EventId)1030000480
                     );
@@ -135,7 +135,7 @@ public class LicenseFileWatcher : li
 
             if (contents == null)
             {
-                hb.f(
+                LogHelper.Log(
                     this.Logger,
                     (EventId)1030000490
                     );
@@ -143,7 +143,7 @@ public class LicenseFileWatcher : li
                 continue;
             }
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000500,
                 contents.Length
@@ -153,7 +153,7 @@ public class LicenseFileWatcher : li
 
             _ = System.Threading.Tasks.Task.Run(()=>this.ProcessFile(path, contents));
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000510
                 );
@@ -167,7 +167,7 @@ public class LicenseFileWatcher : li
     /// </summary>
     protected override void Stop()
     {
-        hb.f(
+        LogHelper.Log(
             this.Logger,
             (EventId)1030000520
             );
@@ -184,7 +184,7 @@ public class LicenseFileWatcher : li
     /// <param name="contents">given content of license file</param>
     protected void ProcessFile(string path, byte[] contents)
     {
-        hb.f(
+        LogHelper.Log(
             this.Logger,
             (EventId)1030000530,
             path,
@@ -197,7 +197,7 @@ public class LicenseFileWatcher : li
 
             string text = Encoding.UTF8.GetString(contents);
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000540,
                 text.Length
@@ -205,14 +205,14 @@ public class LicenseFileWatcher : li
 
             ServerEnvelope envelope = JsonConvert.DeserializeObject<ServerEnvelope>(text);
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000550
                 );
 
             LicenseDocument document = Converter.Process(envelope);
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000560
                 );
@@ -221,7 +221,7 @@ public class LicenseFileWatcher : li
 
             byte[] bytes = Encoding.UTF8.GetBytes(json);
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000570,
                 json.Length,
@@ -230,7 +230,7 @@ public class LicenseFileWatcher : li
 
             Storage.WriteEncryptedFile(responsePath, bytes);
 
-            hb.f(
+            LogHelper.Log(
                 this.Logger,
                 (EventId)1030000580
                 );
@@ -238,7 +238,7 @@ public class LicenseFileWatcher : li
 
         catch (Exception ex)
         {
-            hb.g(
+            LogHelper.LogError(
                 this.Logger,
                 ex,
                 (EventId)1030000590
@@ -249,7 +249,7 @@ public class LicenseFileWatcher : li
 
         this.UnmarkProcessed(path);
 
-        hb.f(
+        LogHelper.Log(
             this.Logger,
             (EventId)1030000600
             );
