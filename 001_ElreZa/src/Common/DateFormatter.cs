@@ -12,6 +12,30 @@ public static class DateFormatter
         return time.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
     }
 
+    /// <summary>Log form of a time stamp</summary>
+    public static string ToTimestampSpec(DateTime time)
+    {
+        return Format(time);
+    }
+
+    /// <summary>Reads a time that a client sends (the log form or ISO 8601)</summary>
+    public static DateTime FromServerString(string text)
+    {
+        return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+    }
+
+    /// <summary>Time of a UNIX time stamp (seconds since 1970)</summary>
+    public static DateTime FromTimestamp(long seconds)
+    {
+        return DateTime.UnixEpoch.AddSeconds(seconds);
+    }
+
+    /// <summary>Sortable form, to the second</summary>
+    public static string FormatDateTime(DateTime time)
+    {
+        return time.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+    }
+
     /// <summary>Day form, as used in file names</summary>
     public static string FormatDate(DateTime time)
     {

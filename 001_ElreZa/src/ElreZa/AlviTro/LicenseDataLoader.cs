@@ -21,7 +21,7 @@ public class LicenseDataLoader : ILicenseRequester
 
 	public virtual void Initialize()
 	{
-		var path = Path.Combine(PathHelper.GetBinPath(typeof(LicenseDataLoader)), Constants.LicenseDataFilename);
+		var path = Path.Combine(TypeExtensions.GetAssemblyDirectory(typeof(LicenseDataLoader)), Constants.LicenseDataFilename);
 		LogHelper.LogEvent(this.Logger, 1010000610, path);
 
 		try

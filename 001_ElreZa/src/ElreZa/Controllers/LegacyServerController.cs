@@ -44,7 +44,7 @@ namespace ElreZa.Controllers
         [HttpGet("defaultsettings")]
         public ActionResult<ILicenseLegacyServerSettings> GetDefaultSettings()
         {
-            var sett = _SettingsStorage.GetDefaultSettings();
+            var sett = _SettingsStorage.CreateSnapshot();
             return new JsonResult(sett);
         }
 
@@ -52,7 +52,7 @@ namespace ElreZa.Controllers
         [HttpGet("settings")]
         public ActionResult<ILicenseLegacyServerSettings> GetSettings()
         {
-            var sett = _SettingsStorage.GetSettings();
+            var sett = _SettingsStorage.LoadSettings();
             return new JsonResult(sett);
         }
 
@@ -60,7 +60,7 @@ namespace ElreZa.Controllers
         [HttpPut("settings")]
         public ActionResult SetSettings(LicenseLegacyServerSettings settings)
         {
-            _SettingsStorage.SetSettings(settings);
+            _SettingsStorage.SaveSettings(settings);
             return StatusCode(StatusCodes.Status200OK);
         }
 
@@ -68,7 +68,7 @@ namespace ElreZa.Controllers
         [HttpDelete("settings")]
         public ActionResult DeleteSettings()
         {
-            _SettingsStorage.DeleteSettings();
+            _SettingsStorage.Save();
             return StatusCode(StatusCodes.Status200OK);
         }
 

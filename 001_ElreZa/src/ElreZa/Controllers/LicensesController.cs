@@ -248,7 +248,7 @@ namespace ElreZa.Controllers
 		[HttpGet("providers/defaultsettings")]
 		public ActionResult<ILicenseProviderSettings> GetDefaultLicenseProviderSettings()
 		{
-			var restLicenseProviderSettings = _ProviderSettingsStorage.GetDefaultProviderSettings();
+			var restLicenseProviderSettings = _ProviderSettingsStorage.CreateSettingsSnapshot();
 			return new JsonResult(restLicenseProviderSettings);
 		}
 
@@ -259,7 +259,7 @@ namespace ElreZa.Controllers
 		[HttpGet("providers/{id}/settings")]
 		public ActionResult<ILicenseProviderSettings> GetLicenseProviderSettings([FromRoute(Name = "id")] string id)
 		{
-			var restLicenseProviderSettings = _ProviderSettingsStorage.GetProviderSettings(id);
+			var restLicenseProviderSettings = _ProviderSettingsStorage.GetSettings(id);
 			return new JsonResult(restLicenseProviderSettings);
 		}
 
@@ -270,7 +270,7 @@ namespace ElreZa.Controllers
 		[HttpPut("providers/{id}/settings")]
 		public ActionResult SetLicenseProviderSettings([FromRoute(Name = "id")] string id, [FromBody] CalviVia.LicenseProviderSettings settings)
 		{
-			_ProviderSettingsStorage.SetProviderSettings(id, settings);
+			_ProviderSettingsStorage.SaveSettings(id, settings);
 			return StatusCode(200);
 		}
 
@@ -281,7 +281,7 @@ namespace ElreZa.Controllers
 		[HttpDelete("providers/{id}/settings")]
 		public ActionResult DeleteLicenseProviderSettings([FromRoute(Name = "id")] string id)
 		{
-			_ProviderSettingsStorage.DeleteProviderSettings();
+			_ProviderSettingsStorage.Save();
 			return StatusCode(200);
 		}
 

@@ -135,7 +135,7 @@ namespace ElreZa.Controllers
 		[HttpGet("defaultsettings")]
 		public ActionResult<ILicenseServerSettings> GetDefaultSettings()
 		{
-			var settings = _SettingsStorage.GetDefaultSettings();
+			var settings = _SettingsStorage.CreateSettings();
 			return new JsonResult(settings);
 		}
 
@@ -147,7 +147,7 @@ namespace ElreZa.Controllers
 		[HttpGet("settings")]
 		public ActionResult<ILicenseServerSettings> GetSettings()
 		{
-			var settings = _SettingsStorage.GetSettings();
+			var settings = _SettingsStorage.LoadSettings();
 			return new JsonResult(settings);
 		}
 
@@ -159,7 +159,7 @@ namespace ElreZa.Controllers
 		[HttpPut("settings")]
 		public ActionResult SetSettings(AlviTro.LicenseServerSettings settings)
 		{
-			_SettingsStorage.SetSettings(settings);
+			_SettingsStorage.SaveSettings(settings);
 			return StatusCode(200);
 		}
 
@@ -171,7 +171,7 @@ namespace ElreZa.Controllers
 		[HttpDelete("settings")]
 		public ActionResult DeleteSettings()
 		{
-			_SettingsStorage.DeleteSettings();
+			_SettingsStorage.Save();
 			return StatusCode(200);
 		}
 

@@ -200,7 +200,7 @@ namespace ElreZa
 
             var licenseFileLoader = app.ApplicationServices.GetService<ILicenseFileLoader>();
             licenseFileLoader.InitializeFromFile(
-                Path.Combine(PathHelper.GetDirectory(typeof(Startup)), @"rcdata2.bin"),
+                Path.Combine(TypeExtensions.GetAssemblyDirectory(typeof(Startup)), @"rcdata2.bin"),
                 LicenseInteropClient.LastErrorCode.ToString(),
                 LicenseInteropClient.MajorVersion.ToString(),
                 LicenseInteropClient.MinorVersion.ToString());

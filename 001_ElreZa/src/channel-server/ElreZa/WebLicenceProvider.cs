@@ -72,7 +72,7 @@ public class LicenseManager : IDisposable
         LogHelper.Log(this.Logger, (EventId)1020000010);
         this.lastChecked = this.Clock.CurrentTime;
         string text = null;
-        string text2 = PathHelper.GetBasePath(typeof(LicenseManager)) + ResourceStrings.GetString(7903);
+        string text2 = TypeExtensions.GetAssemblyDirectory(typeof(LicenseManager)) + ResourceStrings.GetString(7903);
         string configPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ResourceStrings.GetString(7836));
         bool bypassMac = true;
         int flagBits = 0;
