@@ -522,7 +522,6 @@ public enum LicenseStatus
 
 public enum LicenseSource
 {
-    NotSet = 0,
     Local = 1,
     Network = 2,
     Cloud = 3,
@@ -569,7 +568,6 @@ public enum CompareResult
 
 public enum ExceptionCode
 {
-    None = 0,
     Overuse = 1,
 }
 
