@@ -14,7 +14,7 @@ namespace MiviRa
         private int _NumDaysToShow = 7;
         private bool _ShowAverage = true;
 
-        private LicenseDetails _LicenseResourceInfo;
+        private LicenseRule _LicenseResourceInfo;
         private int _MaxConsumption;
         private int _MaxConsumptionGrace;
         private int _ConsumptionPeriodDays;
@@ -39,7 +39,7 @@ namespace MiviRa
             get;
         }
 
-        public LicenseDetails LicenseResourceInfo
+        public LicenseRule LicenseResourceInfo
         {
             get
             {

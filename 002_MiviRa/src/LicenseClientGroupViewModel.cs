@@ -13,7 +13,7 @@ namespace MiviRa
     {
         protected string _LicenseName;
 
-        public LicenseClientGroupViewModel(MainViewModel mainViewModel, LicenseDetails[] licenseResources, string sortKey, bool isMultiLicenseMode)
+        public LicenseClientGroupViewModel(MainViewModel mainViewModel, LicenseRule[] licenseResources, string sortKey, bool isMultiLicenseMode)
         {
             this.MainViewModel = mainViewModel;
             if (licenseResources.Length == 0) throw new ArgumentException("Empty array in licenseResources", "licenseResources");
@@ -51,9 +51,9 @@ namespace MiviRa
             }
         }
 
-        public void Update(LicenseDetails[] licenseResources)
+        public void Update(LicenseRule[] licenseResources)
         {
-            LicenseDetails licenseResource1 = licenseResources[0];
+            LicenseRule licenseResource1 = licenseResources[0];
 
             switch (licenseResource1.Resource.KeyStatus)
             {
@@ -69,7 +69,7 @@ namespace MiviRa
             Boolean IsMultiResourceGroup = licenseResources.Length > 1;
 
             int Insert = 0;
-            foreach (LicenseDetails LicenseResource in licenseResources)
+            foreach (LicenseRule LicenseResource in licenseResources)
             {
                 while (Insert < LicenseClientResources.Count && LicenseClientResources[Insert].ResourceType < LicenseResource.ResourceType)
                 {

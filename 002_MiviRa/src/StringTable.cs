@@ -41,4 +41,9 @@ public static class StringTable
     {
         return Table[id];
     }
+
+    public static string GetString(int id)
+    {
+        return Table[id];
+    }
 }

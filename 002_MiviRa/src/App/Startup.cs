@@ -4,113 +4,113 @@ public static class JsonModelRegistrations
 {
 	static JsonModelRegistrations()
 	{
-		JsonMapper.RegisterWriter<LicenseResource>(typeof(LicenseResource), LicenseResource.WriteJson);
-		JsonMapper.RegisterReader<LicenseResource>(typeof(LicenseResource), LicenseResource.ParseJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseResource>(typeof(LicenseResource), LicenseResource.FillFromJson);
+		JsonMapper.RegisterWriter<LicenseDetails>(typeof(LicenseDetails), LicenseDetails.WriteTo);
+		JsonMapper.RegisterReader<LicenseDetails>(typeof(LicenseDetails), LicenseDetails.Create);
+		JsonMapper.RegisterLoader<LicenseDetails>(typeof(LicenseDetails), LicenseDetails.ReadFrom);
 
-		JsonMapper.RegisterWriter<LicenseSettings>(typeof(LicenseSettings), LicenseSettings.WriteJson);
-		JsonMapper.RegisterReader<LicenseSettings>(typeof(LicenseSettings), LicenseSettings.ReadJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseSettings>(typeof(LicenseSettings), LicenseSettings.PopulateFrom);
+		JsonMapper.RegisterWriter<ClientSettings>(typeof(ClientSettings), ClientSettings.WriteJson);
+		JsonMapper.RegisterReader<ClientSettings>(typeof(ClientSettings), ClientSettings.ReadJson);
+		JsonMapper.RegisterLoader<ClientSettings>(typeof(ClientSettings), ClientSettings.FillFromJson);
 
-		JsonMapper.RegisterWriter<LicenseEnvelope>(typeof(LicenseEnvelope), LicenseEnvelope.WriteJson);
-		JsonMapper.RegisterReader<LicenseEnvelope>(typeof(LicenseEnvelope), LicenseEnvelope.ReadJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseEnvelope>(typeof(LicenseEnvelope), LicenseEnvelope.PopulateFrom);
+		JsonMapper.RegisterWriter<ActivationRequest>(typeof(ActivationRequest), ActivationRequest.WriteJson);
+		JsonMapper.RegisterReader<ActivationRequest>(typeof(ActivationRequest), ActivationRequest.ReadJson);
+		JsonMapper.RegisterLoader<ActivationRequest>(typeof(ActivationRequest), ActivationRequest.FillFromJson);
 
-		JsonMapper.RegisterWriter<LicenseEntry>(typeof(LicenseEntry), LicenseEntry.WriteJson);
-		JsonMapper.RegisterReader<LicenseEntry>(typeof(LicenseEntry), LicenseEntry.ReadJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseEntry>(typeof(LicenseEntry), LicenseEntry.PopulateFrom);
+		JsonMapper.RegisterWriter<ProductRequest>(typeof(ProductRequest), ProductRequest.WriteJson);
+		JsonMapper.RegisterReader<ProductRequest>(typeof(ProductRequest), ProductRequest.ReadJson);
+		JsonMapper.RegisterLoader<ProductRequest>(typeof(ProductRequest), ProductRequest.FillFromJson);
 
-		JsonMapper.RegisterWriter<LicenseCategoryInfo>(typeof(LicenseCategoryInfo), LicenseCategoryInfo.WriteJson);
-		JsonMapper.RegisterReader<LicenseCategoryInfo>(typeof(LicenseCategoryInfo), LicenseCategoryInfo.ReadJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseCategoryInfo>(typeof(LicenseCategoryInfo), LicenseCategoryInfo.PopulateFrom);
+		JsonMapper.RegisterWriter<HostInfo>(typeof(HostInfo), HostInfo.WriteJson);
+		JsonMapper.RegisterReader<HostInfo>(typeof(HostInfo), HostInfo.ReadJson);
+		JsonMapper.RegisterLoader<HostInfo>(typeof(HostInfo), HostInfo.FillFromJson);
 
-		JsonMapper.RegisterWriter<LicenseRecord2>(typeof(LicenseRecord2), LicenseRecord2.WriteJson);
-		JsonMapper.RegisterReader<LicenseRecord2>(typeof(LicenseRecord2), LicenseRecord2.ReadJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseRecord2>(typeof(LicenseRecord2), LicenseRecord2.PopulateFrom);
+		JsonMapper.RegisterWriter<LicenseResource2>(typeof(LicenseResource2), LicenseResource2.WriteJson);
+		JsonMapper.RegisterReader<LicenseResource2>(typeof(LicenseResource2), LicenseResource2.ReadJson);
+		JsonMapper.RegisterLoader<LicenseResource2>(typeof(LicenseResource2), LicenseResource2.FillFromJson);
 
-		JsonMapper.RegisterWriter<LicenseBundle>(typeof(LicenseBundle), LicenseBundle.WriteToJson);
-		JsonMapper.RegisterReader<LicenseBundle>(typeof(LicenseBundle), LicenseBundle.ReadFromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseBundle>(typeof(LicenseBundle), LicenseBundle.PopulateFromJson);
+		JsonMapper.RegisterWriter<ClientRequest>(typeof(ClientRequest), ClientRequest.WriteJson);
+		JsonMapper.RegisterReader<ClientRequest>(typeof(ClientRequest), ClientRequest.ReadJson);
+		JsonMapper.RegisterLoader<ClientRequest>(typeof(ClientRequest), ClientRequest.FillFromJson);
 
-		JsonMapper.RegisterWriter<LicenseResource2>(typeof(LicenseResource2), LicenseResource2.WriteToJson);
-		JsonMapper.RegisterReader<LicenseResource2>(typeof(LicenseResource2), LicenseResource2.ReadFromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseResource2>(typeof(LicenseResource2), LicenseResource2.PopulateFromJson);
+		JsonMapper.RegisterWriter<LicenseRequest>(typeof(LicenseRequest), LicenseRequest.Serialize);
+		JsonMapper.RegisterReader<LicenseRequest>(typeof(LicenseRequest), LicenseRequest.Deserialize);
+		JsonMapper.RegisterLoader<LicenseRequest>(typeof(LicenseRequest), LicenseRequest.Populate);
 
-		JsonMapper.RegisterWriter<LicenseKey>(typeof(LicenseKey), LicenseKey.WriteToJson);
-		JsonMapper.RegisterReader<LicenseKey>(typeof(LicenseKey), LicenseKey.ReadFromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseKey>(typeof(LicenseKey), LicenseKey.PopulateFromJson);
+		JsonMapper.RegisterWriter<ProductInfo>(typeof(ProductInfo), ProductInfo.Serialize);
+		JsonMapper.RegisterReader<ProductInfo>(typeof(ProductInfo), ProductInfo.Deserialize);
+		JsonMapper.RegisterLoader<ProductInfo>(typeof(ProductInfo), ProductInfo.Populate);
 
-		JsonMapper.RegisterWriter<LicenseRecord3>(typeof(LicenseRecord3), LicenseRecord3.WriteToJson);
-		JsonMapper.RegisterReader<LicenseRecord3>(typeof(LicenseRecord3), LicenseRecord3.ReadFromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseRecord3>(typeof(LicenseRecord3), LicenseRecord3.PopulateFromJson);
+		JsonMapper.RegisterWriter<LicenseRecord>(typeof(LicenseRecord), LicenseRecord.Serialize);
+		JsonMapper.RegisterReader<LicenseRecord>(typeof(LicenseRecord), LicenseRecord.Deserialize);
+		JsonMapper.RegisterLoader<LicenseRecord>(typeof(LicenseRecord), LicenseRecord.Populate);
 
-		JsonMapper.RegisterWriter<SessionState>(typeof(SessionState), SessionState.ToJson);
-		JsonMapper.RegisterReader<SessionState>(typeof(SessionState), SessionState.FromJson);
-		JsonMapper.RegisterSecondaryWriter<SessionState>(typeof(SessionState), SessionState.PopulateFromJson);
+		JsonMapper.RegisterWriter<ActivationInfo>(typeof(ActivationInfo), ActivationInfo.Serialize);
+		JsonMapper.RegisterReader<ActivationInfo>(typeof(ActivationInfo), ActivationInfo.Deserialize);
+		JsonMapper.RegisterLoader<ActivationInfo>(typeof(ActivationInfo), ActivationInfo.Populate);
 
-		JsonMapper.RegisterWriter<ProductInfo>(typeof(ProductInfo), ProductInfo.ToJson);
-		JsonMapper.RegisterReader<ProductInfo>(typeof(ProductInfo), ProductInfo.FromJson);
-		JsonMapper.RegisterSecondaryWriter<ProductInfo>(typeof(ProductInfo), ProductInfo.PopulateFromJson);
+		JsonMapper.RegisterWriter<ContactInfo>(typeof(ContactInfo), ContactInfo.Serialize);
+		JsonMapper.RegisterReader<ContactInfo>(typeof(ContactInfo), ContactInfo.Deserialize);
+		JsonMapper.RegisterLoader<ContactInfo>(typeof(ContactInfo), ContactInfo.Populate);
 
-		JsonMapper.RegisterWriter<LicenseInfo>(typeof(LicenseInfo), LicenseInfo.ToJson);
-		JsonMapper.RegisterReader<LicenseInfo>(typeof(LicenseInfo), LicenseInfo.FromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseInfo>(typeof(LicenseInfo), LicenseInfo.PopulateFromJson);
+		JsonMapper.RegisterWriter<LicenseData2>(typeof(LicenseData2), LicenseData2.ToJson);
+		JsonMapper.RegisterReader<LicenseData2>(typeof(LicenseData2), LicenseData2.FromJson);
+		JsonMapper.RegisterLoader<LicenseData2>(typeof(LicenseData2), LicenseData2.PopulateFrom);
 
-		JsonMapper.RegisterWriter<LicenseInfo2>(typeof(LicenseInfo2), LicenseInfo2.CopyToJson);
-		JsonMapper.RegisterReader<LicenseInfo2>(typeof(LicenseInfo2), LicenseInfo2.ReadFromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseInfo2>(typeof(LicenseInfo2), LicenseInfo2.PopulateFromJson);
+		JsonMapper.RegisterWriter<LicenseDetailInfo>(typeof(LicenseDetailInfo), LicenseDetailInfo.CopyToJson);
+		JsonMapper.RegisterReader<LicenseDetailInfo>(typeof(LicenseDetailInfo), LicenseDetailInfo.ReadFromJson);
+		JsonMapper.RegisterLoader<LicenseDetailInfo>(typeof(LicenseDetailInfo), LicenseDetailInfo.PopulateFromJson);
 
 		JsonMapper.RegisterWriter<LicenseRecord4>(typeof(LicenseRecord4), LicenseRecord4.ToJson);
 		JsonMapper.RegisterReader<LicenseRecord4>(typeof(LicenseRecord4), LicenseRecord4.FromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseRecord4>(typeof(LicenseRecord4), LicenseRecord4.Populate);
+		JsonMapper.RegisterLoader<LicenseRecord4>(typeof(LicenseRecord4), LicenseRecord4.Populate);
 
-		JsonMapper.RegisterWriter<RangeLimits>(typeof(RangeLimits), RangeLimits.WriteJson);
-		JsonMapper.RegisterReader<RangeLimits>(typeof(RangeLimits), RangeLimits.ReadJson);
-		JsonMapper.RegisterSecondaryWriter<RangeLimits>(typeof(RangeLimits), RangeLimits.FillFrom);
+		JsonMapper.RegisterWriter<QuotaLimits>(typeof(QuotaLimits), QuotaLimits.ToJson);
+		JsonMapper.RegisterReader<QuotaLimits>(typeof(QuotaLimits), QuotaLimits.FromJson);
+		JsonMapper.RegisterLoader<QuotaLimits>(typeof(QuotaLimits), QuotaLimits.Populate);
 
 		JsonMapper.RegisterWriter<ItemList>(typeof(ItemList), ItemList.ToJsonObject);
 		JsonMapper.RegisterReader<ItemList>(typeof(ItemList), ItemList.FromJsonObject);
-		JsonMapper.RegisterSecondaryWriter<ItemList>(typeof(ItemList), ItemList.PopulateItems);
+		JsonMapper.RegisterLoader<ItemList>(typeof(ItemList), ItemList.PopulateItems);
 
-		JsonMapper.RegisterWriter<LicenseDetails>(typeof(LicenseDetails), LicenseDetails.ToJson);
-		JsonMapper.RegisterReader<LicenseDetails>(typeof(LicenseDetails), LicenseDetails.FromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseDetails>(typeof(LicenseDetails), LicenseDetails.ReadInto);
+		JsonMapper.RegisterWriter<LicenseRule>(typeof(LicenseRule), LicenseRule.ToJson);
+		JsonMapper.RegisterReader<LicenseRule>(typeof(LicenseRule), LicenseRule.FromJson);
+		JsonMapper.RegisterLoader<LicenseRule>(typeof(LicenseRule), LicenseRule.ReadInto);
 
-		JsonMapper.RegisterWriter<LicenseSummary>(typeof(LicenseSummary), LicenseSummary.ToJson);
-		JsonMapper.RegisterReader<LicenseSummary>(typeof(LicenseSummary), LicenseSummary.FromJson);
-		JsonMapper.RegisterSecondaryWriter<LicenseSummary>(typeof(LicenseSummary), LicenseSummary.ReadInto);
+		JsonMapper.RegisterWriter<LicenseBundle>(typeof(LicenseBundle), LicenseBundle.ToJson);
+		JsonMapper.RegisterReader<LicenseBundle>(typeof(LicenseBundle), LicenseBundle.FromJson);
+		JsonMapper.RegisterLoader<LicenseBundle>(typeof(LicenseBundle), LicenseBundle.PopulateFrom);
 
-		JsonMapper.RegisterWriter<LicenseUsage>(typeof(LicenseUsage), LicenseUsage.Serialize);
-		JsonMapper.RegisterReader<LicenseUsage>(typeof(LicenseUsage), LicenseUsage.Deserialize);
-		JsonMapper.RegisterSecondaryWriter<LicenseUsage>(typeof(LicenseUsage), LicenseUsage.Populate);
+		JsonMapper.RegisterWriter<ActivationInfo2>(typeof(ActivationInfo2), ActivationInfo2.ToJson);
+		JsonMapper.RegisterReader<ActivationInfo2>(typeof(ActivationInfo2), ActivationInfo2.FromJson);
+		JsonMapper.RegisterLoader<ActivationInfo2>(typeof(ActivationInfo2), ActivationInfo2.PopulateFrom);
 
-		JsonMapper.RegisterWriter<LicenseResource3>(typeof(LicenseResource3), LicenseResource3.Serialize);
-		JsonMapper.RegisterReader<LicenseResource3>(typeof(LicenseResource3), LicenseResource3.Deserialize);
-		JsonMapper.RegisterSecondaryWriter<LicenseResource3>(typeof(LicenseResource3), LicenseResource3.Populate);
+		JsonMapper.RegisterWriter<LicenseResource4>(typeof(LicenseResource4), LicenseResource4.ToJson);
+		JsonMapper.RegisterReader<LicenseResource4>(typeof(LicenseResource4), LicenseResource4.FromJson);
+		JsonMapper.RegisterLoader<LicenseResource4>(typeof(LicenseResource4), LicenseResource4.PopulateFrom);
 
 		JsonMapper.RegisterWriter<LicenseBundle2>(typeof(LicenseBundle2), LicenseBundle2.Serialize);
 		JsonMapper.RegisterReader<LicenseBundle2>(typeof(LicenseBundle2), LicenseBundle2.Deserialize);
-		JsonMapper.RegisterSecondaryWriter<LicenseBundle2>(typeof(LicenseBundle2), LicenseBundle2.Populate);
+		JsonMapper.RegisterLoader<LicenseBundle2>(typeof(LicenseBundle2), LicenseBundle2.Populate);
 
-		JsonMapper.RegisterWriter<LicenseAssignment>(typeof(LicenseAssignment), LicenseAssignment.Serialize);
-		JsonMapper.RegisterReader<LicenseAssignment>(typeof(LicenseAssignment), LicenseAssignment.Deserialize);
-		JsonMapper.RegisterSecondaryWriter<LicenseAssignment>(typeof(LicenseAssignment), LicenseAssignment.Populate);
+		JsonMapper.RegisterWriter<ClientInfo>(typeof(ClientInfo), ClientInfo.ToJson);
+		JsonMapper.RegisterReader<ClientInfo>(typeof(ClientInfo), ClientInfo.FromJson);
+		JsonMapper.RegisterLoader<ClientInfo>(typeof(ClientInfo), ClientInfo.PopulateFrom);
 
-		JsonMapper.RegisterWriter<LicenseReference>(typeof(LicenseReference), LicenseReference.Serialize);
-		JsonMapper.RegisterReader<LicenseReference>(typeof(LicenseReference), LicenseReference.Deserialize);
-		JsonMapper.RegisterSecondaryWriter<LicenseReference>(typeof(LicenseReference), LicenseReference.Populate);
+		JsonMapper.RegisterWriter<JsonModel24>(typeof(JsonModel24), JsonModel24.ToJson);
+		JsonMapper.RegisterReader<JsonModel24>(typeof(JsonModel24), JsonModel24.FromJson);
+		JsonMapper.RegisterLoader<JsonModel24>(typeof(JsonModel24), JsonModel24.PopulateFrom);
 
 		JsonMapper.RegisterWriter<CacheItem>(typeof(CacheItem), CacheItem.ToJson);
 		JsonMapper.RegisterReader<CacheItem>(typeof(CacheItem), CacheItem.FromJson);
-		JsonMapper.RegisterSecondaryWriter<CacheItem>(typeof(CacheItem), CacheItem.FillFromJson);
+		JsonMapper.RegisterLoader<CacheItem>(typeof(CacheItem), CacheItem.FillFromJson);
 
 		JsonMapper.RegisterWriter<VersionInfo>(typeof(VersionInfo), VersionInfo.ToJson);
 		JsonMapper.RegisterReader<VersionInfo>(typeof(VersionInfo), VersionInfo.FromJson);
-		JsonMapper.RegisterSecondaryWriter<VersionInfo>(typeof(VersionInfo), VersionInfo.FillFromJson);
+		JsonMapper.RegisterLoader<VersionInfo>(typeof(VersionInfo), VersionInfo.FillFromJson);
 
-		JsonMapper.RegisterWriter<ProductRecord>(typeof(ProductRecord), ProductRecord.WriteToJson);
-		JsonMapper.RegisterReader<ProductRecord>(typeof(ProductRecord), ProductRecord.CreateFromJson);
-		JsonMapper.RegisterSecondaryWriter<ProductRecord>(typeof(ProductRecord), ProductRecord.PopulateFromJson);
+		JsonMapper.RegisterWriter<ProductSettings>(typeof(ProductSettings), ProductSettings.SaveToJson);
+		JsonMapper.RegisterReader<ProductSettings>(typeof(ProductSettings), ProductSettings.FromJson);
+		JsonMapper.RegisterLoader<ProductSettings>(typeof(ProductSettings), ProductSettings.LoadFromJson);
 	}
 }
 

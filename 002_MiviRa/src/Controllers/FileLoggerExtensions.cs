@@ -3,9 +3,9 @@ using System.Linq;
 using Microsoft.Extensions.Logging;
 
 public static partial class LogState {
-    static ILicenseExpiry hostInfo;
+    static IExpirable hostInfo;
 
-    public static ILicenseExpiry HostInfo {
+    public static IExpirable HostInfo {
         get => hostInfo; set => hostInfo = value;
     }
 
@@ -31,7 +31,7 @@ public static partial class LogState {
             args = message.Select(m => m is ArrayHolder holder ? holder.Array : m).ToArray();
         }
         message = args;
-        logger.Log<StructuredValues>(LogLevel.Debug, eventId, new StructuredValues(HostInfo.ExpiryDate, eventId.Id, message), null, FormatState);
+        logger.Log<DiagnosticRecord>(LogLevel.Debug, eventId, new DiagnosticRecord(HostInfo.CurrentTime, eventId.Id, message), null, FormatState);
     }
 
     public static void LogStructuredException(this ILogger logger, Exception exception, EventId eventId, params object[] message) {
@@ -40,7 +40,7 @@ public static partial class LogState {
             args = message.Select(m => m is ArrayHolder holder ? holder.Array : m).ToArray();
         }
         message = args;
-        logger.Log<StructuredValues>(LogLevel.Debug, eventId, new StructuredValues(HostInfo.ExpiryDate, eventId.Id, message), exception, FormatState);
+        logger.Log<DiagnosticRecord>(LogLevel.Debug, eventId, new DiagnosticRecord(HostInfo.CurrentTime, eventId.Id, message), exception, FormatState);
     }
 
     public static void LogTraceEventException(this ILogger logger, EventId eventId, Exception exception, string message, params object[] args) {
@@ -140,14 +140,14 @@ public static partial class LogState {
         if (logger == null) {
             throw new ArgumentNullException(nameof(logger));
         }
-        logger.Log<LogMessage>(logLevel, eventId, new LogMessage(HostInfo.ExpiryDate, errorCode, message, args), exception, FormatState);
+        logger.Log<LogMessage>(logLevel, eventId, new LogMessage(HostInfo.CurrentTime, errorCode, message, args), exception, FormatState);
     }
 
     public static IDisposable BeginMessageScope(this ILogger logger, string message, params object[] args) {
         if (logger == null) {
             throw new System.ArgumentNullException(nameof(logger));
         }
-        return logger.BeginScope(new LogMessage(HostInfo.ExpiryDate, LicenseToken.Empty, message, args));
+        return logger.BeginScope(new LogMessage(HostInfo.CurrentTime, LicenseToken.Empty, message, args));
     }
 
     public static IDisposable BeginEventScope(this ILogger logger, EventId eventId) {
@@ -181,4 +181,37 @@ public static partial class LogState {
             InnerScope?.Dispose();
         }
     }
+}
+
+/// <summary>
+/// A log message with its time, its subject and its format arguments; written as the formatted text.
+/// </summary>
+public class LogMessage {
+    public LogMessage(DateTime timestamp, LicenseToken subject, string format, object[] args) {
+        Timestamp = timestamp;
+        Subject = subject;
+        Format = format;
+        Args = args;
+    }
+
+    public DateTime Timestamp { get; }
+    public LicenseToken Subject { get; }
+    public string Format { get; }
+    public object[] Args { get; }
+
+    public override string ToString() {
+        string text = Args != null && Args.Length > 0 ? string.Format(Format, Args) : Format;
+        return string.IsNullOrEmpty(Subject.Value) ? text : Subject.Value + ": " + text;
+    }
+}
+
+/// <summary>
+/// The clock of the monitor's log: UTC now. Creating it makes it the clock of LogState.
+/// </summary>
+public class LogFormatter : IExpirable {
+    public LogFormatter() {
+        LogState.HostInfo = this;
+    }
+
+    public DateTime CurrentTime => DateTime.UtcNow;
 }

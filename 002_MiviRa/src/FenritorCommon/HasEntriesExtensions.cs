@@ -1,6 +1,6 @@
 public static class HasEntriesExtensions
 {
-    public static bool HasEntries(this LicenseDetails details)
+    public static bool HasEntries(this LicenseRule details)
     {
         return details.GraceDays > 0;
     }

@@ -139,7 +139,7 @@ namespace MiviRa
 
 		#region Constructors
 
-		public LicenseClientResourceViewModel(MainViewModel mainViewModel, LicenseClientGroupViewModel parentViewModel, LicenseDetails licenseResource, bool areMultipleResourceTypes)
+		public LicenseClientResourceViewModel(MainViewModel mainViewModel, LicenseClientGroupViewModel parentViewModel, LicenseRule licenseResource, bool areMultipleResourceTypes)
 		{
 			this.MainViewModel = mainViewModel;
 			this.ParentViewModel = parentViewModel;
@@ -168,7 +168,7 @@ namespace MiviRa
 
 		#region Methods
 
-		public void Update(bool areMultipleResourceTypes, LicenseDetails licenseResource)
+		public void Update(bool areMultipleResourceTypes, LicenseRule licenseResource)
 		{
 			this.ResourceType = licenseResource.ResourceType;
 			this.AreMultipleResourceTypes = areMultipleResourceTypes;

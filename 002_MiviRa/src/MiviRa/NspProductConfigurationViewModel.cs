@@ -53,7 +53,7 @@ namespace MiviRa
 
                 if (IsInitialized)
                 {
-                    filePath = _ProductConfig.GetFeatureFilePath(feature, parameters);
+                    filePath = _ProductConfig.GetFeatureName(feature, parameters);
                 }
 
                 return filePath;

@@ -4,7 +4,7 @@ using PellaRix;
 
 public static class LicenseStatusExtensions
 {
-    public static ActivationState GetGraceStatus(this LicenseDetails details)
+    public static ActivationState GetGraceStatus(this LicenseRule details)
     {
         switch (details.GracePeriod)
         {
@@ -16,7 +16,7 @@ public static class LicenseStatusExtensions
         }
     }
 
-    public static string GetStatusMessage(this LicenseDetails details, CultureInfo culture, bool shortDisplayFlag)
+    public static string GetStatusMessage(this LicenseRule details, CultureInfo culture, bool shortDisplayFlag)
     {
         string displayStatus = "";
         switch (details.ResourceType)
@@ -28,17 +28,17 @@ public static class LicenseStatusExtensions
                         {
                             var countdown = TimeSpan.FromSeconds(details.ExpiryDay).TotalDays;
                             var dayCount = ((Int32)(countdown + 0.5)).ToString();
-                            displayStatus = string.Format(LocalizedText.GetLocalizedString(culture, shortDisplayFlag ? LocalizationStrings.ResourceGracePeriodDaysShort : LocalizationStrings.ResourceGracePeriodDays), dayCount);
+                            displayStatus = string.Format(LocalizedText.GetLocalized(culture, shortDisplayFlag ? LocalizationStrings.ResourceGracePeriodDaysShort : LocalizationStrings.ResourceGracePeriodDays), dayCount);
                             break;
                         }
                     case PellaRix.GracePeriodState.Expired:
-                        displayStatus = LocalizedText.GetLocalizedString(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiredShort : LocalizationStrings.ResourceExpiredLong);
+                        displayStatus = LocalizedText.GetLocalized(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiredShort : LocalizationStrings.ResourceExpiredLong);
                         break;
                     case PellaRix.GracePeriodState.Extended:
                         {
                             var t = TimeSpan.FromSeconds(details.Flags);
                             var dd = t.ToString(@"dd\:hh\:mm\:ss");
-                            displayStatus = string.Format(LocalizedText.GetLocalizedString(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiringShort : LocalizationStrings.ResourceExpiring), dd);
+                            displayStatus = string.Format(LocalizedText.GetLocalized(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiringShort : LocalizationStrings.ResourceExpiring), dd);
                             break;
                         }
                 }
@@ -50,17 +50,17 @@ public static class LicenseStatusExtensions
                         {
                             var countdown = TimeSpan.FromSeconds(details.ExpiryDay).TotalDays;
                             var dayCount = ((Int32)(countdown + 0.5)).ToString();
-                            displayStatus = string.Format(LocalizedText.GetLocalizedString(culture, shortDisplayFlag ? LocalizationStrings.ResourceGracePeriodDaysShort : LocalizationStrings.PrinterGracePeriodDays), dayCount);
+                            displayStatus = string.Format(LocalizedText.GetLocalized(culture, shortDisplayFlag ? LocalizationStrings.ResourceGracePeriodDaysShort : LocalizationStrings.PrinterGracePeriodDays), dayCount);
                             break;
                         }
                     case PellaRix.GracePeriodState.Expired:
-                        displayStatus = LocalizedText.GetLocalizedString(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiredShort : LocalizationStrings.PrinterExpiredLong);
+                        displayStatus = LocalizedText.GetLocalized(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiredShort : LocalizationStrings.PrinterExpiredLong);
                         break;
                     case PellaRix.GracePeriodState.Extended:
                         {
                             var ts = TimeSpan.FromSeconds(details.Flags);
                             var dd = ts.ToString(@"dd\:hh\:mm\:ss");
-                            displayStatus = string.Format(LocalizedText.GetLocalizedString(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiringShort : LocalizationStrings.PrinterExpiring), dd);
+                            displayStatus = string.Format(LocalizedText.GetLocalized(culture, shortDisplayFlag ? LocalizationStrings.ResourceExpiringShort : LocalizationStrings.PrinterExpiring), dd);
                             break;
                         }
                 }
@@ -71,7 +71,7 @@ public static class LicenseStatusExtensions
         return displayStatus;
     }
 
-    public static int[] GetResourcePorts(this LicenseDetails details)
+    public static int[] GetResourcePorts(this LicenseRule details)
     {
         switch (details.ResourceType)
         {

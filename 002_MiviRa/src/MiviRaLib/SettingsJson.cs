@@ -7,3 +7,13 @@ public class IServerSettings : IControllerSettings
     public string ProtocolLastUsed { get; set; }
     public string Passcode { get; set; }
 }
+
+public interface IControllerSettings
+{
+    string LanguageCode { get; }
+    bool CanStopServiceInUse { get; }
+    int PortNumber { get; }
+    int PortNumberLastUsed { get; }
+    string ProtocolLastUsed { get; }
+    string Passcode { get; }
+}

@@ -37,30 +37,30 @@ public class SettingsStore
 
     public IServerSettings LoadSettings(String path)
     {
-        using (var ini = new SettingsReader(path))
+        using (var ini = new SettingsFile(path))
         {
             return new IServerSettings
             {
-                LanguageCode = ini.GetValue(Controller, LanguageCode, () => { return Config.LanguageCode; }),
-                CanStopServiceInUse = ini.GetValue(Controller, CanStopServiceInUse, () => { return Config.CanStopServiceInUse;  }),
-                PortNumber = ini.GetValue(Controller, PortNumber, () => { return Config.PortNumber;  }),
-                PortNumberLastUsed = ini.GetValue(Controller, PortNumberLastUsed, () => { return Config.PortNumberLastUsed;  }),
-                ProtocolLastUsed = ini.GetValue(Controller, ProtocolLastUsed, () => { return Config.ProtocolLastUsed;  }),
-                Passcode = ini.GetValue(Controller, Passcode, () => { return Config.Passcode;  }),
+                LanguageCode = ini.ReadStringAt(Controller, LanguageCode, () => { return Config.LanguageCode; }),
+                CanStopServiceInUse = ini.ReadBoolAt(Controller, CanStopServiceInUse, () => { return Config.CanStopServiceInUse;  }),
+                PortNumber = ini.ReadIntAt(Controller, PortNumber, () => { return Config.PortNumber;  }),
+                PortNumberLastUsed = ini.ReadIntAt(Controller, PortNumberLastUsed, () => { return Config.PortNumberLastUsed;  }),
+                ProtocolLastUsed = ini.ReadStringAt(Controller, ProtocolLastUsed, () => { return Config.ProtocolLastUsed;  }),
+                Passcode = ini.ReadStringAt(Controller, Passcode, () => { return Config.Passcode;  }),
             };
         }
     }
 
     public void SaveSettings(String path, IControllerSettings settings)
     {
-        using (var ini = new SettingsFileWriter(path))
+        using (var ini = new WritableSettingsFile(path))
         {
-            ini.SetValue(Controller, LanguageCode, settings.LanguageCode);
-            ini.SetValue(Controller, CanStopServiceInUse, settings.CanStopServiceInUse);
-            ini.SetValue(Controller, PortNumber, settings.PortNumber);
-            ini.SetValue(Controller, PortNumberLastUsed, settings.PortNumberLastUsed);
-            ini.SetValue(Controller, ProtocolLastUsed, settings.ProtocolLastUsed);
-            ini.SetValue(Controller, Passcode, settings.Passcode);
+            ini.WriteStringAt(Controller, LanguageCode, settings.LanguageCode);
+            ini.WriteBoolAt(Controller, CanStopServiceInUse, settings.CanStopServiceInUse);
+            ini.WriteIntAt(Controller, PortNumber, settings.PortNumber);
+            ini.WriteIntAt(Controller, PortNumberLastUsed, settings.PortNumberLastUsed);
+            ini.WriteStringAt(Controller, ProtocolLastUsed, settings.ProtocolLastUsed);
+            ini.WriteStringAt(Controller, Passcode, settings.Passcode);
         }
     }
 }

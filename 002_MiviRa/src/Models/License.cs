@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 [JsonObject(MemberSerialization.OptIn)]
-[JsonConverter(typeof(RegisteredJsonConverter<CacheItem>))]
+[JsonConverter(typeof(MappedConverter<CacheItem>))]
 public class CacheItem
 {
     private string _name;
@@ -15,7 +15,7 @@ public class CacheItem
     private DateTime _expiresAt;
     private int _hits;
     private string _tag;
-    private IEnumerable<IUnitSummary> _items;
+    private IEnumerable<LicenseRecord4> _items;
     private bool _isPermanent;
     private bool _isDisabled;
 
@@ -33,7 +33,7 @@ public class CacheItem
     [JsonProperty("f")] public DateTime ExpiresAt { get => this._expiresAt; set => this._expiresAt = value; }
     [JsonProperty("g")] public int Hits { get => this._hits; set => this._hits = value; }
     [JsonProperty("j")] public string Tag { get => this._tag; set => this._tag = value; }
-    [JsonProperty("i")] public IEnumerable<IUnitSummary> Items { get => this._items; set => this._items = value; }
+    [JsonProperty("i")] public IEnumerable<LicenseRecord4> Items { get => this._items; set => this._items = value; }
     [JsonProperty("k")] public bool IsPermanent { get => this._isPermanent; set => this._isPermanent = value; }
     [JsonProperty("l")] public bool IsDisabled { get => this._isDisabled; set => this._isDisabled = value; }
 
@@ -47,7 +47,7 @@ public class CacheItem
         json["ExpirationDate"     ] = lic.ExpiresAt;
         json["NumberOfDays"       ] = lic.Hits;
         json["LicensedTo"         ] = lic.Tag;
-        json["SubLicenses"        ] = JsonMapper.ToJArray<LicenseRecord4>(lic.Items?.Cast<LicenseRecord4>().ToArray(), LicenseRecord4.ToJson);
+        json["SubLicenses"        ] = JsonMapper.ToJsonArray<LicenseRecord4>(lic.Items?.Cast<LicenseRecord4>().ToArray(), LicenseRecord4.ToJson);
         json["IsPermanent"        ] = lic.IsPermanent;
         json["IsDisabled"         ] = lic.IsDisabled;
     }
@@ -56,31 +56,31 @@ public class CacheItem
     {
         return new CacheItem(JsonMapper.GetList<LicenseRecord4>(json, "SubLicenses", LicenseRecord4.FromJson))
         {
-            Name        = JsonMapper.GetValueAs<string>(json, "StandardFullKeyBit"),
-            Priority    = JsonMapper.GetValueAs<int>(json, "LicenseLevel"),
-            Weight      = JsonMapper.GetValueAs<int>(json, "SpecialNumber"),
-            Mode        = JsonMapper.GetValueAs<EntryPolicyKind>(json, "PackageId"),
-            CreatedAt   = JsonMapper.GetValueAs<DateTime>(json, "RegistrationDate"),
-            ExpiresAt   = JsonMapper.GetValueAs<DateTime>(json, "ExpirationDate"),
-            Hits        = JsonMapper.GetValueAs<int>(json, "NumberOfDays"),
-            Tag         = JsonMapper.GetValueAs<string>(json, "LicensedTo"),
-            IsPermanent = JsonMapper.GetValueAs<bool>(json, "IsPermanent"),
-            IsDisabled  = JsonMapper.GetValueAs<bool>(json, "IsDisabled"),
+            Name        = JsonMapper.GetValue<string>(json, "StandardFullKeyBit"),
+            Priority    = JsonMapper.GetValue<int>(json, "LicenseLevel"),
+            Weight      = JsonMapper.GetValue<int>(json, "SpecialNumber"),
+            Mode        = JsonMapper.GetValue<EntryPolicyKind>(json, "PackageId"),
+            CreatedAt   = JsonMapper.GetValue<DateTime>(json, "RegistrationDate"),
+            ExpiresAt   = JsonMapper.GetValue<DateTime>(json, "ExpirationDate"),
+            Hits        = JsonMapper.GetValue<int>(json, "NumberOfDays"),
+            Tag         = JsonMapper.GetValue<string>(json, "LicensedTo"),
+            IsPermanent = JsonMapper.GetValue<bool>(json, "IsPermanent"),
+            IsDisabled  = JsonMapper.GetValue<bool>(json, "IsDisabled"),
         };
     }
 
     public static void FillFromJson( CacheItem self, Newtonsoft.Json.Linq.JObject json )
     {
-        self.Name        = JsonMapper.GetValueAs<string>(json, "StandardFullKeyBit");
-        self.Priority    = JsonMapper.GetValueAs<int>(json, "LicenseLevel");
-        self.Weight      = JsonMapper.GetValueAs<int>(json, "SpecialNumber");
-        self.Mode        = JsonMapper.GetValueAs<EntryPolicyKind>(json, "PackageId");
-        self.CreatedAt   = JsonMapper.GetValueAs<DateTime>(json, "RegistrationDate");
-        self.ExpiresAt   = JsonMapper.GetValueAs<DateTime>(json, "ExpirationDate");
-        self.Hits        = JsonMapper.GetValueAs<int>(json, "NumberOfDays");
-        self.Tag         = JsonMapper.GetValueAs<string>(json, "LicensedTo");
+        self.Name        = JsonMapper.GetValue<string>(json, "StandardFullKeyBit");
+        self.Priority    = JsonMapper.GetValue<int>(json, "LicenseLevel");
+        self.Weight      = JsonMapper.GetValue<int>(json, "SpecialNumber");
+        self.Mode        = JsonMapper.GetValue<EntryPolicyKind>(json, "PackageId");
+        self.CreatedAt   = JsonMapper.GetValue<DateTime>(json, "RegistrationDate");
+        self.ExpiresAt   = JsonMapper.GetValue<DateTime>(json, "ExpirationDate");
+        self.Hits        = JsonMapper.GetValue<int>(json, "NumberOfDays");
+        self.Tag         = JsonMapper.GetValue<string>(json, "LicensedTo");
         self.Items       = JsonMapper.GetList<LicenseRecord4>(json, "SubLicenses", LicenseRecord4.FromJson);
-        self.IsPermanent = JsonMapper.GetValueAs<bool>(json, "IsPermanent");
-        self.IsDisabled  = JsonMapper.GetValueAs<bool>(json, "IsDisabled");
+        self.IsPermanent = JsonMapper.GetValue<bool>(json, "IsPermanent");
+        self.IsDisabled  = JsonMapper.GetValue<bool>(json, "IsDisabled");
     }
 }

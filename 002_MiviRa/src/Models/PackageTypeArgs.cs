@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 
 [JsonObject(MemberSerialization.OptIn)]
-[JsonConverter(typeof(RegisteredJsonConverter<VersionInfo>))]
+[JsonConverter(typeof(MappedConverter<VersionInfo>))]
 public class VersionInfo
 {
     private int _major;
@@ -38,18 +38,18 @@ public class VersionInfo
     {
         return new VersionInfo
         {
-            Major = JsonMapper.GetValueAs<int>(json, "MajorVersion"),
-            Minor = JsonMapper.GetValueAs<int>(json, "MinorVersion"),
-            Patch = JsonMapper.GetValueAs<int>(json, "PatchBuild"),
-            Label = JsonMapper.GetValueAs<string>(json, "Tag"),
+            Major = JsonMapper.GetValue<int>(json, "MajorVersion"),
+            Minor = JsonMapper.GetValue<int>(json, "MinorVersion"),
+            Patch = JsonMapper.GetValue<int>(json, "PatchBuild"),
+            Label = JsonMapper.GetValue<string>(json, "Tag"),
         };
     }
 
     public static void FillFromJson( VersionInfo self, Newtonsoft.Json.Linq.JObject json )
     {
-        self.Major = JsonMapper.GetValueAs<int>(json, "MajorVersion");
-        self.Minor = JsonMapper.GetValueAs<int>(json, "MinorVersion");
-        self.Patch = JsonMapper.GetValueAs<int>(json, "PatchBuild");
-        self.Label = JsonMapper.GetValueAs<string>(json, "Tag");
+        self.Major = JsonMapper.GetValue<int>(json, "MajorVersion");
+        self.Minor = JsonMapper.GetValue<int>(json, "MinorVersion");
+        self.Patch = JsonMapper.GetValue<int>(json, "PatchBuild");
+        self.Label = JsonMapper.GetValue<string>(json, "Tag");
     }
 }

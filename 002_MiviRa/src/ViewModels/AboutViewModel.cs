@@ -175,7 +175,7 @@ namespace MiviRa
             }
         }
 
-        public LicenseDetails LicenseResourceInfo
+        public LicenseRule LicenseResourceInfo
         {
             get;
             private set;

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 [JsonObject(MemberSerialization.OptIn)]
-[JsonConverter(typeof(RegisteredJsonConverter<ItemList>))]
+[JsonConverter(typeof(MappedConverter<ItemList>))]
 public class ItemList
 {
     private string title;
-    private IEnumerable<LicenseDetails> items;
+    private IEnumerable<LicenseRule> items;
 
     public ItemList()
     {
@@ -16,7 +16,7 @@ public class ItemList
     }
 
     [JsonConstructor]
-    public ItemList([JsonProperty("b")] IEnumerable<LicenseDetails> items)
+    public ItemList([JsonProperty("b")] IEnumerable<LicenseRule> items)
     {
         Items = items;
     }
@@ -29,7 +29,7 @@ public class ItemList
     }
 
     [JsonProperty("b")]
-    public IEnumerable<LicenseDetails> Items
+    public IEnumerable<LicenseRule> Items
     {
         get { return items; }
         set { items = value; }
@@ -38,21 +38,21 @@ public class ItemList
     public static void ToJsonObject(ItemList list, JObject json)
     {
         json[StringTable.egc(43659)] = list.Title;
-        LicenseDetails[] itemArray = list.Items?.Cast<LicenseDetails>().ToArray();
-        json[StringTable.egc(43671)] = JsonMapper.ToJArray(itemArray, LicenseDetails.ToJson);
+        LicenseRule[] itemArray = list.Items?.Cast<LicenseRule>().ToArray();
+        json[StringTable.egc(43671)] = JsonMapper.ToJsonArray(itemArray, LicenseRule.ToJson);
     }
 
     public static ItemList FromJsonObject(JObject json)
     {
-        return new ItemList(JsonMapper.GetList<LicenseDetails>(json, StringTable.egc(44483), LicenseDetails.FromJson))
+        return new ItemList(JsonMapper.GetList<LicenseRule>(json, StringTable.egc(44483), LicenseRule.FromJson))
         {
-            Title = JsonMapper.GetValueAs<string>(json, StringTable.egc(44493))
+            Title = JsonMapper.GetValue<string>(json, StringTable.egc(44493))
         };
     }
 
     public static void PopulateItems(ItemList list, JObject json)
     {
-        list.Title = JsonMapper.GetValueAs<string>(json, StringTable.egc(42146));
-        list.Items = JsonMapper.GetList<LicenseDetails>(json, StringTable.egc(42164), LicenseDetails.FromJson);
+        list.Title = JsonMapper.GetValue<string>(json, StringTable.egc(42146));
+        list.Items = JsonMapper.GetList<LicenseRule>(json, StringTable.egc(42164), LicenseRule.FromJson);
     }
 }

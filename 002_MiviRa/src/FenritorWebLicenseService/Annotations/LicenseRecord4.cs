@@ -3,13 +3,13 @@ using Newtonsoft.Json.Linq;
 using System;
 
 [JsonObject(MemberSerialization.OptIn)]
-[JsonConverter(typeof(RegisteredJsonConverter<LicenseRecord4>))]
-public class LicenseRecord4 : IUnitSummary
+[JsonConverter(typeof(MappedConverter<LicenseRecord4>))]
+public class LicenseRecord4
 {
     private string name;
     private UnitType status;
     private int level;
-    private LicenseKey address;
+    private ProductInfo address;
     private VersionInfo path;
     private string owner;
     private string licenseResourceUnitName;
@@ -21,7 +21,7 @@ public class LicenseRecord4 : IUnitSummary
     }
 
     [JsonConstructor]
-    public LicenseRecord4([JsonProperty("e")] LicenseKey address, [JsonProperty("j")] VersionInfo path)
+    public LicenseRecord4([JsonProperty("e")] ProductInfo address, [JsonProperty("j")] VersionInfo path)
     {
         Address = address;
         Path = path;
@@ -49,7 +49,7 @@ public class LicenseRecord4 : IUnitSummary
     }
 
     [JsonProperty("e")]
-    public LicenseKey Address
+    public ProductInfo Address
     {
         get { return address; }
         set { address = value; }
@@ -102,8 +102,8 @@ public class LicenseRecord4 : IUnitSummary
         json[StringTable.egc(43864)] = record.Name;
         json[StringTable.egc(42122)] = (int)record.Status;
         json[StringTable.egc(42144)] = record.Level;
-        json[StringTable.egc(42995)] = JsonMapper.ToJObject(record.Address, LicenseKey.WriteToJson);
-        json[StringTable.egc(42895)] = JsonMapper.ToJObject(record.Path, VersionInfo.ToJson);
+        json[StringTable.egc(42995)] = JsonMapper.ToJsonObject(record.Address, ProductInfo.Serialize);
+        json[StringTable.egc(42895)] = JsonMapper.ToJsonObject(record.Path, VersionInfo.ToJson);
         json[StringTable.egc(42893)] = record.Owner;
         json[StringTable.egc(42891)] = record.LicenseResourceUnitName;
         json[StringTable.egc(42889)] = record.CreatedAt;
@@ -113,32 +113,32 @@ public class LicenseRecord4 : IUnitSummary
 
     public static LicenseRecord4 FromJson(JObject json)
     {
-        LicenseKey address = JsonMapper.GetObjectWith<LicenseKey>(json, StringTable.egc(42911), LicenseKey.ReadFromJson);
-        VersionInfo path = JsonMapper.GetObjectWith<VersionInfo>(json, StringTable.egc(42905), VersionInfo.FromJson);
+        ProductInfo address = JsonMapper.GetObject<ProductInfo>(json, StringTable.egc(42911), ProductInfo.Deserialize);
+        VersionInfo path = JsonMapper.GetObject<VersionInfo>(json, StringTable.egc(42905), VersionInfo.FromJson);
         return new LicenseRecord4(address, path)
         {
-            Name = JsonMapper.GetValueAs<string>(json, StringTable.egc(42917)),
-            Status = JsonMapper.GetValueAs<UnitType>(json, StringTable.egc(42915)),
-            Level = JsonMapper.GetValueAs<int>(json, StringTable.egc(42913)),
-            Owner = JsonMapper.GetValueAs<string>(json, StringTable.egc(42927)),
-            LicenseResourceUnitName = JsonMapper.GetValueAs<string>(json, StringTable.egc(42925)),
-            CreatedAt = JsonMapper.GetValueAs<DateTime>(json, StringTable.egc(42923)),
-            UpdatedAt = JsonMapper.GetValueAs<DateTime>(json, StringTable.egc(42921)),
-            ValidUntil = JsonMapper.GetValueAs<DateTime>(json, StringTable.egc(42935))
+            Name = JsonMapper.GetValue<string>(json, StringTable.egc(42917)),
+            Status = JsonMapper.GetValue<UnitType>(json, StringTable.egc(42915)),
+            Level = JsonMapper.GetValue<int>(json, StringTable.egc(42913)),
+            Owner = JsonMapper.GetValue<string>(json, StringTable.egc(42927)),
+            LicenseResourceUnitName = JsonMapper.GetValue<string>(json, StringTable.egc(42925)),
+            CreatedAt = JsonMapper.GetValue<DateTime>(json, StringTable.egc(42923)),
+            UpdatedAt = JsonMapper.GetValue<DateTime>(json, StringTable.egc(42921)),
+            ValidUntil = JsonMapper.GetValue<DateTime>(json, StringTable.egc(42935))
         };
     }
 
     public static void Populate(LicenseRecord4 record, JObject json)
     {
-        record.Name = JsonMapper.GetValueAs<string>(json, StringTable.egc(42933));
-        record.Status = JsonMapper.GetValueAs<UnitType>(json, StringTable.egc(42841));
-        record.Level = JsonMapper.GetValueAs<int>(json, StringTable.egc(42855));
-        record.Address = JsonMapper.GetObjectWith<LicenseKey>(json, StringTable.egc(42853), LicenseKey.ReadFromJson);
-        record.Path = JsonMapper.GetObjectWith<VersionInfo>(json, StringTable.egc(42851), VersionInfo.FromJson);
-        record.Owner = JsonMapper.GetValueAs<string>(json, StringTable.egc(42849));
-        record.LicenseResourceUnitName = JsonMapper.GetValueAs<string>(json, StringTable.egc(42863));
-        record.CreatedAt = JsonMapper.GetValueAs<DateTime>(json, StringTable.egc(42861));
-        record.UpdatedAt = JsonMapper.GetValueAs<DateTime>(json, StringTable.egc(42859));
-        record.ValidUntil = JsonMapper.GetValueAs<DateTime>(json, StringTable.egc(42857));
+        record.Name = JsonMapper.GetValue<string>(json, StringTable.egc(42933));
+        record.Status = JsonMapper.GetValue<UnitType>(json, StringTable.egc(42841));
+        record.Level = JsonMapper.GetValue<int>(json, StringTable.egc(42855));
+        record.Address = JsonMapper.GetObject<ProductInfo>(json, StringTable.egc(42853), ProductInfo.Deserialize);
+        record.Path = JsonMapper.GetObject<VersionInfo>(json, StringTable.egc(42851), VersionInfo.FromJson);
+        record.Owner = JsonMapper.GetValue<string>(json, StringTable.egc(42849));
+        record.LicenseResourceUnitName = JsonMapper.GetValue<string>(json, StringTable.egc(42863));
+        record.CreatedAt = JsonMapper.GetValue<DateTime>(json, StringTable.egc(42861));
+        record.UpdatedAt = JsonMapper.GetValue<DateTime>(json, StringTable.egc(42859));
+        record.ValidUntil = JsonMapper.GetValue<DateTime>(json, StringTable.egc(42857));
     }
 }

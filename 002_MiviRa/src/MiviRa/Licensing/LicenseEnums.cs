@@ -11,6 +11,13 @@ public enum ActivationState
 	Pending = 0,
 	Active = 1,
 	Revoked = 2,
+	Healthy = Pending,
+	Informational = Pending,
+	Activated = Pending,
+	Warning = Active,
+	GracePeriod = Active,
+	Dead = Revoked,
+	Critical = Revoked,
 }
 
 public enum SessionMode
@@ -18,6 +25,9 @@ public enum SessionMode
 	Offline = 0,
 	Online = 1,
 	Hybrid = 2,
+	Stopped = Offline,
+	Running = Online,
+	Unknown = Hybrid,
 }
 
 public enum LicenseFeature
@@ -59,6 +69,9 @@ public enum ProductEdition
 	Edition12 = 12,
 	Edition15 = 15,
 	Edition31 = 31,
+	Professional = 100,
+	Enterprise = 101,
+	Unlimited = 102,
 }
 
 public enum LicenseErrorCode
@@ -192,4 +205,18 @@ public enum ProductCode
 public enum ProductCodeExtra
 {
 	Code1Extra = 1,
+}
+
+/// <summary>
+/// Result of the activation wizard: the wizard's result file gives Failed (2) or Success (3);
+/// the main view model reads the same values as Abort, Delay and KeyActivated.
+/// </summary>
+public enum ActivationResult
+{
+	None = 0,
+	Abort = None,
+	Failed = 2,
+	Delay = Failed,
+	Success = 3,
+	KeyActivated = Success,
 }

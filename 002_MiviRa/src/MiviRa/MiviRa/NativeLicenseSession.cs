@@ -92,7 +92,7 @@ public class NativeLicenseSession:
         details = detailsBuffer.ToString();
     }
     public System.String
-    GetFeatureText(
+    GetFeatureName(
         LicenseFeature feature,
         System.String key = null)
     {
@@ -338,15 +338,27 @@ public class LicenseState
         }
     }
     private static LicenseState instance = null;
+
+    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f1@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+    private static extern System.Int32 NativeGetLastErrorCode();
+
+    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f2@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+    private static extern System.Int32 NativeGetMajorVersion();
+
+    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f3@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+    private static extern System.Int32 NativeGetMinorVersion();
+
+    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f4@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+    private static extern System.Int32 NativeGetBuildNumber();
     private static readonly System.Object syncRoot = new System.Object();
 
     private
     LicenseState()
     {
-        licenseId = LicenseDefaults.ewi;
-        currentStatus = (ProductEdition)LicenseDefaults.ewf;
-        trialDays = LicenseDefaults.ewg;
-        gracePeriod = LicenseDefaults.ewh;
+        licenseId = NativeGetBuildNumber();
+        currentStatus = (ProductEdition)NativeGetLastErrorCode();
+        trialDays = NativeGetMajorVersion();
+        gracePeriod = NativeGetMinorVersion();
     }
 
     public System.Int32

@@ -62,7 +62,7 @@ public static class LicenseTextBuilder
         headerParagraph.AddWholeSpan();
         headerParagraph.Span.Font = headerFont;
         headerParagraph.Span.FontSize = 18f;
-        headerParagraph.Span.Borders.SetStyle(BorderStyle.Single);
+        headerParagraph.Span.Borders.SetStyle(BorderStyle2.Single);
         headerParagraph.Align = CellAlignment.Center;
         headerParagraph.Text.Append(Resources.OrderHintHtmlWriter_ExportHtmlNew_HtmlHeader);
         htmlBuilder.Append(headerParagraph.Text)
@@ -166,7 +166,7 @@ public static class LicenseTextBuilder
         headerParagraph.AddWholeSpan();
         headerParagraph.Span.Font = headerFont;
         headerParagraph.Span.FontSize = 18f;
-        headerParagraph.Span.Borders.SetStyle(BorderStyle.Single);
+        headerParagraph.Span.Borders.SetStyle(BorderStyle2.Single);
         headerParagraph.Align = CellAlignment.Center;
         headerParagraph.Text.Append(Resources.HintLicenseSummaryHeader).Append(Environment.NewLine);
 
@@ -195,7 +195,7 @@ public static class LicenseTextBuilder
     /// be added to the license header.</param>
     /// <param name="culture">Used to localize text output.</param>
     /// <param name="brush">Used to highlight warnings.</param>
-    private static void WriteHintHelikos(LicenseDetails oh, DocumentBuilder htmlDocBuilder,
+    private static void WriteHintHelikos(LicenseRule oh, DocumentBuilder htmlDocBuilder,
         StringBuilder htmlBuilder, int bulletNumber,
         bool showBulletNumber, CultureInfo culture, ColorBrush brush)
     {
@@ -208,7 +208,7 @@ public static class LicenseTextBuilder
         {
             var headerParagraph = htmlDocBuilder.AddParagraph();
             headerParagraph.Align = CellAlignment.Left;
-            headerParagraph.Span.Borders.SetStyle(BorderStyle.Double);
+            headerParagraph.Span.Borders.SetStyle(BorderStyle2.Double);
             headerParagraph.Text.Append(Environment.NewLine);
             headerParagraph.Text.Append(String.Format(Resources.HintLicenseHelikosBullted,
                 bulletNumber)).Append(Environment.NewLine);
@@ -286,7 +286,7 @@ public static class LicenseTextBuilder
             AddTableLine(tableDetails,
                 htmlBuilder, currentRow++,
                 Resources.HintLicenseHeaderLimitingDemands,
-                oh.Resource.GetFLimitingText(culture));
+                oh.Resource.GetDetailDescriptionForCulture(culture));
         }
 
         if (oh.Resource.DetailStatus == JaldeVik.KeyStatus.Active)
@@ -361,7 +361,7 @@ public static class LicenseTextBuilder
     /// <param name="bulletNumber">Number of the exported license.</param>
     /// <param name="culture">Used to localize text output.</param>
     /// <param name="brush">Used to highlight warnings.</param>
-    private static void WriteHintPrinter(LicenseDetails oh,
+    private static void WriteHintPrinter(LicenseRule oh,
         DocumentBuilder htmlDocBuilder,
         StringBuilder htmlBuilder, int bulletNumber,
         CultureInfo culture, ColorBrush brush)
@@ -417,7 +417,7 @@ public static class LicenseTextBuilder
     /// <param name="bulletNumber">Number of the exported license.</param>
     /// <param name="culture">Used to localize text output.</param>
     /// <param name="brush">Used to highlight warnings.</param>
-    private static void WriteHintEoutput(LicenseDetails oh, DocumentBuilder htmlDocBuilder,
+    private static void WriteHintEoutput(LicenseRule oh, DocumentBuilder htmlDocBuilder,
         StringBuilder htmlBuilder, int bulletNumber,
         CultureInfo culture, ColorBrush brush)
     {
@@ -493,13 +493,13 @@ public static class LicenseTextBuilder
     /// <summary>
     /// Writes the header and the feature list of a license.
     /// </summary>
-    private static void WriteHintSummary(LicenseDetails oh, DocumentBuilder htmlDocBuilder,
+    private static void WriteHintSummary(LicenseRule oh, DocumentBuilder htmlDocBuilder,
         StringBuilder htmlBuilder, int bulletNumber,
         bool showBulletNumber, CultureInfo culture)
     {
         var headerParagraph = htmlDocBuilder.AddParagraph();
         headerParagraph.Align = CellAlignment.Left;
-        headerParagraph.Span.Borders.SetStyle(BorderStyle.Double);
+        headerParagraph.Span.Borders.SetStyle(BorderStyle2.Double);
         headerParagraph.Text.Append(Environment.NewLine);
         if (showBulletNumber)
         {

@@ -43,7 +43,7 @@ public class LicenseWarningNotifier
     /// <summary>
     /// Checks the first license for rental and connection warnings and shows them if necessary.
     /// </summary>
-    public void CheckLicenseWarnings(IEnumerable<LicenseDetails> orderHints)
+    public void CheckLicenseWarnings(IEnumerable<LicenseRule> orderHints)
     {
         var firstOh = orderHints.FirstOrDefault();
 

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using JaldeVik;
@@ -13,6 +12,7 @@ namespace MiviRa
     {
         Uninitialized,
         Initializing,
-        Initialized
+        Initialized,
+        Undefined = Uninitialized
     }
 }

@@ -7,17 +7,17 @@ using System.Linq;
 #nullable enable
 
 [JsonObject(MemberSerialization.OptIn)]
-[JsonConverter(typeof(RegisteredJsonConverter<LicenseBundle2>))]
+[JsonConverter(typeof(MappedConverter<LicenseBundle2>))]
 public class LicenseBundle2
 {
 	private string? _title;
 	private IEnumerable<ItemList>? _permissions;
-	private IEnumerable<LicenseDetails>? _rules;
+	private IEnumerable<LicenseRule>? _rules;
 
 	public LicenseBundle2() { }
 
 	[JsonConstructor]
-	public LicenseBundle2([JsonProperty("b")] IEnumerable<ItemList> permissions, [JsonProperty("c")] IEnumerable<LicenseDetails> rules)
+	public LicenseBundle2([JsonProperty("b")] IEnumerable<ItemList> permissions, [JsonProperty("c")] IEnumerable<LicenseRule> rules)
 	{
 		Permissions = permissions;
 		Rules = rules;
@@ -38,7 +38,7 @@ public class LicenseBundle2
 	}
 
 	[JsonProperty("c")]
-	public IEnumerable<LicenseDetails>? Rules
+	public IEnumerable<LicenseRule>? Rules
 	{
 		get => this._rules;
 		set => this._rules = value;
@@ -47,20 +47,20 @@ public class LicenseBundle2
 	public static void Serialize(LicenseBundle2 dto, JObject jobj)
 	{
 		jobj[nameof(dto.Title)] = dto.Title;
-		jobj[nameof(dto.Permissions)] = JsonMapper.ToJArray<ItemList>(dto.Permissions?.Cast<ItemList>().ToArray(), ItemList.ToJsonObject);
-		jobj[nameof(dto.Rules)] = JsonMapper.ToJArray<LicenseDetails>(dto.Rules?.Cast<LicenseDetails>().ToArray(), LicenseDetails.ToJson);
+		jobj[nameof(dto.Permissions)] = JsonMapper.ToJsonArray<ItemList>(dto.Permissions?.Cast<ItemList>().ToArray(), ItemList.ToJsonObject);
+		jobj[nameof(dto.Rules)] = JsonMapper.ToJsonArray<LicenseRule>(dto.Rules?.Cast<LicenseRule>().ToArray(), LicenseRule.ToJson);
 	}
 
 	public static LicenseBundle2 Deserialize(JObject jobj) => new LicenseBundle2(
 		JsonMapper.GetList<ItemList>(jobj, nameof(LicenseBundle2.Permissions), ItemList.FromJsonObject),
-		JsonMapper.GetList<LicenseDetails>(jobj, nameof(LicenseBundle2.Rules), LicenseDetails.FromJson)) {
-		Title = JsonMapper.GetValueAs<string?>(jobj, nameof(LicenseBundle2.Title))
+		JsonMapper.GetList<LicenseRule>(jobj, nameof(LicenseBundle2.Rules), LicenseRule.FromJson)) {
+		Title = JsonMapper.GetValue<string?>(jobj, nameof(LicenseBundle2.Title))
 	};
 
 	public static void Populate(LicenseBundle2 dto, JObject jobj)
 	{
-		dto.Title = JsonMapper.GetValueAs<string?>(jobj, nameof(dto.Title));
+		dto.Title = JsonMapper.GetValue<string?>(jobj, nameof(dto.Title));
 		dto.Permissions = JsonMapper.GetList<ItemList>(jobj, nameof(dto.Permissions), ItemList.FromJsonObject);
-		dto.Rules = JsonMapper.GetList<LicenseDetails>(jobj, nameof(dto.Rules), LicenseDetails.FromJson);
+		dto.Rules = JsonMapper.GetList<LicenseRule>(jobj, nameof(dto.Rules), LicenseRule.FromJson);
 	}
 }

@@ -39,7 +39,7 @@ public class LicenseStatusChecker
         }
     }
 
-    public static bool HasAvailableLicense(LicenseDetails info)
+    public static bool HasAvailableLicense(LicenseRule info)
     {
         var details = info.Resource;
         int count = info.Features.Count();
@@ -52,7 +52,7 @@ public class LicenseStatusChecker
     }
 
 
-    public static bool HasActiveLicense(LicenseDetails info)
+    public static bool HasActiveLicense(LicenseRule info)
     {
         var details = info.Resource;
         int count = info.Features.Count();

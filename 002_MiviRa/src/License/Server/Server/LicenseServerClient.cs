@@ -145,14 +145,14 @@ public class LicenseServerClient
         if (m_httpCode == HttpStatusCode.Unauthorized)
         {
             var res = SendWithRetry<TokenResponse>(HttpMethod.Post, "requests/login", new LoginModel { Passcode = Settings.Passcode });
-            if (!HttpStatusCodeExtensions.IsSuccess(LastStatusCode))
+            if (!HttpStatusCodeExtensions.IsSuccessStatusCode(LastStatusCode))
             {
                 throw new Exception("server passcode seems to be not set or no longer valid");
             }
             Settings.Token = res.Token;
             result = SendWithRetry<T>(method, url, body);
         }
-        else if (!HttpStatusCodeExtensions.IsSuccess(m_httpCode))
+        else if (!HttpStatusCodeExtensions.IsSuccessStatusCode(m_httpCode))
         {
             throw new Exception($"cannot execute command \"{url}\", no login token and no|wrong passcode attached. Http result code\"{m_httpCode.ToString()}\"");
         }

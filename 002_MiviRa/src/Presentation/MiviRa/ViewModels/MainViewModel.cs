@@ -574,10 +574,10 @@ namespace MiviRa
                                 this._LicenseWarningHandler.CheckLicenseWarnings(infoServer.Rules);
 
                                 IsOnline = true;
-                                AnyValidLicenses = infoServer.Rules.Any((LicenseDetails r) => { return r.Resource.IsFlagC; });
-                                AnyUserClients = infoServer.Rules.Any((LicenseDetails r) => { return (r.ResourceType == LicenseResourceType.User) && r.Features.Any(); }); // license depletion button purpose
-                                AnyDemoLicenses = infoServer.Rules.Any((LicenseDetails r) => { return r.Resource.IsDetailEnabled; });
-                                linAnyStatusUnknown = infoServer.Rules.Any((LicenseDetails r) => { return r.Resource.DetailStatus == KeyStatus.Unknown; });
+                                AnyValidLicenses = infoServer.Rules.Any((LicenseRule r) => { return r.Resource.IsFlagC; });
+                                AnyUserClients = infoServer.Rules.Any((LicenseRule r) => { return (r.ResourceType == LicenseResourceType.User) && r.Features.Any(); }); // license depletion button purpose
+                                AnyDemoLicenses = infoServer.Rules.Any((LicenseRule r) => { return r.Resource.IsDetailEnabled; });
+                                linAnyStatusUnknown = infoServer.Rules.Any((LicenseRule r) => { return r.Resource.DetailStatus == KeyStatus.Unknown; });
                             }
                             else
                             {
@@ -622,13 +622,13 @@ namespace MiviRa
             while (!_EvStopReport.Wait(ReportInterval));
         }
 
-        internal static string GetLicenseGroupKey(LicenseDetails li)
+        internal static string GetLicenseGroupKey(LicenseRule li)
         {
             var foo = li.Resource.DetailKeyType.ToString() + " - " + li.Resource.DetailText3;
             return foo;
         }
 
-        protected void ReportLicenseClients(IEnumerable<LicenseDetails> licenseResources)
+        protected void ReportLicenseClients(IEnumerable<LicenseRule> licenseResources)
         {
             var resourceTypesToShow = new LicenseResourceType[] { 
                 LicenseResourceType.User,
@@ -784,7 +784,7 @@ namespace MiviRa
         }
 
 
-        protected void ReportLicenseStatistics(IEnumerable<LicenseDetails> licenseResources)
+        protected void ReportLicenseStatistics(IEnumerable<LicenseRule> licenseResources)
         {
             var usersResource = licenseResources
                 .Where((li) => li.Resource.IsFlagC)
@@ -826,7 +826,7 @@ namespace MiviRa
 
         }
     
-        protected void ReportLicenseWarning(IEnumerable<LicenseDetails> licenseResources)
+        protected void ReportLicenseWarning(IEnumerable<LicenseRule> licenseResources)
         {
             var licenseInformation = licenseResources.FirstOrDefault()?.Resource;
 
@@ -884,7 +884,7 @@ namespace MiviRa
             LicenseInformationLevel = ActivationState.Informational;
         }
 
-        protected void ReportGracePeriodWarning(IEnumerable<LicenseDetails> licenseResources)
+        protected void ReportGracePeriodWarning(IEnumerable<LicenseRule> licenseResources)
         {
 
             var printersResource = licenseResources
@@ -905,7 +905,7 @@ namespace MiviRa
             FuncGracePeriodInfo = warningGracePeriodFunc;
         }
 
-        protected void SetShowLicensesButtonsIfDepleted(IEnumerable<LicenseDetails> licenseResources)
+        protected void SetShowLicensesButtonsIfDepleted(IEnumerable<LicenseRule> licenseResources)
         {
             var linUsersResource = licenseResources != null ? licenseResources.FirstOrDefault((lr) => (lr.ResourceType == LicenseResourceType.User)) : null;
             ShowBuyUsersLicense = 
@@ -929,7 +929,7 @@ namespace MiviRa
         }
 
 
-        protected void ShowLicenseErrorMessage(IEnumerable<LicenseDetails> licenseResources)
+        protected void ShowLicenseErrorMessage(IEnumerable<LicenseRule> licenseResources)
         {
             string linCauseText = "";
             var linLicInfo = licenseResources.FirstOrDefault()?.Resource;
@@ -973,7 +973,7 @@ namespace MiviRa
         }
 
         
-        protected void ShowActivationDialog(IEnumerable<LicenseDetails> licenseResources)
+        protected void ShowActivationDialog(IEnumerable<LicenseRule> licenseResources)
         {
             var linLicInfo = licenseResources.FirstOrDefault()?.Resource;
             if(linLicInfo != null)
@@ -1009,7 +1009,7 @@ namespace MiviRa
             }
         }
 
-        protected void InitializeProductConfiguration(IEnumerable<LicenseDetails> licenseResources)
+        protected void InitializeProductConfiguration(IEnumerable<LicenseRule> licenseResources)
         {
             if(_IsDisposed)
             {

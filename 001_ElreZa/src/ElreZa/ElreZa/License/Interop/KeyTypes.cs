@@ -3,6 +3,7 @@ namespace JaldeVik
     public enum KeyStatus
     {
         Unknown = 0,
+        Unlicensed = Unknown,
         Failed = 1,
         Trial = 2,
         Active = 3,
