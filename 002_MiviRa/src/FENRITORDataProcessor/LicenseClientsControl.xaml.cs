@@ -15,13 +15,13 @@ namespace MiviRa
 
         public static readonly DependencyProperty LicenseClientGroupsProperty = DependencyProperty.Register(
             "LicenseClientGroups",
-            typeof(LicenseClientGroupViewModel[]),
+            typeof(System.Collections.Generic.IEnumerable<LicenseClientGroupViewModel>),
             typeof(LicenseClientsControl)
         );
 
-        public LicenseClientGroupViewModel[] LicenseClientGroups
+        public System.Collections.Generic.IEnumerable<LicenseClientGroupViewModel> LicenseClientGroups
         {
-            get { return (LicenseClientGroupViewModel[])GetValue(LicenseClientGroupsProperty); }
+            get { return (System.Collections.Generic.IEnumerable<LicenseClientGroupViewModel>)GetValue(LicenseClientGroupsProperty); }
             set { SetValue(LicenseClientGroupsProperty, value); }
         }
 

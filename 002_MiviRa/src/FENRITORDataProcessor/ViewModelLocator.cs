@@ -16,11 +16,11 @@ namespace MiviRa
 
             if (ViewModelBase.IsInDesignModeStatic)
             {
-                SimpleIoc.Default.Register<ILicenseSession, StubLicenseServiceManager>();
+                SimpleIoc.Default.Register<ILicenseServiceManager, StubLicenseServiceManager>();
             }
             else
             {
-                SimpleIoc.Default.Register<ILicenseSession, LicenseServiceManager>();
+                SimpleIoc.Default.Register<ILicenseServiceManager, LicenseServiceManager>();
             }
 
             SimpleIoc.Default.Register<MainViewModel>();

@@ -371,7 +371,7 @@ namespace MiviRa
 			this.ShowIsPermanent =
 				(this.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.Printer &&
 				this.ParentViewModel.ParentViewModel.IsAutoCheckInLicense) ||
-				(this.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.Undetermined &&
+				(this.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.User &&
 				this.UsageType == EntryPolicyKind.Exclusive);
 
 			this.ShowIsDisabled =
@@ -388,11 +388,11 @@ namespace MiviRa
 			this.IsDisabled = licenseUsage.IsDisabled;
 			this.TimeLastUsed = licenseUsage.ExpiresAt;
 			this.IsReservedLicense = (
-				ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.Undetermined && licenseUsage.IsPermanent);
+				ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.User && licenseUsage.IsPermanent);
 
 			var licenseClientsToShow =
 				(
-					this.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.Undetermined
+					this.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.User
 					? 1
 					: int.MaxValue
 				);

@@ -135,7 +135,7 @@ namespace MiviRa
 		{
 			return
 				(
-					this.ParentViewModel.ResourceType != LicenseResourceType.Undetermined
+					this.ParentViewModel.ResourceType != LicenseResourceType.User
 					? string.Compare(vm.LicenseResourceUnitUrl ?? "", lu.Tag ?? "", ignoreCase: true)
 					: vm.Index.CompareTo(lu.Weight)
 				);
@@ -145,7 +145,7 @@ namespace MiviRa
 		{
 			return
 				(
-					this.ParentViewModel.ResourceType != LicenseResourceType.Undetermined
+					this.ParentViewModel.ResourceType != LicenseResourceType.User
 					? true
 					: vm.UsageType == lu.Mode
 				);

@@ -24,7 +24,7 @@ namespace MiviRa
 			get;
 		}
 
-		public IUnitSummary LicenseLock
+		public LicenseRecord4 LicenseLock
 		{
 			get;
 		}
@@ -97,7 +97,7 @@ namespace MiviRa
 
 		#region Constructors
 
-		public LicenseClientViewModel(MainViewModel mainViewModel, LicenseClientInstanceViewModel parentViewModel, IUnitSummary licenseLock)
+		public LicenseClientViewModel(MainViewModel mainViewModel, LicenseClientInstanceViewModel parentViewModel, LicenseRecord4 licenseLock)
 		{
 			this.MainViewModel = mainViewModel;
 			this.ParentViewModel = parentViewModel;
@@ -111,30 +111,30 @@ namespace MiviRa
 
 		#region Methods
 
-		public void Update(IUnitSummary licenseLock)
+		public void Update(LicenseRecord4 licenseLock)
 		{
 			this.ShowForceCheckIn =
 				LicenseChecker.IsLicenseValid &&
-				LicenseChecker.IsVersionSupported(licenseLock.SummaryScope.Version) &&
-				ParentViewModel.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.Undetermined &&
+				LicenseChecker.IsVersionSupported(licenseLock.Path.ToString()) &&
+				ParentViewModel.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.User &&
 				ParentViewModel.UsageType == EntryPolicyKind.Exclusive &&
 				!ParentViewModel.IsPermanent &&
 				ParentViewModel.ParentViewModel.ParentViewModel.TolerancePeriod == TimeSpan.Zero;
 
 			this.CanShowDetails =
 				LicenseChecker.IsLicenseValid &&
-				ParentViewModel.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.Undetermined &&
+				ParentViewModel.ParentViewModel.ParentViewModel.ResourceType == LicenseResourceType.User &&
 				ParentViewModel.UsageType == EntryPolicyKind.Exclusive;
 		}
 
-		public static string GetClientNameOfLicenseLock(IUnitSummary licenseLock)
+		public static string GetClientNameOfLicenseLock(LicenseRecord4 licenseLock)
 		{
 			var sb = new System.Text.StringBuilder();
-			sb.Append(!string.IsNullOrEmpty(licenseLock.SummaryTerms.UserName) ? licenseLock.SummaryTerms.UserName : Properties.Resources.Unknown);
+			sb.Append(!string.IsNullOrEmpty(licenseLock.Address.Edition) ? licenseLock.Address.Edition : Properties.Resources.Unknown);
 
-			if (!string.IsNullOrEmpty(licenseLock.SummaryTerms.UserDomain))
+			if (!string.IsNullOrEmpty(licenseLock.Address.Name))
 			{
-				sb.Append(" - ").Append(licenseLock.SummaryTerms.UserDomain);
+				sb.Append(" - ").Append(licenseLock.Address.Name);
 			}
 
 			return sb.ToString();
@@ -143,7 +143,7 @@ namespace MiviRa
 		[System.Diagnostics.Conditional("DEBUG")]
 		public void TraceDump()
 		{
-			System.Diagnostics.Trace.WriteLine($"{this.GetType().Name} ID:{this.ID} LockID:{this.LicenseLock.SummaryId} ClientName:'{this.ClientName}'");
+			System.Diagnostics.Trace.WriteLine($"{this.GetType().Name} ID:{this.ID} LockID:{this.LicenseLock.Name} ClientName:'{this.ClientName}'");
 		}
 
 		#endregion Methods

@@ -386,7 +386,7 @@ namespace MiviRa
         {
             try
             {
-                var controllerSettings = new SettingsStore(Owner.Configuration).LoadSettings(Owner.Configuration.Key);
+                var controllerSettings = new SettingsStore(Owner.Configuration).LoadSettings(Owner.Configuration.SettingsFilePath);
 
                 var clientConnectionCache = new LicenseServerClient(Owner.ClientConnectionCache);
                 var licenseProviders = clientConnectionCache.GetFeatureList(false, false, false);
@@ -468,7 +468,7 @@ namespace MiviRa
             try
             {
                 var controllerConfiguration = new SettingsStore(Owner.Configuration);
-                controllerConfiguration.SaveSettings(Owner.Configuration.Key, this);
+                controllerConfiguration.SaveSettings(Owner.Configuration.SettingsFilePath, this);
 
                 var clientConnectionCache = new LicenseServerClient(Owner.ClientConnectionCache);
                 clientConnectionCache.SetLicenseServerSettings(this);

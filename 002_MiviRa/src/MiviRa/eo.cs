@@ -4,7 +4,7 @@ using System.ServiceProcess;
 using System.Windows;
 using Resources = MiviRa.Properties.Resources;
 
-public class LicenseServiceManager : ILicenseSession, IDisposable
+public class LicenseServiceManager : ILicenseServiceManager, IDisposable
 {
     private bool handleAcquired;
 
@@ -160,4 +160,11 @@ public class LicenseServiceManager : ILicenseSession, IDisposable
     {
         serviceController.Dispose();
     }
+
+    ServiceControllerStatus ILicenseServiceManager.ServiceStatus => ServiceStatus2;
+    SessionMode ILicenseServiceManager.SessionLicense => ServiceState;
+    Func<string> ILicenseServiceManager.GetSessionKey => StatusText;
+    bool ILicenseServiceManager.IsSessionValid => HandleAcquired;
+    string ILicenseServiceManager.SessionId => StatusMessage;
+    void ILicenseServiceManager.RefreshViewStatus() => RefreshStatus();
 }

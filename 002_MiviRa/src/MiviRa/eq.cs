@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 
-public class StubLicenseServiceManager : ILicenseSession, IDisposable
+public class StubLicenseServiceManager : ILicenseServiceManager, IDisposable
 {
     private ServiceControllerStatus currentStatus;
 
@@ -99,6 +99,13 @@ public class StubLicenseServiceManager : ILicenseSession, IDisposable
     public virtual void Dispose()
     {
     }
+
+    ServiceControllerStatus ILicenseServiceManager.ServiceStatus => CurrentStatus;
+    SessionMode ILicenseServiceManager.SessionLicense => CurrentState;
+    Func<string> ILicenseServiceManager.GetSessionKey => StatusText;
+    bool ILicenseServiceManager.IsSessionValid => IsSimulated;
+    string ILicenseServiceManager.SessionId => StatusMessage;
+    void ILicenseServiceManager.RefreshViewStatus() => RefreshStatus();
 
     private void SimulateStart()
     {

@@ -54,5 +54,14 @@ namespace MiviRa
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// Converts a bool value into IfTrue or IfFalse.
+        /// </summary>
+        public object Convert(object value, Type targetType,
+            object parameter, CultureInfo culture)
+        {
+            return value is bool flag && flag ? IfTrue : IfFalse;
+        }
+
     }
 }

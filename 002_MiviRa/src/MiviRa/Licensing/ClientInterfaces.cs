@@ -8,7 +8,7 @@ public interface IStringResolver
 	string GetString(string key);
 }
 
-public interface ILicenseSession : IDisposable
+public interface ILicenseServiceManager : IDisposable
 {
 	ServiceControllerStatus ServiceStatus { get; }
 	SessionMode SessionLicense { get; }
@@ -19,7 +19,7 @@ public interface ILicenseSession : IDisposable
 	void Refresh();
 	bool TryStart();
 	bool TryStop();
-	void Reset();
+	void RefreshViewStatus();
 }
 
 public interface ILicenseDocument : IDisposable

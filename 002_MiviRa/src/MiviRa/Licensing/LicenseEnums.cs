@@ -194,6 +194,7 @@ public enum EntryPolicyKind
 	PolicyNone = 0,
 	PolicyLimited = 1,
 	PolicyFull = 2,
+	Exclusive = PolicyLimited,
 }
 
 public enum ProductCode

@@ -380,6 +380,182 @@ public class Resources
 
     public static string STR_52680 => ResourceManager.GetString(StringTable.Get(52680), resourceCulture);
 
+    public static string Administration_ServicesViewModel_LabelClientTolerancePeriod => ResourceManager.GetString("Administration_ServicesViewModel_LabelClientTolerancePeriod", resourceCulture);
+
+    public static string CanStopServiceInUse => ResourceManager.GetString("CanStopServiceInUse", resourceCulture);
+
+    public static string GenerationLimited => ResourceManager.GetString("GenerationLimited", resourceCulture);
+
+    public static string HintButtonEOutputDetails => ResourceManager.GetString("HintButtonEOutputDetails", resourceCulture);
+
+    public static string HintButtonSheetBeginHelikos => ResourceManager.GetString("HintButtonSheetBeginHelikos", resourceCulture);
+
+    public static string HintButtonSheetEndEOutput => ResourceManager.GetString("HintButtonSheetEndEOutput", resourceCulture);
+
+    public static string HintButtonSheetEndHelikos => ResourceManager.GetString("HintButtonSheetEndHelikos", resourceCulture);
+
+    public static string HintButtonSheetEndPrinter => ResourceManager.GetString("HintButtonSheetEndPrinter", resourceCulture);
+
+    public static string HintButtonSheetEndRental => ResourceManager.GetString("HintButtonSheetEndRental", resourceCulture);
+
+    public static string HintButtonSheetEndUser => ResourceManager.GetString("HintButtonSheetEndUser", resourceCulture);
+
+    public static string HintLicenseEOutputUnit => ResourceManager.GetString("HintLicenseEOutputUnit", resourceCulture);
+
+    public static string HintLicenseHeaderEOutputStatus => ResourceManager.GetString("HintLicenseHeaderEOutputStatus", resourceCulture);
+
+    public static string HintLicenseHeaderGenerationLimited => ResourceManager.GetString("HintLicenseHeaderGenerationLimited", resourceCulture);
+
+    public static string HintLicenseHeaderKeyEdition => ResourceManager.GetString("HintLicenseHeaderKeyEdition", resourceCulture);
+
+    public static string HintLicenseHeaderKeySN => ResourceManager.GetString("HintLicenseHeaderKeySN", resourceCulture);
+
+    public static string HintLicenseHeaderLimitingDemands => ResourceManager.GetString("HintLicenseHeaderLimitingDemands", resourceCulture);
+
+    public static string HintLicenseHeaderLimitingSWKey => ResourceManager.GetString("HintLicenseHeaderLimitingSWKey", resourceCulture);
+
+    public static string HintLicenseHeaderMaintenanceValid => ResourceManager.GetString("HintLicenseHeaderMaintenanceValid", resourceCulture);
+
+    public static string HintLicenseHeaderPrinterLicenses => ResourceManager.GetString("HintLicenseHeaderPrinterLicenses", resourceCulture);
+
+    public static string HintLicenseHeaderPrinterStatus => ResourceManager.GetString("HintLicenseHeaderPrinterStatus", resourceCulture);
+
+    public static string HintLicenseHeaderSheetprinterVersionNeeded => ResourceManager.GetString("HintLicenseHeaderSheetprinterVersionNeeded", resourceCulture);
+
+    public static string HintLicenseHelikosBullted => ResourceManager.GetString("HintLicenseHelikosBullted", resourceCulture);
+
+    public static string HintLicenseServerProtectionKey => ResourceManager.GetString("HintLicenseServerProtectionKey", resourceCulture);
+
+    public static string HintLicenseSummaryHeader => ResourceManager.GetString("HintLicenseSummaryHeader", resourceCulture);
+
+    public static string HintNotAvailable => ResourceManager.GetString("HintNotAvailable", resourceCulture);
+
+    public static string HintReplacementTags => ResourceManager.GetString("HintReplacementTags", resourceCulture);
+
+    public static string HtmlFileExtension => ResourceManager.GetString("HtmlFileExtension", resourceCulture);
+
+    public static string Language_ar => ResourceManager.GetString("Language_ar", resourceCulture);
+
+    public static string Language_cs => ResourceManager.GetString("Language_cs", resourceCulture);
+
+    public static string Language_da => ResourceManager.GetString("Language_da", resourceCulture);
+
+    public static string Language_de => ResourceManager.GetString("Language_de", resourceCulture);
+
+    public static string Language_en => ResourceManager.GetString("Language_en", resourceCulture);
+
+    public static string Language_es => ResourceManager.GetString("Language_es", resourceCulture);
+
+    public static string Language_et => ResourceManager.GetString("Language_et", resourceCulture);
+
+    public static string Language_fi => ResourceManager.GetString("Language_fi", resourceCulture);
+
+    public static string Language_fr => ResourceManager.GetString("Language_fr", resourceCulture);
+
+    public static string Language_he => ResourceManager.GetString("Language_he", resourceCulture);
+
+    public static string Language_hu => ResourceManager.GetString("Language_hu", resourceCulture);
+
+    public static string Language_it => ResourceManager.GetString("Language_it", resourceCulture);
+
+    public static string Language_ja => ResourceManager.GetString("Language_ja", resourceCulture);
+
+    public static string Language_ko => ResourceManager.GetString("Language_ko", resourceCulture);
+
+    public static string Language_lv => ResourceManager.GetString("Language_lv", resourceCulture);
+
+    public static string Language_nb => ResourceManager.GetString("Language_nb", resourceCulture);
+
+    public static string Language_nl => ResourceManager.GetString("Language_nl", resourceCulture);
+
+    public static string Language_pl => ResourceManager.GetString("Language_pl", resourceCulture);
+
+    public static string Language_pt => ResourceManager.GetString("Language_pt", resourceCulture);
+
+    public static string Language_ro => ResourceManager.GetString("Language_ro", resourceCulture);
+
+    public static string Language_ru => ResourceManager.GetString("Language_ru", resourceCulture);
+
+    public static string Language_sv => ResourceManager.GetString("Language_sv", resourceCulture);
+
+    public static string Language_tr => ResourceManager.GetString("Language_tr", resourceCulture);
+
+    public static string Language_zhCHS => ResourceManager.GetString("Language_zhCHS", resourceCulture);
+
+    public static string Language_zhCHT => ResourceManager.GetString("Language_zhCHT", resourceCulture);
+
+    public static string LicenseNoValidLicenses => ResourceManager.GetString("LicenseNoValidLicenses", resourceCulture);
+
+    public static string License_DaysLeft => ResourceManager.GetString("License_DaysLeft", resourceCulture);
+
+    public static string License_LicenseHasExpired => ResourceManager.GetString("License_LicenseHasExpired", resourceCulture);
+
+    public static string OrderHintHtmlWriter_ExportHtmlNew_HtmlHeader => ResourceManager.GetString("OrderHintHtmlWriter_ExportHtmlNew_HtmlHeader", resourceCulture);
+
+    public static string OrderHintHtmlWriter_ExportHtmlNew_HtmlMid => ResourceManager.GetString("OrderHintHtmlWriter_ExportHtmlNew_HtmlMid", resourceCulture);
+
+    public static string OrderHintHtmlWriter_WriteHintEoutput_SubscribedeOutputLicenses => ResourceManager.GetString("OrderHintHtmlWriter_WriteHintEoutput_SubscribedeOutputLicenses", resourceCulture);
+
+    public static string OrderHintHtmlWriter_WriteHintHelikos_MachineLicenses => ResourceManager.GetString("OrderHintHtmlWriter_WriteHintHelikos_MachineLicenses", resourceCulture);
+
+    public static string OrderHintHtmlWriter_WriteHintUser_IncludingCount => ResourceManager.GetString("OrderHintHtmlWriter_WriteHintUser_IncludingCount", resourceCulture);
+
+    public static string PermUnattendedNotPossible => ResourceManager.GetString("PermUnattendedNotPossible", resourceCulture);
+
+    public static string RepeatedPrinters => ResourceManager.GetString("RepeatedPrinters", resourceCulture);
+
+    public static string RepeatedUsers => ResourceManager.GetString("RepeatedUsers", resourceCulture);
+
+    public static string RequestForceCheckInFailed => ResourceManager.GetString("RequestForceCheckInFailed", resourceCulture);
+
+    public static string RequestForceCheckInFailedNotAnAdmin => ResourceManager.GetString("RequestForceCheckInFailedNotAnAdmin", resourceCulture);
+
+    public static string RequestForceCheckInInclMachineQst => ResourceManager.GetString("RequestForceCheckInInclMachineQst", resourceCulture);
+
+    public static string RequestForceCheckInPrinterQst => ResourceManager.GetString("RequestForceCheckInPrinterQst", resourceCulture);
+
+    public static string RequestForceCheckInUserQst => ResourceManager.GetString("RequestForceCheckInUserQst", resourceCulture);
+
+    public static string RequestSetPermanentAllowQst => ResourceManager.GetString("RequestSetPermanentAllowQst", resourceCulture);
+
+    public static string RequestSetPermanentDenyQst => ResourceManager.GetString("RequestSetPermanentDenyQst", resourceCulture);
+
+    public static string RequestSetronousStatusChangedFailed => ResourceManager.GetString("RequestSetronousStatusChangedFailed", resourceCulture);
+
+    public static string Role => ResourceManager.GetString("Role", resourceCulture);
+
+    public static string StopSerivceWarning => ResourceManager.GetString("StopSerivceWarning", resourceCulture);
+
+    public static string Unknown => ResourceManager.GetString("Unknown", resourceCulture);
+
+    public static string UpgradableKey => ResourceManager.GetString("UpgradableKey", resourceCulture);
+
+    public static string UxMsgIndefinitePeriodWarning => ResourceManager.GetString("UxMsgIndefinitePeriodWarning", resourceCulture);
+
+    public static string UxMsgServerRestartNeeded => ResourceManager.GetString("UxMsgServerRestartNeeded", resourceCulture);
+
+    public static string WindowTitle => ResourceManager.GetString("WindowTitle", resourceCulture);
+
+    public static string WindowTitleNSP => ResourceManager.GetString("WindowTitleNSP", resourceCulture);
+
+    public static string _no_license => ResourceManager.GetString("_no_license", resourceCulture);
+
+    public static string epf => ResourceManager.GetString("epf", resourceCulture);
+
+    public static string ete => ResourceManager.GetString("ete", resourceCulture);
+
+    public static string eth => ResourceManager.GetString("eth", resourceCulture);
+
+    public static string eti => ResourceManager.GetString("eti", resourceCulture);
+
+    public static string etl => ResourceManager.GetString("etl", resourceCulture);
+
+    public static string etp => ResourceManager.GetString("etp", resourceCulture);
+
+    public static string etu => ResourceManager.GetString("etu", resourceCulture);
+
+    public static string euk => ResourceManager.GetString("euk", resourceCulture);
+
     internal Resources()
     {
     }

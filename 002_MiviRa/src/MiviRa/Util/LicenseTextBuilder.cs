@@ -199,7 +199,7 @@ public static class LicenseTextBuilder
         StringBuilder htmlBuilder, int bulletNumber,
         bool showBulletNumber, CultureInfo culture, ColorBrush brush)
     {
-        if (oh.ResourceType != LicenseResourceType.Helikos)
+        if (oh.ResourceType != LicenseResourceType.User)
         {
             return;
         }
@@ -520,11 +520,11 @@ public static class LicenseTextBuilder
 
         int currentRow = 0;
         foreach (CacheItem res in oh.Features.OrderBy(r =>
-                     r.Items.First().SummaryTerms.Lkey + " " + r.Items.First().SummaryTerms.LiDescription))
+                     r.Items.First().Address.Name + " " + r.Items.First().Address.Version))
         {
             AddResourceLine(tableFeatures, htmlBuilder, currentRow++,
-                res.Items.First().SummaryTerms.Lkey,
-                res.Items.First().SummaryTerms.LiDescription);
+                res.Items.First().Address.Name,
+                res.Items.First().Address.Version);
         }
     }
 

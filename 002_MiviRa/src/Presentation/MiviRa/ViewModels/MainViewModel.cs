@@ -47,7 +47,7 @@ namespace MiviRa
 
             ClientConnectionCache = new LicenseClientSettings(Configuration, new SettingsStore(Configuration));
 
-            _ServiceController = SimpleIoc.Default.GetInstance<ILicenseSession>(); // Will trigger the ServiceControler creation
+            _ServiceController = SimpleIoc.Default.GetInstance<ILicenseServiceManager>(); // Will trigger the ServiceControler creation
 
             _LicenseWarningHandler = new LicenseWarningNotifier(Logger);
 
@@ -476,7 +476,7 @@ namespace MiviRa
             LogState.LogStructured(Logger, 1099000110);
         }
 
-        ILicenseSession _ServiceController;
+        ILicenseServiceManager _ServiceController;
         protected void SetServiceTimer()
         {
             _TimerService = new DispatcherTimer();
@@ -764,7 +764,7 @@ namespace MiviRa
                         bool linSuccess = false;
                         try 
                         { 
-                            var linLicenseLockId = liClient.LicenseClients.First().LicenseLock.LicenseLockId;
+                            var linLicenseLockId = liClient.LicenseClients.First().LicenseLock.Name;
                             var linIsPermanent = !liClient.IsPermanent;
                             linRequester.SetLicenseFlag(linLicenseLockId, linIsPermanent);
 
@@ -817,7 +817,7 @@ namespace MiviRa
                 NumLicensesTotalPrinters = printersResource.ExtraQuotaLevels.Sum();
 
                 var licensingType = LicenseStatusExtensions.GetGraceStatus(printersResource);
-                ShowGracePeriodInfo = licensingType > LicensingType.Standard;
+                ShowGracePeriodInfo = licensingType > ActivationState.Activated;
             }
 
             NumLicensesShowPrinters = reportPrinters;
