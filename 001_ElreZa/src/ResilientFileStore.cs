@@ -180,3 +180,18 @@ public static class DirectoryAttributeSetter
 		}
 	}
 }
+
+/// <summary>
+/// Writes a value into a section of an INI file, creating the file when it is missing
+/// </summary>
+public static class IniFileReader
+{
+	public static void WriteValue(string path, string section, string key, object value)
+	{
+		var parser = new IniParser.FileIniDataParser();
+		var data = File.Exists(path) ? parser.ReadFile(path) : new IniParser.Model.IniData();
+		data.Sections.AddSection(section);
+		data[section][key] = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+		parser.WriteFile(path, data);
+	}
+}

@@ -59,3 +59,16 @@ public class ServiceSettings
 	private static ServiceSettings _instance = null;
 	private static readonly Object _syncRoot = new Object();
 }
+
+/// <summary>
+/// Licence mode of the service, as the native library reports it (JaldeVik.dll f1); Default when it reports none.
+/// </summary>
+public enum LicenseState
+{
+	Default = 0,
+	Restricted = 1,
+	KeyFile = 2,
+	KeyHasp = 3,
+	Standard = 4,
+	KeyUMSS = 6,
+}

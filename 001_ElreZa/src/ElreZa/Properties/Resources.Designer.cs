@@ -93,5 +93,13 @@ namespace ElreZa.Properties
 				return ResourceManager.GetString(ResourceStrings.GetString(6705), resourceCulture);
 			}
 		}
+
+		internal static string VersionAssimption
+		{
+			get
+			{
+				return ResourceManager.GetString("VersionAssimption", resourceCulture);
+			}
+		}
 	}
 }

@@ -244,7 +244,7 @@ public class LicenseManager : IDisposable
                     }
                     break;
                 case 2:
-                    obj.Code = this.ProductRules.GetProductRules(-1).GetRule(10);
+                    obj.Code = this.ProductRules.GetProductRules(-1).ScaleIntB(10);
                     obj.Flags = 0;
                     obj.SelectedResource = -1;
                     obj.Resources[0] = 1;

@@ -401,3 +401,24 @@ public class LicenseHandle : LicenseBase, IDisposable
 		return CheckKey(_objectPointer, key, text);
 	}
 }
+
+/// <summary>
+/// Feature of the licence handle (the monitor calls it LicenseFeature).
+/// </summary>
+public enum KeyRecord
+{
+}
+
+/// <summary>
+/// State of a feature of the licence handle (the monitor calls it FeatureState).
+/// </summary>
+public enum KeyInfo
+{
+}
+
+/// <summary>
+/// Kind of a feature limit of the licence handle (the monitor calls it FeatureLimitType).
+/// </summary>
+public enum KeyOptions
+{
+}

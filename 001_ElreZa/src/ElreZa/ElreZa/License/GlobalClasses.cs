@@ -427,6 +427,10 @@ public enum ErrorCode2
     Code246 = 246,
     Code247 = 247,
     Code248 = 248,
+    RemoteAccess = Code1,
+    NetworkAccess = Code2,
+    Verification = Code3,
+    Revocation = Code4,
 }
 
 internal struct LicenseRange

@@ -155,7 +155,7 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
 
     public LicenseInteropClient() => this.handle = LicenseInteropClient.NativeCreate();
 
-    public void Dispose() => LicenseInteropClient.NativeDestroy(this.handle);
+    public override void Dispose() => LicenseInteropClient.NativeDestroy(this.handle);
 
     public static bool RuntimeAvailable => LicenseInteropClient.NativeIsInitialized();
 
@@ -168,7 +168,7 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
 
     public bool CheckActivated() => LicenseInteropClient.NativeCheckActivated(this.handle);
 
-    public KeyStatus GetKeyStatus() => this.ToEnumOrDefault(LicenseInteropClient.NativeGetKeyStatus(this.handle), KeyStatus.Unknown);
+    public override KeyStatus GetKeyStatus() => this.ToEnumOrDefault(LicenseInteropClient.NativeGetKeyStatus(this.handle), KeyStatus.Unknown);
 
     public string GetLicenseName() => Marshal.PtrToStringUni(LicenseInteropClient.NativeGetLicenseName(this.handle));
 
@@ -186,15 +186,15 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
 
     public int GetStatusFlags() => LicenseInteropClient.NativeGetStatusFlags(this.handle);
 
-    public string GetProductName() => Marshal.PtrToStringUni(LicenseInteropClient.NativeGetProductName(this.handle));
+    public override string GetProductName() => Marshal.PtrToStringUni(LicenseInteropClient.NativeGetProductName(this.handle));
 
     public string GetProductVersion() => Marshal.PtrToStringUni(LicenseInteropClient.NativeGetProductVersion(this.handle));
 
-    public KeyType GetKeyType() => this.ToEnumOrDefault(LicenseInteropClient.NativeGetKeyType(this.handle), KeyType.KeyUnknown);
+    public override KeyType GetKeyType() => this.ToEnumOrDefault(LicenseInteropClient.NativeGetKeyType(this.handle), KeyType.KeyUnknown);
 
     public string GetKeyDescription() => Marshal.PtrToStringUni(LicenseInteropClient.NativeGetKeyDescription(this.handle));
 
-    public bool IsTrial() => LicenseInteropClient.NativeIsTrial(this.handle);
+    public override bool IsTrial() => LicenseInteropClient.NativeIsTrial(this.handle);
 
     public bool IsValid() => LicenseInteropClient.NativeIsValid(this.handle);
 
@@ -210,7 +210,7 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
 
     public int GetCounter() => LicenseInteropClient.NativeGetCounter(this.handle);
 
-    public int GetLevel() => LicenseInteropClient.NativeGetLevel(this.handle);
+    public override int GetLevel() => LicenseInteropClient.NativeGetLevel(this.handle);
 
     public string GetServerAddress() => Marshal.PtrToStringUni(LicenseInteropClient.NativeGetServerAddress(this.handle));
 
@@ -220,7 +220,7 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
 
     public void ResetLicense() => LicenseInteropClient.NativeResetLicense(this.handle);
 
-    public int GetRevision() => LicenseInteropClient.NativeGetRevision(this.handle);
+    public override int GetRevision() => LicenseInteropClient.NativeGetRevision(this.handle);
 
     public short GetShortCode() => LicenseInteropClient.NativeGetShortCode(this.handle);
 
@@ -229,6 +229,56 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
     public static bool TryDeactivate(string name, string key, int code) => LicenseInteropClient.NativeTryDeactivate(name, key, code);
 
     #endregion public methods
+
+    #region LicenseClientBase
+
+    public override void Initialize(string path, string name, string prefix, bool enabled, int level, short option1, short option2, short option3, short option4, int size, int count, bool append, IntPtr context) => this.Configure(path, name, prefix, enabled, level, option1, option2, option3, option4, size, count, append, context);
+
+    public override bool CheckLicense(bool force) => this.ApplyFlag(force);
+
+    public override bool IsActivated() => this.CheckActivated();
+
+    public override string GetLicenseKey() => this.GetLicenseName();
+
+    public override string GetOwner() => this.GetLicenseOwner();
+
+    public override int GetQuota() => this.GetMaxUsers();
+
+    public override int GetErrorCode() => this.GetUsedCount();
+
+    public override int GetEdition() => this.GetFreeCount();
+
+    public override int GetSelectedResource() => this.GetExpiryDays();
+
+    public override int GetResource(int index) => this.GetOption(index);
+
+    public override int GetFlags() => this.GetStatusFlags();
+
+    public override string GetContactEmail() => this.GetProductVersion();
+
+    public override string GetStatusMessage() => this.GetKeyDescription();
+
+    public override bool IsOffline() => this.IsConnected();
+
+    public override int GetTier() => this.GetRemainingTime();
+
+    public override int GetPriority() => this.GetTimeoutSeconds();
+
+    public override bool IsLocked() => this.IsLockedState();
+
+    public override int GetLimit() => this.GetLimitCount();
+
+    public override int GetSequence() => this.GetCounter();
+
+    public override string GetCustomer() => this.GetServerAddress();
+
+    public override void SetProhibit(bool prohibit) => this.ApplyEnabledState(prohibit);
+
+    public override int GetCode() => this.GetShortCode();
+
+    public override void RefreshDevice() => this.ResetLicense();
+
+    #endregion LicenseClientBase
 
     #region Environment functions
 
@@ -264,4 +314,70 @@ public class LicenseInteropClient : LicenseClientBase, IDisposable
     private T ToEnumOrDefault<T>(int value, T fallback) => Enum.IsDefined(typeof(T), value) ? (T)Enum.ToObject(typeof(T), value) : fallback;
 
     private delegate IntPtr HandleFactory();
+}
+
+/// <summary>
+/// The dongle client as LicenseManager uses it; LicenseInteropClient implements it over JaldeVik.dll.
+/// </summary>
+public abstract class LicenseClientBase : IDisposable
+{
+    public abstract void Initialize(string path, string name, string prefix, bool enabled, int level, short option1, short option2, short option3, short option4, int size, int count, bool append, IntPtr context);
+
+    public abstract bool CheckLicense(bool force);
+
+    public abstract bool IsActivated();
+
+    public abstract KeyStatus GetKeyStatus();
+
+    public abstract string GetLicenseKey();
+
+    public abstract string GetOwner();
+
+    public abstract int GetQuota();
+
+    public abstract int GetErrorCode();
+
+    public abstract int GetEdition();
+
+    public abstract int GetSelectedResource();
+
+    public abstract int GetResource(int index);
+
+    public abstract int GetFlags();
+
+    public abstract string GetProductName();
+
+    public abstract string GetContactEmail();
+
+    public abstract KeyType GetKeyType();
+
+    public abstract string GetStatusMessage();
+
+    public abstract bool IsTrial();
+
+    public abstract bool IsOffline();
+
+    public abstract int GetTier();
+
+    public abstract int GetPriority();
+
+    public abstract bool IsLocked();
+
+    public abstract int GetLimit();
+
+    public abstract int GetSequence();
+
+    public abstract int GetLevel();
+
+    public abstract string GetCustomer();
+
+    public abstract void SetProhibit(bool prohibit);
+
+    public abstract int GetCode();
+
+    public abstract void RefreshDevice();
+
+    public abstract int GetRevision();
+
+    public abstract void Dispose();
 }
