@@ -61,7 +61,7 @@ public class ServiceSettings
 }
 
 /// <summary>
-/// Licence mode of the service, as the native library reports it (JaldeVik.dll f1); Default when it reports none.
+/// License mode of the service, as the native library reports it (JaldeVik.dll f1); Default when it reports none.
 /// </summary>
 public enum LicenseState
 {

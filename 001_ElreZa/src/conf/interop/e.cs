@@ -403,21 +403,21 @@ public class LicenseHandle : LicenseBase, IDisposable
 }
 
 /// <summary>
-/// Feature of the licence handle (the monitor calls it LicenseFeature).
+/// Feature of the license handle (the monitor calls it LicenseFeature).
 /// </summary>
 public enum KeyRecord
 {
 }
 
 /// <summary>
-/// State of a feature of the licence handle (the monitor calls it FeatureState).
+/// State of a feature of the license handle (the monitor calls it FeatureState).
 /// </summary>
 public enum KeyInfo
 {
 }
 
 /// <summary>
-/// Kind of a feature limit of the licence handle (the monitor calls it FeatureLimitType).
+/// Kind of a feature limit of the license handle (the monitor calls it FeatureLimitType).
 /// </summary>
 public enum KeyOptions
 {
