@@ -401,3 +401,24 @@ public class LicenseHandle : LicenseBase, IDisposable
 		return CheckKey(_objectPointer, key, text);
 	}
 }
+
+/// <summary>
+/// Feature of the license handle (the monitor calls it LicenseFeature).
+/// </summary>
+public enum KeyRecord
+{
+}
+
+/// <summary>
+/// State of a feature of the license handle (the monitor calls it FeatureState).
+/// </summary>
+public enum KeyInfo
+{
+}
+
+/// <summary>
+/// Kind of a feature limit of the license handle (the monitor calls it FeatureLimitType).
+/// </summary>
+public enum KeyOptions
+{
+}
