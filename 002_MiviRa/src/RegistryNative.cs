@@ -5,8 +5,8 @@ public static class RegistryNative
     internal static readonly nuint HkeyLocalMachine = new System.UIntPtr(0x80000002u);
     internal static readonly nuint HkeyCurrentUser = new System.UIntPtr(0x80000001u);
 
-    public static readonly LicenseHandle LocalMachine = new LicenseHandle(HkeyLocalMachine, true, false);
-    public static readonly LicenseHandle CurrentUser = new LicenseHandle(HkeyCurrentUser, true, false);
+    public static readonly RegistryKeyHandle LocalMachine = new RegistryKeyHandle(HkeyLocalMachine, true, false);
+    public static readonly RegistryKeyHandle CurrentUser = new RegistryKeyHandle(HkeyCurrentUser, true, false);
     internal static int KeyEnumerateSubKeys = 8;
     internal static int KeyRead = 131097;
     internal static int KeyWrite = 131078;

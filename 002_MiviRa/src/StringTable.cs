@@ -302,7 +302,7 @@ public static class StringTable
         { 44096, "STR_44096" },
         { 44189, "\\row" },
         { 44199, "STR_44199" },
-        { 44216, "\\par" },
+        { 44216, "\\pard\\par" },
         { 44239, "\\clvertalb" },
         { 44244, "STR_44244" },
         { 44266, "\\cellx" },

@@ -35,7 +35,7 @@ public static class LicenseChecker
     {
         get
         {
-            var edition = LicenseState.Instance.CurrentStatus;
+            var edition = MonitorLicenseState.Instance.CurrentStatus;
             return edition == ProductEdition.Professional
                 || edition == ProductEdition.Enterprise
                 || edition == ProductEdition.Unlimited;

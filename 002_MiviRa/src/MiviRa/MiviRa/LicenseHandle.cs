@@ -3,16 +3,16 @@ using System.IO;
 using System.Security;
 using System.Runtime.InteropServices;
 
-public sealed class LicenseHandle:
+public sealed class RegistryKeyHandle:
     IDisposable
 {
-    public LicenseHandle
+    public RegistryKeyHandle
     OpenSubKey(System.String name, System.Boolean writable)
     {
         UIntPtr subKey;
         if (RegistryNative.RegOpenKeyEx(Handle, name, 0, (writable ? RegistryNative.KeyWrite : RegistryNative.KeyRead), out subKey) != 0)
             return null;
-        return new LicenseHandle(subKey, false, writable);
+        return new RegistryKeyHandle(subKey, false, writable);
     }
     public System.Object
     GetValue(System.String name)
@@ -85,7 +85,7 @@ public sealed class LicenseHandle:
         Handle = UIntPtr.Zero;
     }
     internal
-    LicenseHandle(
+    RegistryKeyHandle(
         UIntPtr handle,
         System.Boolean ownsHandle,
         System.Boolean isWritable)

@@ -322,9 +322,9 @@ public class NativeLicenseSession:
     private readonly System.IntPtr session;
 }
 
-public class LicenseState
+public class MonitorLicenseState
 {
-    public static LicenseState
+    public static MonitorLicenseState
     Instance
     {
         get
@@ -332,33 +332,21 @@ public class LicenseState
             lock (syncRoot)
             {
                 if (instance == null)
-                    instance = new LicenseState();
+                    instance = new MonitorLicenseState();
             }
             return instance;
         }
     }
-    private static LicenseState instance = null;
-
-    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f1@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    private static extern System.Int32 NativeGetLastErrorCode();
-
-    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f2@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    private static extern System.Int32 NativeGetMajorVersion();
-
-    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f3@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    private static extern System.Int32 NativeGetMinorVersion();
-
-    [DllImport("JaldeVik.dll", EntryPoint = "__ent_f4@0", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    private static extern System.Int32 NativeGetBuildNumber();
+    private static MonitorLicenseState instance = null;
     private static readonly System.Object syncRoot = new System.Object();
 
     private
-    LicenseState()
+    MonitorLicenseState()
     {
-        licenseId = NativeGetBuildNumber();
-        currentStatus = (ProductEdition)NativeGetLastErrorCode();
-        trialDays = NativeGetMajorVersion();
-        gracePeriod = NativeGetMinorVersion();
+        licenseId = LicenseInteropClient.BuildNumber;
+        currentStatus = (ProductEdition)LicenseInteropClient.LastErrorCode;
+        trialDays = LicenseInteropClient.MajorVersion;
+        gracePeriod = LicenseInteropClient.MinorVersion;
     }
 
     public System.Int32

@@ -54,6 +54,7 @@ public class ElementBase
     private readonly bool allowDecorations;
     private readonly bool allowTable;
     private List<LayoutNode> children = new List<LayoutNode>();
+    private CellStyle parentRange;
 
     public ElementBase(bool allowParagraph, bool allowTable)
         : this(allowParagraph, false, false, false, allowTable)
@@ -71,7 +72,7 @@ public class ElementBase
     public List<LayoutNode> Children => children;
 
     /// <summary>Character format the blocks take where they set none of their own (the table calls it Style).</summary>
-    public CellStyle ParentRange { get; set; }
+    public CellStyle ParentRange { get => parentRange ??= new CellStyle(-1, -1, 0); set => parentRange = value; }
     public CellStyle Style { get => ParentRange; set => ParentRange = value; }
 
     /// <summary>A cell merged into another shows that one's blocks.</summary>
@@ -103,10 +104,7 @@ public class ElementBase
         var text = new StringBuilder();
         foreach (var child in children)
         {
-            if (ParentRange != null && child.Range != null)
-            {
-                child.Range.MergeWith(ParentRange);
-            }
+            child.Range?.MergeWith(ParentRange);
             text.AppendLine(child.Render());
         }
         return text.ToString();
