@@ -94,6 +94,23 @@ public class MonitorRulesTests
     }
 
     [Fact]
+    public void StatusMessageGivesTheGraceDaysOrTheTimeUntilCompliant()
+    {
+        var culture = System.Globalization.CultureInfo.InvariantCulture;
+        var rule = PrinterRule(GracePeriodState.Active);
+        rule.ExpiryDay = (int)TimeSpan.FromDays(2.6).TotalSeconds;
+        Assert.Equal("Printer overuse: 3 days of grace left", rule.GetStatusMessage(culture, false));
+
+        rule.ResourceType = LicenseResourceType.EOutput;
+        rule.GracePeriod = GracePeriodState.Extended;
+        rule.Flags = (int)new TimeSpan(1, 2, 3, 4).TotalSeconds;
+        Assert.Equal("Compliant again in 01:02:03:04", rule.GetStatusMessage(culture, true));
+
+        rule.GracePeriod = GracePeriodState.Expired;
+        Assert.Equal("The grace period has expired", rule.GetStatusMessage(culture, false));
+    }
+
+    [Fact]
     public void ResourcePortsComeFromTheKeyPerResourceAndUsersHaveNone()
     {
         var rule = PrinterRule(GracePeriodState.Pending);
