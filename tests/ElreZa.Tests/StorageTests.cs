@@ -121,15 +121,15 @@ public class StorageTests : IDisposable
         database.WriteLogEntry(new MutableLogEntry { Timestamp = now.AddHours(-1), Level = LogLevel.Debug, EventId = 2, Message = "debug" });
         database.WriteLogEntry(new MutableLogEntry { Timestamp = now.AddMinutes(-1), Level = LogLevel.Error, EventId = 3, Message = new string('x', 600) });
 
-        var recent = database.ReadLogEntries(now.AddDays(-1), LogLevel.Information).ToList();
+        var recent = database.ReadLogs(now.AddDays(-1), LogLevel.Information).ToList();
 
         var entry = Assert.Single(recent);
         Assert.Equal((3, LogLevel.Error, 500), (entry.EventId, entry.Level, entry.Message.Length));
         Assert.Equal(now.AddMinutes(-1), entry.Timestamp);
 
-        database.PruneLogEntries(now.AddDays(-1));
+        database.RemoveOlderThan(now.AddDays(-1));
 
-        Assert.Equal(new[] { 2, 3 }, database.ReadLogEntries(DateTime.MinValue, LogLevel.Trace).Select(e => e.EventId));
+        Assert.Equal(new[] { 2, 3 }, database.ReadLogs(DateTime.MinValue, LogLevel.Trace).Select(e => e.EventId));
     }
 
     [Fact]

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Logging;
@@ -65,6 +67,50 @@ public static class LogHelper
     /// Reloj de los registros
     /// </summary>
     public static IExpirable Instance { get; set; }
+
+    /// <summary>
+    /// Clave del formato del mensaje entre los valores de un registro (la de Microsoft.Extensions.Logging)
+    /// </summary>
+    public const string OriginalFormatKey = "{OriginalFormat}";
+
+    /// <summary>
+    /// Mensaje con formato: sus valores por posición y, al final, el formato
+    /// </summary>
+    public class FormattedMessage : IReadOnlyList<KeyValuePair<string, object>>
+    {
+        private readonly string format;
+        private readonly object[] values;
+
+        public FormattedMessage(string format, object[] values)
+        {
+            this.format = format;
+            this.values = values ?? Array.Empty<object>();
+        }
+
+        public int Count => values.Length + 1;
+
+        public KeyValuePair<string, object> this[int index] => index < values.Length
+            ? new KeyValuePair<string, object>(index.ToString(), values[index])
+            : new KeyValuePair<string, object>(OriginalFormatKey, format);
+
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                yield return this[i];
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        public override string ToString()
+        {
+            return string.Format(format, values);
+        }
+    }
 
     /// <summary>
     /// Ámbito que marca una operación del servidor
@@ -183,7 +229,6 @@ public static class LogHelper
         {
             return;
         }
-        var text = string.Format(format, args ?? Array.Empty<object>());
-        logger.Log(level, eventId, text, null, (state, error) => state);
+        logger.Log(level, eventId, new FormattedMessage(format, args), null, (state, error) => state.ToString());
     }
 }

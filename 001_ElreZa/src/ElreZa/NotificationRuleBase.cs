@@ -12,6 +12,9 @@ using Newtonsoft.Json;
 public interface LicenseInfo
 {
 	string Name { get; }
+	string Code { get; }
+	string Title { get; }
+	string Path { get; }
 	bool IsMatch(LogLevel eventType, int eventId, DateTime timestamp, DateTime cutoff);
 	void Notify(LogLevel eventType, int eventId, string logMessage);
 }
@@ -54,6 +57,10 @@ public abstract class NotificationRuleBase : LicenseInfo
 		get { return conditions; }
 		set { conditions = value; }
 	}
+
+	string LicenseInfo.Code => RuleType;
+
+	string LicenseInfo.Path => Name;
 
 	public bool IsMatch(LogLevel eventType, int eventId, DateTime timestamp, DateTime cutoff)
 	{

@@ -65,17 +65,17 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
     public const string LogFileHeader = "#### ElreZa LOG FILE";
 
     readonly LoggerSettings options;
-    readonly ILicenseExpiry hostInfo;
+    readonly IExpirable clock;
     string fileName;
     protected readonly Task WriterTask;
-    protected readonly BlockingCollection<ScopedLogger.LogEntry> messageQueue = new();
-    protected readonly Dictionary<int, List<ScopedLogger.LogEntry>> pendingMessages = new();
+    protected readonly BlockingCollection<LogWriter.LogEntry> messageQueue = new();
+    protected readonly Dictionary<int, List<LogWriter.LogEntry>> pendingMessages = new();
     protected FileStream CurrentStream;
 
 
-    public FileLoggerProvider(LoggerSettings options, ILicenseExpiry hostInfo) {
+    public FileLoggerProvider(LoggerSettings options, IExpirable clock) {
         this.options = options;
-        this.hostInfo = hostInfo;
+        this.clock = clock;
 
         ResolvedFilePath = options.FilePath;
         if (!Path.IsPathRooted(ResolvedFilePath)) {
@@ -87,7 +87,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
 
     public LoggerSettings Settings => options;
 
-    public ILicenseExpiry HostInfo => hostInfo;
+    public IExpirable Clock => clock;
 
     protected string ResolvedFilePath {
         get => fileName;
@@ -95,7 +95,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
     }
 
     public ILogger CreateLogger(string categoryName) {
-        return new ScopedLogger(this, categoryName);
+        return new LogWriter(this, categoryName);
     }
 
 
@@ -111,7 +111,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
         CurrentStream = null;
     }
 
-    internal void Enqueue(ScopedLogger.LogEntry item) {
+    internal void Write(LogWriter.LogEntry item) {
         if (!messageQueue.IsAddingCompleted) {
             try {
                 messageQueue.Add(item);
@@ -127,12 +127,12 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
         }
     }
 
-    protected void WriteEntry(ScopedLogger.LogEntry item) {
+    protected void WriteEntry(LogWriter.LogEntry item) {
         try {
             if (item.ScopeId != 0 && Settings.EnableSplitting) {
                 var id = Math.Abs(item.ScopeId);
                 if (!pendingMessages.TryGetValue(id, out var list)) {
-                    pendingMessages[id] = list = new List<ScopedLogger.LogEntry>();
+                    pendingMessages[id] = list = new List<LogWriter.LogEntry>();
                 }
                 if (item.ScopeId > 0) {
                     list.Add(item);
@@ -155,7 +155,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
             var exists = Directory.Exists(path);
             if (!exists) {
                 Directory.CreateDirectory(path);
-                DirectoryHelper.SetPermissions(new DirectoryInfo(path));
+                DirectoryAttributeSetter.Apply(new DirectoryInfo(path));
             }
 
             if (CurrentStream != null) {
@@ -171,7 +171,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
                     using var w = new StreamWriter(f);
                     w.WriteLine(LogFileHeader);
                 }
-                FileHelper.SetPermissions(new FileInfo(filename));
+                FileAttributeSetter.Apply(new FileInfo(filename));
             }
 
             CurrentStream = new FileStream(filename, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
@@ -249,7 +249,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
         }
     }
 
-    protected void WriteMessage(ScopedLogger.LogEntry item) {
+    protected void WriteMessage(LogWriter.LogEntry item) {
         var ok = string.IsNullOrEmpty(item.Message);
         if (!ok) {
             if (ShouldWrite(item)) {
@@ -262,11 +262,11 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
         }
     }
 
-    protected bool ShouldWrite(ScopedLogger.LogEntry item) {
+    protected bool ShouldWrite(LogWriter.LogEntry item) {
         var filter = options.FilterEnabled;
         if (filter) {
             var id = item.ScopeId;
-            if (id >= 0 && !item.IsSystemCategory) {
+            if (id >= 0 && !item.IsServerCategory) {
                 return false;
             }
         }
@@ -282,17 +282,17 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
         ProcessQueue();
     }
 
-    private bool FollowsLog0(ScopedLogger.LogEntry o) {
+    private bool FollowsLog0(LogWriter.LogEntry o) {
         var rr = o.Level;
         if (rr >= LogLevel.Information) {
-            if (o.IsSystemCategory) {
+            if (o.IsServerCategory) {
                 return true;
             }
         }
 
         return options.IncludedEventIds.Contains(o.EventId);
     }
-    private bool FollowsLog0RequestId(ScopedLogger.LogEntry o) {
+    private bool FollowsLog0RequestId(LogWriter.LogEntry o) {
         return options.IncludedEventIds.Contains(o.EventId);
     }
 

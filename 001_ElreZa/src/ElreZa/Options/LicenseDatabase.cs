@@ -23,9 +23,9 @@ public abstract class ConfigStore
 	public abstract void TryAdd (string type, string attribute, string key, string value);
 	public abstract void Delete (string type, string attribute);
 	public abstract void Delete (string type);
-	public abstract IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel);
+	public abstract IEnumerable<ITimestamped> ReadLogs (DateTime afterTimestamp, LogLevel minLogLevel);
 	public abstract void WriteLogEntry (ITimestamped log);
-	public abstract void PruneLogEntries (DateTime beforeTimestamp);
+	public abstract void RemoveOlderThan (DateTime beforeTimestamp);
 }
 
 public class LicenseDatabase : ConfigStore
@@ -232,7 +232,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel)
+	public override IEnumerable<ITimestamped> ReadLogs (DateTime afterTimestamp, LogLevel minLogLevel)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000410, DateFormatter.Format (afterTimestamp), minLogLevel.ToString ());
@@ -277,7 +277,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override void PruneLogEntries (DateTime beforeTimestamp)
+	public override void RemoveOlderThan (DateTime beforeTimestamp)
 	{
 		LogHelper.Write (this.Logger, 1010000450, DateFormatter.Format (beforeTimestamp));
 

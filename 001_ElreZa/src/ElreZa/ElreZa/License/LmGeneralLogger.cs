@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 
 public class LogWriter : ILogger
 {
+    [ThreadStatic]
     private static List<object> _scopes;
     private static int _scopeCounter = 1;
     private static int _currentScopeId;
