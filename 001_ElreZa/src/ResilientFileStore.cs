@@ -182,10 +182,13 @@ public static class DirectoryAttributeSetter
 }
 
 /// <summary>
-/// Writes a value into a section of an INI file, creating the file when it is missing
+/// Writes a value into a section of an INI file, creating the file when it is missing;
+/// reads and writes the keys without section of a file in a folder
 /// </summary>
 public static class IniFileReader
 {
+	private static readonly object syncRoot = new object();
+
 	public static void WriteValue(string path, string section, string key, object value)
 	{
 		var parser = new IniParser.FileIniDataParser();
@@ -193,5 +196,27 @@ public static class IniFileReader
 		data.Sections.AddSection(section);
 		data[section][key] = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 		parser.WriteFile(path, data);
+	}
+
+	public static string ReadIni(string folder, string file, string key, string defaultValue)
+	{
+		string path = Path.Combine(folder, file);
+		lock (syncRoot)
+		{
+			return File.Exists(path) ? new IniParser.FileIniDataParser().ReadFile(path).Global[key] ?? defaultValue : defaultValue;
+		}
+	}
+
+	public static void WriteIni(string folder, string file, string key, string value)
+	{
+		string path = Path.Combine(folder, file);
+		lock (syncRoot)
+		{
+			Directory.CreateDirectory(folder);
+			var parser = new IniParser.FileIniDataParser();
+			var data = File.Exists(path) ? parser.ReadFile(path) : new IniParser.Model.IniData();
+			data.Global[key] = value;
+			parser.WriteFile(path, data);
+		}
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using IxteNix;
 using PellaRix;
@@ -33,6 +34,11 @@ public class TempFileLoggerProvider : ILoggerProvider, IDisposable
 
     internal void Log<TState>(Microsoft.Extensions.Logging.LogLevel logLevel, Microsoft.Extensions.Logging.EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
     { 
+        if (exclude.Contains(eventId.Id))
+        {
+            return;
+        }
+        WriteAndOpenTempLog(logLevel, eventId, formatter(state, exception));
     }
 
     protected  void WriteAndOpenTempLog(Microsoft.Extensions.Logging.LogLevel logLevel, Microsoft.Extensions.Logging.EventId eventId, string message)
@@ -275,6 +281,27 @@ public class EventLogLoggerProvider : ILoggerProvider, IDisposable
 
     public void Dispose()
     {}
+
+    internal void Log<TState>(LogLevel logLevel, Microsoft.Extensions.Logging.EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
+    {
+        if (!s_eventIds.TryGetValue(eventId.Id, out EventDefinition eventData))
+        {
+            return;
+        }
+        if (eventData.MinimumLevel.HasValue && logLevel < eventData.MinimumLevel.Value)
+        {
+            return;
+        }
+        object[] values = (state as IEnumerable<KeyValuePair<string, object>>)?.Where(value => value.Key != LogHelper.OriginalFormatKey).Select(value => value.Value).ToArray() ?? Array.Empty<object>();
+        if (eventData.Filter != null && !eventData.Filter(values))
+        {
+            return;
+        }
+        if (ShouldLog(eventId, eventData, values))
+        {
+            WriteEventLogEntry(logLevel, eventId, formatter(state, exception), eventData, values);
+        }
+    }
 
     protected void WriteEventLogEntry(LogLevel logLevel, Microsoft.Extensions.Logging.EventId eventId, string message, EventDefinition eventData, object[] values)
     {

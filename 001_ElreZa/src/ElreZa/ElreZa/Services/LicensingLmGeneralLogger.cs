@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Extensions.Logging;
 
 public class ConsoleLogger : ILogger
@@ -75,6 +77,16 @@ public partial class ScopedLogger : ILogger
     {
         return logLevel >= LogLevel.Information;
     }
+
+    public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+    {
+        if (!IsEnabled(logLevel))
+        {
+            return;
+        }
+        string messageFormat = (state as IEnumerable<KeyValuePair<string, object>>)?.FirstOrDefault(value => value.Key == LogHelper.OriginalFormatKey).Value as string;
+        Provider.WriteLog(Provider.Context.CurrentTime, logLevel, eventId, new OptionalString(messageFormat), formatter(state, exception));
+    }
 }
 
 public partial class EventLogger : ILogger
@@ -95,5 +107,36 @@ public partial class EventLogger : ILogger
     public bool IsEnabled(LogLevel logLevel)
     {
         return logLevel >= LogLevel.Information;
+    }
+
+    public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+    {
+        if (!IsEnabled(logLevel))
+        {
+            return;
+        }
+        Provider.Config.WriteLogEntry(new MutableLogEntry
+        {
+            Timestamp = Provider.Sink.CurrentTime,
+            Level = logLevel,
+            EventId = eventId.Id,
+            Message = formatter(state, exception)
+        });
+    }
+}
+
+/// <summary>
+/// Scope of the loggers that keep no scopes
+/// </summary>
+public class NullScope : IDisposable
+{
+    public static readonly NullScope instance = new NullScope();
+
+    private NullScope()
+    {
+    }
+
+    public void Dispose()
+    {
     }
 }
