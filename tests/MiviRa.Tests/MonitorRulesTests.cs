@@ -97,17 +97,20 @@ public class MonitorRulesTests
     public void StatusMessageGivesTheGraceDaysOrTheTimeUntilCompliant()
     {
         var culture = System.Globalization.CultureInfo.InvariantCulture;
+        string Text(string key, params object[] args) => string.Format(LocalizedText.GetLocalized(culture, key), args);
+
         var rule = PrinterRule(GracePeriodState.Active);
         rule.ExpiryDay = (int)TimeSpan.FromDays(2.6).TotalSeconds;
-        Assert.Equal("Printer overuse: 3 days of grace left", rule.GetStatusMessage(culture, false));
+        Assert.Equal(Text(LocalizationStrings.PrinterGracePeriodDays, "3"), rule.GetStatusMessage(culture, false));
 
         rule.ResourceType = LicenseResourceType.EOutput;
         rule.GracePeriod = GracePeriodState.Extended;
         rule.Flags = (int)new TimeSpan(1, 2, 3, 4).TotalSeconds;
-        Assert.Equal("Compliant again in 01:02:03:04", rule.GetStatusMessage(culture, true));
+        Assert.Equal(Text(LocalizationStrings.ResourceExpiringShort, "01:02:03:04"), rule.GetStatusMessage(culture, true));
 
         rule.GracePeriod = GracePeriodState.Expired;
-        Assert.Equal("The grace period has expired", rule.GetStatusMessage(culture, false));
+        Assert.Equal(Text(LocalizationStrings.ResourceExpiredLong), rule.GetStatusMessage(culture, false));
+        Assert.Contains("3", Text(LocalizationStrings.PrinterGracePeriodDays, "3"));
     }
 
     [Fact]
