@@ -177,6 +177,14 @@ public class MonitorRulesTests
     }
 
     [Fact]
+    public void WithoutALicensedEditionClientsGetNoForceCheckIn()
+    {
+        // JaldeVik.dll is the stand-in (stubs/JaldeVik): it reports no key
+        Assert.False(LicenseChecker.IsLicenseValid);
+        Assert.False(LicenseChecker.IsVersionSupported("2025.1"));
+    }
+
+    [Fact]
     public void ControllerSettingsRoundTripThroughTheSettingsFile()
     {
         var path = Path.Combine(Path.GetTempPath(), "miviRa-settings-" + Guid.NewGuid() + ".ini");
