@@ -211,7 +211,7 @@ public class ClientLockSession : ILicenseSession
         LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020000890, this.GetState(false));
         using (this.Host.Locks.ReadLock())
         {
-            return new JsonModel25() { Key = this.Title, CheckedOutCount = this.TotalCount, MaxCount = this.AvailableCount, Kind = this.Mode, CheckedOutAt = this.CreatedAt, ExpiresAt = this.ExpiresAt, LockCount = locks.Count, Owner = this.Description, Items = locks.Values.Select(b => summary ? b.Snapshot() : (FeatureEntry)new LicenseInfo3() { Code = b.SessionId }), IsActive = this.IsActive, IsOveruse = this.IsTrial };
+            return new JsonModel25() { LicenseID = this.Title, Vendor = this.TotalCount, Version = this.AvailableCount, Type = this.Mode, Activation = this.CreatedAt, Deadline = this.ExpiresAt, Duration = locks.Count, Sign = this.Description, Base = locks.Values.Select(b => summary ? b.Snapshot() : (FeatureEntry)new LicenseInfo3() { Code = b.SessionId }), ServerDynamic = this.IsActive, IsT1 = this.IsTrial };
         }
     }
 
@@ -300,7 +300,7 @@ public class ClientLockSession : ILicenseSession
         {
             if (lock2 == null && this.Owner.ResourceKind == LicenseResourceType.Printer)
             {
-                lock2 = this.locks.Values.FirstOrDefault((LicenseSession2 b) => ProductInfo.IsSameProduct(b.Product, request.Owner, ignoreCase: true));
+                lock2 = this.locks.Values.FirstOrDefault((LicenseSession2 b) => ProductInfo.IsSameProduct(b.Product, request.Owner, any_version: true));
                 if (lock2 != null)
                 {
                     LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020002160, lock2.GetLogState());
@@ -374,7 +374,7 @@ public class ClientLockSession : ILicenseSession
 
         using (this.Host.Locks.WriteLock())
         {
-            DateTime now = this.Owner.Host.Clock.Now;
+            DateTime now = this.Owner.Host.Clock.CurrentTime;
             bool num = request.IsEnabled && !this.IsActive && (this.Host.Configuration.ClientTolerancePeriod != TimeSpan.Zero || this.Owner.ResourceKind == LicenseResourceType.Printer) && this.Host.Configuration.IsExplicitCheckInEnabled;
             if (serverContext.IsPeriodic && (num || this.locks.Count == 1) && serverContext.HasCapacityOn(now))
             {
@@ -433,7 +433,7 @@ public class ClientLockSession : ILicenseSession
         };
         using (this.Host.Locks.WriteLock())
         {
-            DateTime now = this.serverContext.Host.Clock.Now;
+            DateTime now = this.serverContext.Host.Clock.CurrentTime;
             if (this.serverContext.IsPeriodic && onlyReservedFloatingLicense && this.serverContext.HasCapacityOn(now))
             {
                 throw new ConfigurationLicenseException("利用超過猶予可能最終期限を超過しています。");
@@ -467,9 +467,9 @@ public class ClientLockSession : ILicenseSession
     public virtual void Apply(JsonModel24 request)
     {
         LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020001970, this.GetState(), (object)request);
-        if (!this.locks.TryGetValue(request.SessionId, out var value))
+        if (!this.locks.TryGetValue(request.Settings, out var value))
         {
-            throw new ForcedCheckInException("変更対象のライセンスが見つかりませんでした。 {\"インスタンス識別子\": \"" + request.SessionId + "\"}");
+            throw new ForcedCheckInException("変更対象のライセンスが見つかりませんでした。 {\"インスタンス識別子\": \"" + request.Settings + "\"}");
         }
 
         value.OnRenewed(request);
@@ -508,7 +508,7 @@ public class ClientLockSession : ILicenseSession
                 this.CleanupExpired();
             }
 
-            if (serverContext.SupportsOffline && this.Host.Configuration.IsInactiveUserReleaseEnabled && this.Users.Where((AddressRule a) => a.Mode == LicenseStatus.Floating).All((AddressRule a) => LicenseVersionCheck.IsVersionSupported(a.Tailoring.Version)))
+            if (serverContext.SupportsOffline && this.Host.Configuration.IsInactiveUserReleaseEnabled && this.Users.Where((AddressRule a) => a.Mode == LicenseStatus.Floating).All((AddressRule a) => LicenseVersionCheck.IsVersionSupported(a.Tailoring.Version.ToString())))
             {
                 this.ReleaseInactiveUser();
             }
@@ -620,12 +620,12 @@ public class ClientLockSession : ILicenseSession
     /// <param name="name">処理識別子。</param>
     /// <param name="value">動作識別子。</param>
     /// <param name="license">ライセンス情報。</param>
-    /// <exception cref="InvalidStateException"></exception>
+    /// <exception cref="ValidationLicenseException"></exception>
     protected virtual void SetProperty(string name, string value, AddressRule license)
     {
         if (name != "Returnable")
         {
-            throw new InvalidStateException("プロパティ設定処理要求 '" + name + "' に未対応です。");
+            throw new ValidationLicenseException("プロパティ設定処理要求 '" + name + "' に未対応です。");
         }
 
         ApplyBoolean(name, value, license);
@@ -637,23 +637,23 @@ public class ClientLockSession : ILicenseSession
     /// <param name="name">処理識別子。</param>
     /// <param name="value">動作識別子。</param>
     /// <param name="license">ライセンス情報。</param>
-    /// <exception cref="InvalidStateException"></exception>
+    /// <exception cref="ValidationLicenseException"></exception>
     protected virtual void ApplyBoolean(string name, string value, AddressRule license)
     {
         bool result;
         if (!bool.TryParse(value, out result))
         {
-            throw new InvalidStateException($"指定された値 {value} は、プロパティ '{name}' の設定イベントインターフェースに対する引数として対応する引数ではありませんでした。");
+            throw new ValidationLicenseException($"指定された値 {value} は、プロパティ '{name}' の設定イベントインターフェースに対する引数として対応する引数ではありませんでした。");
         }
 
-        if (this.Owner.ResourceKind == LicenseResourceType.Medium && Mode != LicenseMode.Single)
+        if (this.Owner.ResourceKind == LicenseResourceType.User && Mode != LicenseMode.Single)
         {
             LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020002140, Title, AvailableCount, Mode);
-            throw new InvalidStateException($"ロック単位 {Title} （集計キー{AvailableCount}）は、既に別のロックブロックにより追加済みです。この追加要求は処理できません。 ロックブロックID={Mode}");
+            throw new ValidationLicenseException($"ロック単位 {Title} （集計キー{AvailableCount}）は、既に別のロックブロックにより追加済みです。この追加要求は処理できません。 ロックブロックID={Mode}");
         }
 
         IsActive = result;
-        if (this.Owner.ResourceKind == LicenseResourceType.Medium)
+        if (this.Owner.ResourceKind == LicenseResourceType.User)
         {
             LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020002070, Array.Empty<object>());
             if (IsActive)
@@ -701,7 +701,7 @@ public class ClientLockSession : ILicenseSession
     /// </summary>
     protected virtual void CleanupAbandoned()
     {
-        DateTime now = this.Owner.Host.Clock.Now;
+        DateTime now = this.Owner.Host.Clock.CurrentTime;
         if (!this.IsActive && now - this.ExpiresAt > this.Host.Configuration.AbandonedLicenseCleanupPeriod)
         {
             LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020001070, now, this.ExpiresAt);
@@ -739,7 +739,7 @@ public class ClientLockSession : ILicenseSession
     /// </summary>
     protected virtual void CleanupExpired()
     {
-        DateTime now = this.Owner.Host.Clock.Now;
+        DateTime now = this.Owner.Host.Clock.CurrentTime;
         if (!this.IsActive && now - this.ExpiresAt > this.serverContext.CheckInterval)
         {
             LogHelper.Trace(this.Owner.Host.Logger, (EventId)1020001990, now, this.ExpiresAt);
@@ -779,7 +779,7 @@ public class ClientLockSession : ILicenseSession
     {
         if (this.IsIdle())
         {
-            DateTime now = this.Owner.Host.Clock.Now;
+            DateTime now = this.Owner.Host.Clock.CurrentTime;
             TimeSpan inactiveUserThreshold = this.Owner.Host.Configuration.InactiveUserThreshold;
             TimeSpan inactiveUserThreshold2 = this.Tailoring.GetInactiveUserThreshold(this.ProductRules.ScaleSpanE(inactiveUserThreshold));
             if (now > this.LastActivity + inactiveUserThreshold2)
@@ -835,4 +835,23 @@ public class ClientLockSession : ILicenseSession
         string arg = string.Format("{0}:{1}, ", TotalCount, AvailableCount);
         return name + string.Format("{0}ロック:{1}, ロック数:{2}", arg, Mode, locks.Count);
     }
+}
+
+/// <summary>
+/// The client key of a check-out request: the host of the client, then its user (host\user)
+/// </summary>
+public class DelimitedText
+{
+    public const char Delimiter = '\\';
+
+    public DelimitedText(string text)
+    {
+        int index = text.IndexOf(Delimiter);
+        Header = index < 0 ? text : text.Substring(0, index);
+    }
+
+    /// <summary>
+    /// The host of the client.
+    /// </summary>
+    public string Header { get; }
 }

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Logging;
 
 public partial class LeaseRegistry : ILeaseRegistry {
 	private Dictionary<string , LicenseEvent> entries;
+	private readonly ILogger logger;
 
 		#region License server
 	/// <summary>
@@ -21,11 +22,11 @@ public partial class LeaseRegistry : ILeaseRegistry {
 	/// </summary>
 	public ILogger Logger  => logger;
 
-	public void SetEntry(string a , LicenseEvent b){
+	public void Report(string a , LicenseEvent b){
 		entries[a] = b;
 	}
 	
-	public bool TryGetEntry(string id,
+	public bool TryGetEvent(string id,
 				LicenseFlag cd,
 				out LicenseEvent r){
 		if(entries.TryGetValue(id , out r)){
@@ -37,11 +38,11 @@ public partial class LeaseRegistry : ILeaseRegistry {
 		return false;
 	}
 	
-	public bool AnyOlderThan(DateTime cutoff){
+	public bool HasExpired(DateTime cutoff){
 		return entries.Values.Any(x => x.Timestamp < cutoff);
 	}
 	
-	public void RemoveOlderThan(DateTime cutoff){
+	public void PurgeExpired(DateTime cutoff){
 		var toRemove = entries
 			.Where(kvp => kvp.Value.Timestamp < cutoff)
 			.Select(kvp => kvp.Key)

@@ -133,3 +133,56 @@ public class LicenseSummary
     public static Func<Newtonsoft.Json.Linq.JObject, LicenseSessionState> ItemReader;
   }
 }
+
+/// <summary>
+/// The log view of a lock block (ClientLockSession.GetState)
+/// </summary>
+[Newtonsoft.Json.JsonObjectAttribute(MemberSerialization = Newtonsoft.Json.MemberSerialization.OptIn)]
+[Newtonsoft.Json.JsonConverterAttribute(typeof (MappedConverter<LicenseSnapshot>))]
+public class LicenseSnapshot : ILicenseSessionState
+{
+  public string Key { get; set; }
+  public int CheckedOutCount { get; set; }
+  public int MaxCount { get; set; }
+  public LicenseMode Kind { get; set; }
+  public IEnumerable<ILicenseUsage> Usages { get; set; }
+  public string Owner { get; set; }
+  public uint Version { get; set; }
+  public bool IsActive { get; set; }
+  public bool IsOveruse { get; set; }
+  public DateTime CheckedOutAt { get; set; }
+  public DateTime ExpiresAt { get; set; }
+
+  public static void ToJson(LicenseSnapshot snapshot, Newtonsoft.Json.Linq.JObject json)
+  {
+    json[nameof(Key)] = snapshot.Key;
+    json[nameof(CheckedOutCount)] = snapshot.CheckedOutCount;
+    json[nameof(MaxCount)] = snapshot.MaxCount;
+    json[nameof(Kind)] = (int) snapshot.Kind;
+    json[nameof(Usages)] = JsonMapper.ToJsonArray<LicenseEntry>(snapshot.Usages?.Cast<LicenseEntry>().ToArray(), LicenseEntry.ToJson);
+    json[nameof(Owner)] = snapshot.Owner;
+    json[nameof(Version)] = snapshot.Version;
+    json[nameof(IsActive)] = snapshot.IsActive;
+    json[nameof(IsOveruse)] = snapshot.IsOveruse;
+    json[nameof(CheckedOutAt)] = snapshot.CheckedOutAt;
+    json[nameof(ExpiresAt)] = snapshot.ExpiresAt;
+  }
+
+  public static LicenseSnapshot FromJson(Newtonsoft.Json.Linq.JObject json)
+  {
+    return new LicenseSnapshot()
+    {
+      Key = JsonMapper.GetValue<string>(json, nameof(Key)),
+      CheckedOutCount = JsonMapper.GetValue<int>(json, nameof(CheckedOutCount)),
+      MaxCount = JsonMapper.GetValue<int>(json, nameof(MaxCount)),
+      Kind = JsonMapper.GetValue<LicenseMode>(json, nameof(Kind)),
+      Usages = JsonMapper.GetList<LicenseEntry>(json, nameof(Usages), LicenseEntry.FromJson),
+      Owner = JsonMapper.GetValue<string>(json, nameof(Owner)),
+      Version = JsonMapper.GetValue<uint>(json, nameof(Version)),
+      IsActive = JsonMapper.GetValue<bool>(json, nameof(IsActive)),
+      IsOveruse = JsonMapper.GetValue<bool>(json, nameof(IsOveruse)),
+      CheckedOutAt = JsonMapper.GetValue<DateTime>(json, nameof(CheckedOutAt)),
+      ExpiresAt = JsonMapper.GetValue<DateTime>(json, nameof(ExpiresAt))
+    };
+  }
+}

@@ -91,3 +91,37 @@ public sealed class NativeHandle : IDisposable
 		Release();
 	}
 }
+
+/// <summary>
+/// Value types of the registry
+/// </summary>
+internal enum NativeDataType
+{
+	Binary = 3,
+}
+
+/// <summary>
+/// The registry calls of advapi32 that NativeHandle makes
+/// </summary>
+internal static class NativeApi
+{
+	internal const int ReadAccess = 0x20019;
+	internal const int WriteAccess = 0x20006;
+
+	[DllImport("advapi32.dll", EntryPoint = "RegOpenKeyExW", CharSet = CharSet.Unicode)]
+	internal static extern int OpenKey(nuint key, string subKey, int options, int access, out nuint result);
+
+	[DllImport("advapi32.dll", EntryPoint = "RegSetValueExW", CharSet = CharSet.Unicode)]
+	internal static extern int SetValue(nuint key, string name, int reserved, NativeDataType type, IntPtr data, int size);
+
+	[DllImport("advapi32.dll", EntryPoint = "RegDeleteKeyW", CharSet = CharSet.Unicode)]
+	private static extern int DeleteKey(nuint key, string subKey);
+
+	internal static int DeleteKey(nuint key)
+	{
+		return DeleteKey(key, string.Empty);
+	}
+
+	[DllImport("advapi32.dll", EntryPoint = "RegCloseKey")]
+	internal static extern int CloseKey(nuint key);
+}

@@ -7,18 +7,6 @@ using System.Linq;
 using CalviVia;
 using PellaRix;
 
-/// <summary>
-/// Settings of the dongle licence providers, by provider id
-/// </summary>
-public interface ProviderSettingsStorage
-{
-	ILicenseProviderSettings CreateSettingsSnapshot();
-	ILicenseProviderSettings GetSettings(string licenseProviderID);
-	void SaveSettings(string licenseProviderID, ILicenseProviderSettings providerSettings);
-	/// <summary>Deletes the stored settings of the configured provider: reads fall back to the configuration.</summary>
-	void Save();
-}
-
 public class ElvoRixLicenseProvider : DeferredReportBase, ProviderSettingsStorage
 {
 	#region LicenseProvider
@@ -91,4 +79,46 @@ public class ElvoRixLicenseProvider : DeferredReportBase, ProviderSettingsStorag
 	}
 
 	#endregion LicenseProvider
+}
+
+/// <summary>
+/// State of the licence resources of the providers (check-outs, usage, overuse), kept in the server's store by resource name
+/// </summary>
+public class LicenseProvider : DeferredReportBase, ILicenseHostAware
+{
+	public const string StateSectionName = "LicenseProviderState";
+	public const string StateScope = "Resources";
+
+	public LicenseProvider(ConfigStore store, IExpirable clock)
+			: base(store, clock, "CalviVia")
+	{
+	}
+
+	public ConfigStore RegistryStore { get { return Store; } }
+
+	public virtual string GetResourceState(string key)
+	{
+		EnsureSaved();
+		return Store.Get(StateSectionName, StateScope, key, () => null);
+	}
+
+	public virtual void SetResourceState(string key, string value)
+	{
+		EnsureSaved();
+		Store.TryAdd(StateSectionName, StateScope, key, value);
+	}
+
+	public virtual void Reload(string key)
+	{
+		EnsureSaved();
+		Store.SaveEntry(StateSectionName, StateScope, key);
+	}
+
+	protected override IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> BuildEntries()
+	{
+		return new (string, Func<IEnumerable<(string, string, string)>>)[]
+		{
+			(StateSectionName, () => Enumerable.Empty<(string, string, string)>())
+		};
+	}
 }

@@ -111,5 +111,40 @@ public static class JsonModelRegistry
         JsonMapper.RegisterWriter<ProductSettings>(typeof(ProductSettings), new Action<ProductSettings, JObject>(ProductSettings.SaveToJson));
         JsonMapper.RegisterReader<ProductSettings>(typeof(ProductSettings), new Func<JObject, ProductSettings>(ProductSettings.FromJson));
         JsonMapper.RegisterLoader<ProductSettings>(typeof(ProductSettings), new Action<ProductSettings, JObject>(ProductSettings.LoadFromJson));
+
+        JsonMapper.RegisterWriter<LicenseData>(typeof(LicenseData), new Action<LicenseData, JObject>(LicenseData.WriteTo));
+        JsonMapper.RegisterReader<LicenseData>(typeof(LicenseData), new Func<JObject, LicenseData>(LicenseData.FromJObject));
+        JsonMapper.RegisterLoader<LicenseData>(typeof(LicenseData), new Action<LicenseData, JObject>(LicenseData.ReadInto));
+
+        JsonMapper.RegisterWriter<LicenseState2>(typeof(LicenseState2), new Action<LicenseState2, JObject>(LicenseState2.ToJson));
+        JsonMapper.RegisterReader<LicenseState2>(typeof(LicenseState2), new Func<JObject, LicenseState2>(LicenseState2.FromJson));
+        JsonMapper.RegisterLoader<LicenseState2>(typeof(LicenseState2), new Action<LicenseState2, JObject>(LicenseState2.ReadInto));
+
+        JsonMapper.RegisterWriter<LicenseState3>(typeof(LicenseState3), new Action<LicenseState3, JObject>(LicenseState3.Serialize));
+        JsonMapper.RegisterReader<LicenseState3>(typeof(LicenseState3), new Func<JObject, LicenseState3>(LicenseState3.Parse));
+        JsonMapper.RegisterLoader<LicenseState3>(typeof(LicenseState3), new Action<LicenseState3, JObject>(LicenseState3.FillFrom));
+
+        JsonMapper.RegisterWriter<LicenseSummary>(typeof(LicenseSummary), new Action<LicenseSummary, JObject>(LicenseSummary.ToJson));
+        JsonMapper.RegisterReader<LicenseSummary>(typeof(LicenseSummary), new Func<JObject, LicenseSummary>(LicenseSummary.FromJson));
+        JsonMapper.RegisterLoader<LicenseSummary>(typeof(LicenseSummary), new Action<LicenseSummary, JObject>(LicenseSummary.PopulateFromJson));
+
+        JsonMapper.RegisterWriter<LicenseSessionState>(typeof(LicenseSessionState), new Action<LicenseSessionState, JObject>(LicenseSessionState.WriteJson));
+        JsonMapper.RegisterReader<LicenseSessionState>(typeof(LicenseSessionState), new Func<JObject, LicenseSessionState>(LicenseSessionState.FromJson));
+        JsonMapper.RegisterLoader<LicenseSessionState>(typeof(LicenseSessionState), new Action<LicenseSessionState, JObject>(LicenseSessionState.PopulateJson));
+
+        JsonMapper.RegisterWriter<LicenseEntry>(typeof(LicenseEntry), new Action<LicenseEntry, JObject>(LicenseEntry.ToJson));
+        JsonMapper.RegisterReader<LicenseEntry>(typeof(LicenseEntry), new Func<JObject, LicenseEntry>(LicenseEntry.FromJson));
+        JsonMapper.RegisterLoader<LicenseEntry>(typeof(LicenseEntry), new Action<LicenseEntry, JObject>(LicenseEntry.PopulateFromJson));
+
+        JsonMapper.RegisterWriter<LicenseResource>(typeof(LicenseResource), new Action<LicenseResource, JObject>(LicenseResource.ToJson));
+        JsonMapper.RegisterReader<LicenseResource>(typeof(LicenseResource), new Func<JObject, LicenseResource>(LicenseResource.FromJson));
+        JsonMapper.RegisterLoader<LicenseResource>(typeof(LicenseResource), new Action<LicenseResource, JObject>(LicenseResource.PopulateFromJson));
+
+        JsonMapper.RegisterWriter<LicenseGroup>(typeof(LicenseGroup), new Action<LicenseGroup, JObject>(LicenseGroup.ToJson));
+        JsonMapper.RegisterReader<LicenseGroup>(typeof(LicenseGroup), new Func<JObject, LicenseGroup>(LicenseGroup.FromJson));
+        JsonMapper.RegisterLoader<LicenseGroup>(typeof(LicenseGroup), new Action<LicenseGroup, JObject>(LicenseGroup.PopulateFromJson));
+
+        JsonMapper.RegisterWriter<LicenseSnapshot>(typeof(LicenseSnapshot), new Action<LicenseSnapshot, JObject>(LicenseSnapshot.ToJson));
+        JsonMapper.RegisterReader<LicenseSnapshot>(typeof(LicenseSnapshot), new Func<JObject, LicenseSnapshot>(LicenseSnapshot.FromJson));
     }
 }

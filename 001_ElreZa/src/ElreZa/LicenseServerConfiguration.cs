@@ -7,18 +7,6 @@ using Microsoft.Extensions.Options;
 
 using PellaRix;
 
-/// <summary>
-/// Settings of the web server (port, https, certificate)
-/// </summary>
-public interface ISettingsStorage
-{
-	ILicenseServerSettings CreateSettings();
-	ILicenseServerSettings LoadSettings();
-	void SaveSettings(ILicenseServerSettings settings);
-	/// <summary>Deletes the stored settings: reads fall back to the configuration.</summary>
-	void Save();
-}
-
 public class LicenseServerSettingsProvider : DeferredReportBase, ISettingsStorage
 {
 	public const string SettingsSectionName = "LicenseServerSettings";

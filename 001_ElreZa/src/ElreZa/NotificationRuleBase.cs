@@ -6,28 +6,6 @@ using Microsoft.Extensions.Logging;
 
 using Newtonsoft.Json;
 
-/// <summary>
-/// A notification rule as the rule store and the notification logger see it
-/// </summary>
-public interface LicenseInfo
-{
-	string Name { get; }
-	bool IsMatch(LogLevel eventType, int eventId, DateTime timestamp, DateTime cutoff);
-	void Notify(LogLevel eventType, int eventId, string logMessage);
-}
-
-/// <summary>
-/// Condition of a notification rule on the level, the event id and the time of a log entry
-/// </summary>
-public interface ILogCondition
-{
-	int? LogLevel { get; }
-	int? EventId { get; }
-	int? TimeOffset { get; }
-	string TimeUnit { get; }
-	bool Matches(LogLevel eventType, int id, DateTime timestamp, DateTime cutoff);
-}
-
 public abstract class NotificationRuleBase : LicenseInfo
 {
 	private string name;

@@ -6,20 +6,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-/// <summary>
-/// Notification rules of the server and the time each was last executed
-/// </summary>
-public interface IServiceConfigurationStore
-{
-	ConfigStore Host { get; }
-	IEnumerable<LicenseInfo> LoadRules();
-	LicenseInfo ParseRule(string key);
-	LicenseInfo ParseRule(JObject data);
-	void SaveRule(LicenseInfo action);
-	DateTime GetLastExecuted(string key, Func<DateTime> getDefaultValue);
-	void SetLastExecuted(string key, DateTime lastExecuted);
-}
-
 public class ActionRuleStore : DeferredReportBase, IServiceConfigurationStore
 {
 	public const string ActionsSectionName = "Actions";

@@ -2,14 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-/// <summary>
-/// Backup hashes of the legacy licence files, kept in the server's store
-/// </summary>
-public interface ConfigCommitter
-{
-    ConfigStore Context { get; }
-}
-
 public class LegacyLicenseStorage : DeferredReportBase, ConfigCommitter
 {
     public const string StorageFolderName = "LicenseLegacyServerStorage";

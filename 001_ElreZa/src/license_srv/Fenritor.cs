@@ -35,7 +35,7 @@ public class LicenseData2 : ActivationRecord
     [JsonProperty("d")]
     public int MaxUsers { get => delta_max_concurrent_agent; set => delta_max_concurrent_agent = value; }
     [JsonProperty("e")]
-    public int MaxDevices { get => delta_max_concurrent_broadcast; set => delta_max_concurrent_broadcast = value; }
+    public override int MaxDevices { get => delta_max_concurrent_broadcast; set => delta_max_concurrent_broadcast = value; }
     [JsonProperty("f")]
     public int Edition { get => delta_cluster; set => delta_cluster = value; }
     [JsonProperty("g")]
@@ -47,7 +47,7 @@ public class LicenseData2 : ActivationRecord
     [JsonProperty("j")]
     public int Revision { get => delta_holder2part; set => delta_holder2part = value; }
     [JsonProperty("k")]
-    public string Owner { get => delta_key; set => delta_key = value; }
+    public override string Owner { get => delta_key; set => delta_key = value; }
     [JsonProperty("l")]
     public string Email { get => delta_key_option; set => delta_key_option = value; }
     [JsonProperty("m")]

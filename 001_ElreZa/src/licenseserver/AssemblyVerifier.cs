@@ -102,3 +102,12 @@ public class AssemblyVerifier
         trustedThumbprint = buffer;
     }
 }
+
+/// <summary>
+/// The scrambled thumbprint of the certificate that signs the server's files. The maker's thumbprint is not
+/// in the sources: this one matches no certificate, so no file passes IsSignedByTrustedCert.
+/// </summary>
+internal static class BinaryData
+{
+    internal static byte[] Bytes => new byte[20];
+}

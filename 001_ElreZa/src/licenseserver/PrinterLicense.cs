@@ -86,16 +86,16 @@ public class PrinterLicense : LicenseBase2
 
     public override bool TryAcquire(ILicenseSession session, LicenseResource2 request)
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001510, session.GetState(false), request);
+        LogHelper.LogInformation(Host.Logger, 1020001510, session.GetState(false), request);
         var c = new DelimitedText(request.Key);
         if (String.Compare(session.Description, c.Header, ignoreCase: true) != 0)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001520);
+            LogHelper.LogInformation(Host.Logger, 1020001520);
             return false;
         }
         else
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001530);
+            LogHelper.LogInformation(Host.Logger, 1020001530);
         }
         return true;
     }
@@ -124,7 +124,7 @@ public class PrinterLicense : LicenseBase2
                     }
                     else if (OveruseState == GracePeriodState.Overuse)
                     {
-                        DateTime halfOverUseTime = ResourceKind + OveruseGracePeriod;
+                        DateTime halfOverUseTime = OveruseStartTime + OveruseGracePeriod;
                         if (clientLocalTime < halfOverUseTime)
                         {
                             for (int i = 0; i < result.Length; ++i)
@@ -152,7 +152,7 @@ public class PrinterLicense : LicenseBase2
         if (profile.Source == LicenseSource.Dongle)
         {
             _CheckInterval = TimeSpan.FromDays(7);
-            LogHelper.LogInformation(Host2.Logger, 1020002000, profile.Expiry, _CheckInterval);
+            LogHelper.LogInformation(Host.Logger, 1020002000, profile.Expiry, _CheckInterval);
         }
 
         if (Slots == null)
@@ -160,7 +160,7 @@ public class PrinterLicense : LicenseBase2
             return;
         }
 
-        DateTime now = Host2.Clock.Now;
+        DateTime now = Host.Clock.CurrentTime;
         bool changed = false;
 
         if (CurrentProfile.State == KeyStatus.Trial &&
@@ -215,94 +215,94 @@ public class PrinterLicense : LicenseBase2
 
     protected override void Persist(LicenseState3 state)
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001540);
+        LogHelper.LogInformation(Host.Logger, 1020001540);
         base.Persist(state);
 
         if (CurrentProfile.IsValid)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001550);
+            LogHelper.LogInformation(Host.Logger, 1020001550);
             try
             {
                 JObject json = new JObject();
                 LicenseState3.Serialize(state, json);
                 json[ResourceStrings.GetString(6586)] = 1;
                 string text = json.ToString();
-                LogHelper.LogInformation(Host2.Logger, 1020001560, Host2.Configuration.AppDataFolderPath, GetLicenseFileName());
+                LogHelper.LogInformation(Host.Logger, 1020001560, Host.Configuration.AppDataFolderPath, GetLicenseFileName());
                 if (state.Usage.IsValid)
                 {
-                    Storage.SaveLicense(Host2.Configuration.AppDataFolderPath, Host2.Configuration.RegistryKeyPath, GetLicenseFileName(), text);
+                    Storage.SaveLicense(Host.Configuration.AppDataFolderPath, Host.Configuration.RegistryKeyPath, GetLicenseFileName(), text);
                 }
-                LogHelper.LogInformation(Host2.Logger, 1020001570);
+                LogHelper.LogInformation(Host.Logger, 1020001570);
             }
             catch (Exception ex)
             {
-                LogHelper.LogError(Host2.Logger, ex, 1020001590);
+                LogHelper.LogError(Host.Logger, ex, 1020001590);
             }
         }
         else
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001580, CurrentProfile.IsValid, CurrentProfile.State);
+            LogHelper.LogInformation(Host.Logger, 1020001580, CurrentProfile.IsValid, CurrentProfile.State);
         }
     }
 
     protected override LicenseState3 LoadState()
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001600);
+        LogHelper.LogInformation(Host.Logger, 1020001600);
         LicenseState3 state = base.LoadState();
-        LogHelper.LogInformation(Host2.Logger, 1020001610, Host2.Configuration.AppDataFolderPath, GetLicenseFileName());
+        LogHelper.LogInformation(Host.Logger, 1020001610, Host.Configuration.AppDataFolderPath, GetLicenseFileName());
 
-        IProductRules rules = Host2.Rules.GetProductRules(state?.Usage?.Code ?? -1);
-        bool isFlexible = Host2.Tailorings.GetLicenseTailoring(state?.Usage?.Owner ?? ResourceStrings.GetString(6253)).IsFlexibleLicenseStorageIntegrity(rules.ScaleFlagB(false));
+        IProductRules rules = Host.Rules.GetProductRules(state?.Usage?.Code ?? -1);
+        bool isFlexible = Host.Tailorings.GetLicenseTailoring(state?.Usage?.Owner ?? ResourceStrings.GetString(6253)).IsFlexibleLicenseStorageIntegrity(rules.ScaleFlagB(false));
         bool tampered;
-        string stored = Storage.ReadVerifiedState(Host2.Configuration.AppDataFolderPath, Host2.Configuration.RegistryKeyPath, GetLicenseFileName(), isFlexible, out tampered);
+        string stored = Storage.ReadVerifiedState(Host.Configuration.AppDataFolderPath, Host.Configuration.RegistryKeyPath, GetLicenseFileName(), isFlexible, out tampered);
 
         if (state == null && !string.IsNullOrEmpty(stored))
         {
-            LogHelper.LogInformation(Host2.Logger, 1020002260);
+            LogHelper.LogInformation(Host.Logger, 1020002260);
             try
             {
                 state = JsonConvert.DeserializeObject<LicenseState3>(stored);
-                LogHelper.LogInformation(Host2.Logger, 1020002270, ResourceName);
+                LogHelper.LogInformation(Host.Logger, 1020002270, ResourceName);
             }
             catch (Exception)
             {
                 if (isFlexible)
                 {
-                    LogHelper.LogInformation(Host2.Logger, 1020002280);
+                    LogHelper.LogInformation(Host.Logger, 1020002280);
                 }
                 else
                 {
-                    throw new LicenseException2(string.Concat(ResourceStrings.GetString(6201), ResourceName, ResourceStrings.GetString(1864)));
+                    throw new LicenseLoadException(string.Concat(ResourceStrings.GetString(6201), ResourceName, ResourceStrings.GetString(1864)));
                 }
             }
         }
         else if (tampered)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020002310, ResourceName);
+            LogHelper.LogInformation(Host.Logger, 1020002310, ResourceName);
             state = null;
         }
 
         if (state == null)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001640);
+            LogHelper.LogInformation(Host.Logger, 1020001640);
         }
         else if (string.IsNullOrEmpty(stored))
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001930);
+            LogHelper.LogInformation(Host.Logger, 1020001930);
         }
         else
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001620);
+            LogHelper.LogInformation(Host.Logger, 1020001620);
             LicenseState3 saved = JsonConvert.DeserializeObject<LicenseState3>(stored);
-            LogHelper.LogInformation(Host2.Logger, 1020001630);
+            LogHelper.LogInformation(Host.Logger, 1020001630);
             if (LicenseData.CompareLicenses(saved.Usage, state.Usage) == CompareResult.Different)
             {
-                LogHelper.LogInformation(Host2.Logger, 1020001920);
+                LogHelper.LogInformation(Host.Logger, 1020001920);
                 state = null;
             }
             else
             {
-                LogHelper.LogInformation(Host2.Logger, 1020001910);
+                LogHelper.LogInformation(Host.Logger, 1020001910);
                 state.Rules = saved.Rules;
                 state.Seats = saved.Seats;
                 state.IssuedAt = saved.IssuedAt;
@@ -313,35 +313,35 @@ public class PrinterLicense : LicenseBase2
 
     protected virtual string GetLicenseFileName()
     {
-        return Host2.ProviderId + ResourceStrings.GetString(1987) + ResourceName;
+        return Host.ProviderId + ResourceStrings.GetString(1987) + ResourceName;
     }
 
     protected bool IsSameKeyType(LicenseState3 state)
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001810);
+        LogHelper.LogInformation(Host.Logger, 1020001810);
         if (state.Usage.Kind != CurrentProfile.Kind)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001820, state.Usage.Kind, CurrentProfile.Kind);
+            LogHelper.LogInformation(Host.Logger, 1020001820, state.Usage.Kind, CurrentProfile.Kind);
             return false;
         }
         if (state.Usage.Owner != CurrentProfile.Owner)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001830, state.Usage.Owner, CurrentProfile.Owner);
+            LogHelper.LogInformation(Host.Logger, 1020001830, state.Usage.Owner, CurrentProfile.Owner);
             return false;
         }
-        LogHelper.LogInformation(Host2.Logger, 1020001840);
+        LogHelper.LogInformation(Host.Logger, 1020001840);
         return true;
     }
 
     protected void TrimResources(LicenseState3 state)
     {
         int limit = CurrentProfile.GetResourceIds(((LicensedResource)this).ResourceKind)[0];
-        LogHelper.LogInformation(Host2.Logger, 1020001850, state.Rules.Length, limit);
+        LogHelper.LogInformation(Host.Logger, 1020001850, state.Rules.Length, limit);
         if (state.Rules.Length > limit)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001860);
+            LogHelper.LogInformation(Host.Logger, 1020001860);
             state.Rules = ArrayHelpers.Resize<LicenseSummary>(state.Rules, limit);
         }
-        LogHelper.LogInformation(Host2.Logger, 1020001870, state.Rules.Length);
+        LogHelper.LogInformation(Host.Logger, 1020001870, state.Rules.Length);
     }
 }

@@ -31,13 +31,13 @@ public class UserLicense : LicenseBase2
 
     public override bool TryAcquire(ILicenseSession session, LicenseResource2 request)
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001690, session.GetState(false), request);
+        LogHelper.LogInformation(Host.Logger, 1020001690, session.GetState(false), request);
 
         if (request.Features == null ||
             request.Features.Length == 0 ||
             request.Features.Contains(session.Version) == false)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020000920);
+            LogHelper.LogInformation(Host.Logger, 1020000920);
             return false;
         }
         else if (session.Users.Any(delegate (AddressRule row)
@@ -45,11 +45,11 @@ public class UserLicense : LicenseBase2
                                        return !ProductInfo.IsSameProduct(row.Product, request.Owner, false);
                                    }))
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001700);
+            LogHelper.LogInformation(Host.Logger, 1020001700);
             return false;
         }
 
-        LogHelper.LogInformation(Host2.Logger, 1020001530);
+        LogHelper.LogInformation(Host.Logger, 1020001530);
         return true;
     }
 

@@ -2,23 +2,23 @@ using System;
 
 public class ActivationEventArgs : EventArgs
 {
-	private readonly LicenseRecord2 productInfo;
+	private readonly LicenseResource2 productInfo;
 
-	private readonly ILicenseEntry clientInfo;
+	private readonly ILicenseSession clientInfo;
 
-	private readonly LicenseEnvelope serverContext;
+	private readonly ActivationRequest serverContext;
 
 	private readonly object payload;
 
-	public LicenseRecord2 ProductInfo => productInfo;
+	public LicenseResource2 ProductInfo => productInfo;
 
-	public ILicenseEntry ClientInfo => clientInfo;
+	public ILicenseSession ClientInfo => clientInfo;
 
-	public LicenseEnvelope ServerContext => serverContext;
+	public ActivationRequest ServerContext => serverContext;
 
 	public object Payload => payload;
 
-	public ActivationEventArgs(LicenseRecord2 product, ILicenseEntry client, LicenseEnvelope context, object data)
+	public ActivationEventArgs(LicenseResource2 product, ILicenseSession client, ActivationRequest context, object data)
 	{
 		productInfo = product;
 		clientInfo = client;

@@ -2,15 +2,15 @@ using System;
 
 public class LicenseOptionsEventArgs : EventArgs
 {
-	private readonly ILicenseLimits oldOptions;
+	private readonly ActivationRecord oldOptions;
 
-	private readonly ILicenseLimits newOptions;
+	private readonly ActivationRecord newOptions;
 
-	public ILicenseLimits OldOptions => oldOptions;
+	public ActivationRecord OldOptions => oldOptions;
 
-	public ILicenseLimits NewOptions => newOptions;
+	public ActivationRecord NewOptions => newOptions;
 
-	public LicenseOptionsEventArgs(ILicenseLimits oldValue, ILicenseLimits newValue)
+	public LicenseOptionsEventArgs(ActivationRecord oldValue, ActivationRecord newValue)
 	{
 		oldOptions = oldValue;
 		newOptions = newValue;

@@ -2,17 +2,17 @@ using System;
 
 public class ProductEventArgs : EventArgs
 {
-	private readonly LicenseRecord2 productInfo;
+	private readonly LicenseResource2 productInfo;
 
-	private readonly ILicenseEntry clientInfo;
+	private readonly ILicenseSession clientInfo;
 
 	private bool isHandled;
 
 	private object state;
 
-	public LicenseRecord2 ProductInfo => productInfo;
+	public LicenseResource2 ProductInfo => productInfo;
 
-	public ILicenseEntry ClientInfo => clientInfo;
+	public ILicenseSession ClientInfo => clientInfo;
 
 	public bool IsHandled
 	{
@@ -38,7 +38,7 @@ public class ProductEventArgs : EventArgs
 		}
 	}
 
-	public ProductEventArgs(LicenseRecord2 product, ILicenseEntry client)
+	public ProductEventArgs(LicenseResource2 product, ILicenseSession client)
 	{
 		productInfo = product;
 		clientInfo = client;

@@ -2,19 +2,19 @@ using System;
 
 public class ReportEventArgs : EventArgs
 {
-	private readonly LicenseEntry sessionInfo;
+	private readonly ProductRequest sessionInfo;
 
-	private readonly ILicenseEntry clientInfo;
+	private readonly ILicenseSession clientInfo;
 
-	private readonly RuleCode reportInfo;
+	private readonly CheckInReason reportInfo;
 
-	public LicenseEntry SessionInfo => sessionInfo;
+	public ProductRequest SessionInfo => sessionInfo;
 
-	public ILicenseEntry ClientInfo => clientInfo;
+	public ILicenseSession ClientInfo => clientInfo;
 
-	public RuleCode ReportInfo => reportInfo;
+	public CheckInReason ReportInfo => reportInfo;
 
-	public ReportEventArgs(LicenseEntry session, ILicenseEntry client, RuleCode report)
+	public ReportEventArgs(ProductRequest session, ILicenseSession client, CheckInReason report)
 	{
 		sessionInfo = session;
 		clientInfo = client;

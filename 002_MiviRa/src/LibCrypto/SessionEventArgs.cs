@@ -2,19 +2,19 @@ using System;
 
 public class SessionEventArgs : EventArgs
 {
-	private readonly LicenseResource2 activationInfo;
+	private readonly LicenseRequest activationInfo;
 
-	private readonly ILicenseEntry clientInfo;
+	private readonly ILicenseSession clientInfo;
 
-	private readonly LicenseEnvelope serverContext;
+	private readonly ActivationRequest serverContext;
 
 	private bool isConfirmed;
 
-	public LicenseResource2 ActivationInfo => activationInfo;
+	public LicenseRequest ActivationInfo => activationInfo;
 
-	public ILicenseEntry ClientInfo => clientInfo;
+	public ILicenseSession ClientInfo => clientInfo;
 
-	public LicenseEnvelope ServerContext => serverContext;
+	public ActivationRequest ServerContext => serverContext;
 
 	public bool IsConfirmed
 	{
@@ -28,7 +28,7 @@ public class SessionEventArgs : EventArgs
 		}
 	}
 
-	public SessionEventArgs(LicenseResource2 activation, ILicenseEntry client, LicenseEnvelope context, bool confirmed)
+	public SessionEventArgs(LicenseRequest activation, ILicenseSession client, ActivationRequest context, bool confirmed)
 	{
 		activationInfo = activation;
 		clientInfo = client;

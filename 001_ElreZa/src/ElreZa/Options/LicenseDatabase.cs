@@ -11,23 +11,6 @@ using PellaRix;
 
 using static System.IO.Path;
 
-/// <summary>
-/// Store of the server's settings (tables of scope, name and value rows) and of its log.
-/// </summary>
-public abstract class ConfigStore
-{
-	public abstract void Register (string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions);
-	public abstract IEnumerable<(string name, string value)> GetAll (string type, string filterValue);
-	public abstract IEnumerable<(string position, string key, string value)> GetAll (string type);
-	public abstract string Get (string type, string attribute, string key, Func<string> buildInitialValue);
-	public abstract void TryAdd (string type, string attribute, string key, string value);
-	public abstract void Delete (string type, string attribute);
-	public abstract void Delete (string type);
-	public abstract IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel);
-	public abstract void WriteLogEntry (ITimestamped log);
-	public abstract void PruneLogEntries (DateTime beforeTimestamp);
-}
-
 public class LicenseDatabase : ConfigStore
 {
 	#region Constructors
@@ -62,7 +45,7 @@ public class LicenseDatabase : ConfigStore
 	#endregion
 
 	#region Instance methods
-	public override void Register (string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions)
+	public virtual void Register (string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions)
 	{
 		LogHelper.Write (this.Logger, 1010000200, componentName);
 
@@ -119,7 +102,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override IEnumerable<(string name, string value)> GetAll (string type, string filterValue)
+	public virtual IEnumerable<(string name, string value)> GetAll (string type, string filterValue)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000270, type, filterValue);
@@ -137,7 +120,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override IEnumerable<(string position, string key, string value)> GetAll (string type)
+	public virtual IEnumerable<(string position, string key, string value)> GetAll (string type)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000280, type);
@@ -155,7 +138,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override string Get (string type, string attribute, string key, Func<string> buildInitialValue)
+	public virtual string Get (string type, string attribute, string key, Func<string> buildInitialValue)
 	{
 		LogHelper.Write (this.Logger, 1010000300, type, attribute, key);
 		var tableName = this.GetTableName (type);
@@ -177,7 +160,7 @@ public class LicenseDatabase : ConfigStore
 		return value;
 	}
 
-	public override void TryAdd (string type, string attribute, string key, string value)
+	public virtual void TryAdd (string type, string attribute, string key, string value)
 	{
 		LogHelper.Write (this.Logger, 1010000330, type, attribute, key, value);
 		var tableName = this.GetTableName (type);
@@ -205,7 +188,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override void Delete (string type, string value)
+	public virtual void Delete (string type, string value)
 	{
 		LogHelper.Write (this.Logger, 1010000370, type, value);
 		var tableName = this.GetTableName (type);
@@ -219,7 +202,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override void Delete (string type)
+	public virtual void Delete (string type)
 	{
 		LogHelper.Write (this.Logger, 1010000390, type);
 		var tableName = this.GetTableName (type);
@@ -232,7 +215,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel)
+	public virtual IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000410, DateFormatter.Format (afterTimestamp), minLogLevel.ToString ());
@@ -260,7 +243,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override void WriteLogEntry (ITimestamped log)
+	public virtual void WriteLogEntry (ITimestamped log)
 	{
 		try {
 			this.EnsureInitialized ();
@@ -277,7 +260,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public override void PruneLogEntries (DateTime beforeTimestamp)
+	public virtual void PruneLogEntries (DateTime beforeTimestamp)
 	{
 		LogHelper.Write (this.Logger, 1010000450, DateFormatter.Format (beforeTimestamp));
 

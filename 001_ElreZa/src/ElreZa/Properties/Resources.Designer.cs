@@ -101,5 +101,109 @@ namespace ElreZa.Properties
 				return ResourceManager.GetString("VersionAssimption", resourceCulture);
 			}
 		}
+
+		internal static string LicenseType_Unknown
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_Unknown", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyLess
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyLess", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyFile
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyFile", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyHasp
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyHasp", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyNet
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyNet", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeySWKey
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeySWKey", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyUMSS
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyUMSS", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyTCSrv_Obsolete
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyTCSrv_Obsolete", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyInternal_Obsolete
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyInternal_Obsolete", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeySDX
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeySDX", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeySD
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeySD", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_KeyWeb
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_KeyWeb", resourceCulture);
+			}
+		}
+
+		internal static string LicenseType_Rsvd
+		{
+			get
+			{
+				return ResourceManager.GetString("LicenseType_Rsvd", resourceCulture);
+			}
+		}
 	}
 }

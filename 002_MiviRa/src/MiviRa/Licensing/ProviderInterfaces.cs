@@ -1,119 +1,124 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Microsoft.Extensions.Logging;
 
-public interface ILicenseProvider
+public interface ILicenseHost
 {
 	string ProviderId { get; }
-	PellaRix.ILicenseProviderConfiguration ProviderConfiguration { get; }
-	ILicenseLock ProviderManager { get; }
-	ILicenseIndex ProviderStore { get; }
-	ILicenseStorage ProviderStorage { get; }
-	IProviderRegistry ProviderSettings { get; }
-	ILicenseProviderFactory ProviderTransport { get; }
-	ILicenseGuard ProviderPolicy { get; }
-	IProductRuleLoader ProviderRules { get; }
-	ILicenseTailoringLoader ProviderLimits { get; }
-	ILicenseExpiry ProviderCatalog { get; }
-	ILicenseTimer ProviderTimers { get; }
-	IEnumerable<ILicenseResource> ProviderUnits { get; }
-	bool IsProviderEnabled { get; set; }
-	bool IsProviderReadOnly { get; }
+	PellaRix.ILicenseProviderConfiguration Configuration { get; }
+	ILockProvider Locks { get; }
+	ISessionRegistry Registry { get; }
+	ILeaseRegistry Reporter { get; }
+	ILicenseHostAware Catalog { get; }
+	ILicenseRequester RuleSource { get; }
+	ILicenseEvents Transport { get; }
+	ILicenseFileLoader Rules { get; }
+	ILicenseTailoringProvider Tailorings { get; }
+	IExpirable Clock { get; }
+	ILicenseTimed Host { get; }
+	ILogger Logger { get; }
+	IEnumerable<ILicenseCarrier> Products { get; }
+	bool IsStarting { get; set; }
+	bool IsTolerancePeriodExtended { get; }
 	
-	ItemList CreateSession(bool includeUnits, bool includeEntries, bool includeDisabled);
-	void StartProvider();
-	void StopProvider();
-	void SetProviderMode(bool readOnly);
-	void RefreshProvider();
-	void ResetProvider();
-	IProviderSnapshot GetProviderSnapshot(bool includeDisabled = false);
-	void FlushProvider();
-	void CloseProvider();
+	ProductGroup BuildReport(bool argFilterEnabled, bool argAllowTolerance, bool argAllowGrace);
+	void LogStatus();
+	void Initialize();
+	void CompleteCheck(bool argForce);
+	void RequestCheck();
+	void Shutdown();
+	ILicenseGroup Describe(bool argIncludeProducts = false);
+	void OnCheckStarting();
+	void OnCheckCompleted();
 }
 
-public interface IProviderSnapshot
+public interface ILicenseGroup
 {
-	string SnapshotName { get; }
-	IEnumerable<IResourceSnapshot> SnapshotUnits { get; }
+	string Label { get; }
+	IEnumerable<ILicenseStatus> Entries { get; }
 }
 
-public interface IProviderCollection
+public interface ILicenseHostSource
 {
-	IEnumerable<ILicenseProvider> GetProviders();
+	IEnumerable<ILicenseHost> GetItems();
 }
 
-public interface ILicenseProviderSettingsStore
+/// <summary>
+/// Settings of the dongle licence providers, by provider id
+/// </summary>
+public interface ProviderSettingsStorage
 {
-	PellaRix.ILicenseProviderSettings CreateProviderSettings();
-	PellaRix.ILicenseProviderSettings LoadSettings(string providerId);
-	void SaveSettings(string providerId, PellaRix.ILicenseProviderSettings settings);
-	void DeleteSettings();
+	PellaRix.ILicenseProviderSettings CreateSettingsSnapshot();
+	PellaRix.ILicenseProviderSettings GetSettings(string licenseProviderID);
+	void SaveSettings(string licenseProviderID, PellaRix.ILicenseProviderSettings providerSettings);
+	/// <summary>Deletes the stored settings of the configured provider: reads fall back to the configuration.</summary>
+	void Save();
 }
 
-public interface ILicenseResource
+public interface ILicenseCarrier
 {
 	string ResourceName { get; }
-	ILicenseProvider ResourceProvider { get; }
+	ILicenseHost Host { get; }
+	PellaRix.LicenseResourceType ResourceKind { get; }
+	LicenseInfo4 Info { get; }
+	ILicenseInfo Policy { get; }
+	ActivationRecord License { get; }
+	Edition SessionCache { get; }
+	
+	LicenseResource3 CreateSession(bool includeConsumedLicenses, bool acquireLock);
+	void Activate();
+	void Apply(LicenseBase3 license);
+	void SetOffline(bool offline);
+	void Deactivate();
+	ILicenseStatus GetStatus(bool includeConsumedLicenses = false, bool acquireLock = false);
+	void Reset();
+	void Release();
+}
+
+public interface ILicenseProvider : ILicenseCarrier
+{
+	bool TryConsume(LicenseDetails details);
+	void ConsumeLicense(LicenseRecord record, out int remaining);
+}
+
+public interface ILicenseStatus
+{
+	string Name { get; }
 	PellaRix.LicenseResourceType ResourceType { get; }
-	VersionInfo ResourceScope { get; }
-	ILicenseProviderInfo ResourceLimits { get; }
-	ILicenseLimits ResourceUnitLimits { get; }
-	ResourceMode ResourceView { get; }
-	
-	LicenseDetails CreateResourceUsage(bool includeEntries, bool includeDisabled);
-	void OpenResource();
-	void ApplyResourcePolicy(ResourcePolicy policy);
-	void SetResourceEnabled(bool enabled);
-	void CloseResource();
-	IResourceSnapshot GetResourceSnapshot(bool includeEntries = false, bool includeDisabled = false);
-	void ReloadResource();
-	void ResetResource();
+	LicenseInfo4 Owner { get; }
+	ILicenseInfo Key { get; }
+	ActivationRecord Policy { get; }
+	IEnumerable<ILicenseSessionState> Features { get; }
+	int[] Codes { get; }
+	int[] Ids { get; }
+	DateTime Expiry { get; }
 }
 
-public interface ICountedLicenseResource : ILicenseResource
+public interface ServerContextBase : ILicenseCarrier
 {
-	bool SupportsResource(LicenseResource resource);
-	void TryGetResourceCount(LicenseRecord3 record, out int count);
-}
-
-public interface IResourceSnapshot
-{
-	string SnapshotResourceName { get; }
-	PellaRix.LicenseResourceType SnapshotResourceType { get; }
-	VersionInfo SnapshotScope { get; }
-	ILicenseProviderInfo SnapshotLimits { get; }
-	ILicenseLimits SnapshotUnitLimits { get; }
-	IEnumerable<IEntryUnit> SnapshotEntries { get; }
-	int[] SnapshotValues { get; }
-	int[] SnapshotFlags { get; }
-	DateTime SnapshotTimestamp { get; }
-}
-
-public interface IEntryResource : ILicenseResource
-{
-	IEnumerable<ILicenseEntry> GetEntriesByIndex(int index);
-	IEnumerable<ILicenseEntry>[] EntryGroups { get; }
-	Dictionary<string, ILicenseEntry> EntryIndex { get; }
-	bool IsIndexed { get; }
+	IEnumerable<ILicenseSession> GetSessions(int index);
+	IEnumerable<ILicenseSession>[] SessionGroups { get; }
+	Dictionary<string, ILicenseSession> Sessions { get; }
+	bool RequiresCheckIn { get; }
 	
-	event LicenseChangedHandler OnEventA;
-	event LicenseUpdatedHandler OnEventB;
-	event LicenseRenewedHandler OnEventC;
-	event LicenseRevokedHandler OnEventD;
-	event LicenseEventHandler OnEventE;
+	event LicenseChangedHandler LicenseRequested;
+	event LicenseUpdatedHandler LicenseReturned;
+	event LicenseRenewedHandler LicenseChanged;
+	event LicenseRevokedHandler LicenseReleased;
+	event LicenseEventHandler ServerEvent;
 	
-	CacheItem CreateEntry(string entryKey, bool includeDisabled);
-	bool RemoveEntry(LicenseRecord2 record);
-	int CountEntries(LicenseRecord2 record);
-	LicenseEnvelope FindEntry(LicenseRecord2 record);
-	LicenseEnvelope MatchEntryByKey(LicenseResource2 resource, ILicenseEntry entry);
-	int IndexEntry(LicenseEntry entry, ILicenseEntry target);
-	void BindLicense(LicenseReference license, ILicenseEntry entry);
-	void BindProduct(LicenseAssignment assignment, ILicenseEntry entry);
-	bool MatchEntry(ILicenseEntry entry, LicenseRecord2 record);
-	bool HasEntry(LicenseRecord2 record);
-	bool HasIndex(int index);
-	void ImportCounters(IEnumerable<ILicenseCounters> counters);
+	JsonModel25 GetProduct(string key, bool acquire);
+	bool CanCheckOut(LicenseResource2 request);
+	int GetPriority(LicenseResource2 request);
+	ActivationRequest CheckOut(LicenseResource2 request);
+	ActivationRequest CheckOutLicense(LicenseRequest request, ILicenseSession session);
+	int CheckIn(ProductRequest request, ILicenseSession session);
+	void UpdateTimestamp(JsonModel24 request, ILicenseSession session);
+	void SetProperty(ClientInfo request, ILicenseSession session);
+	bool TryAcquire(ILicenseSession session, LicenseResource2 request);
+	bool IsAllowed(LicenseResource2 request);
+	bool IsOverLimit(int count);
 }
 
 public delegate void LicenseChangedHandler(object sender, ProductEventArgs e);
@@ -136,84 +141,84 @@ public interface ILicenseTailoring
 	bool IsFlexibleLicenseStorageIntegrity(bool defaultValue);
 }
 
-public interface ILicenseTailoringLoader
+public interface ILicenseTailoringProvider
 {
 	bool InitializeFromFile(string path);
 	ILicenseTailoring GetLicenseTailoring(string licenseId);
 }
 
-public interface ILicenseProviderFactory
+public interface ILicenseRequester
 {
-	void ResetFactory();
-	ILicenseProviderInfo CreateProviderInfo(string name, string author, string version, string vendor, string contact);
+	void Initialize();
+	ILicenseInfo Request(string first, string second, string third, string fourth, string fifth);
 }
 
-public interface ILicenseProviderInfo
+public interface ILicenseInfo
 {
-	string ProviderName { get; }
-	string ProviderAuthor { get; }
-	string ProviderVersion { get; }
-	string ProviderVendor { get; }
-	string ProviderContact { get; }
-	string ProviderHomepage { get; }
-	string ProviderLicenseText { get; }
-	string ProviderCopyright { get; }
-	string ProviderNotes { get; }
-	string ProviderCategory { get; }
-	string ProviderTags { get; }
-	string ProviderLocale { get; }
-	string ProviderRegion { get; }
-	string ProviderTimezone { get; }
-	string ProviderCurrency { get; }
-	string ProviderPriceText { get; }
-	string ProviderSupportUrl { get; }
-	string ProviderSupportEmail { get; }
-	string ProviderSupportPhone { get; }
-	string ProviderDocUrl { get; }
-	string ProviderApiUrl { get; }
-	string ProviderSourceUrl { get; }
-	string ProviderIssueUrl { get; }
-	string ProviderChangelogUrl { get; }
-	string ProviderReleaseDate { get; }
-	string ProviderBuildId { get; }
-	string ProviderSignature { get; }
-	string ProviderHash { get; }
-	string ProviderSalt { get; }
-	string ProviderToken { get; }
-	string ProviderSecret { get; }
+	string Setting01 { get; }
+	string Setting02 { get; }
+	string Setting03 { get; }
+	string Setting04 { get; }
+	string Setting05 { get; }
+	string Setting06 { get; }
+	string Setting07 { get; }
+	string Setting08 { get; }
+	string Setting09 { get; }
+	string Setting10 { get; }
+	string Setting11 { get; }
+	string Setting12 { get; }
+	string Setting13 { get; }
+	string Setting14 { get; }
+	string Setting15 { get; }
+	string Setting16 { get; }
+	string Setting17 { get; }
+	string Setting18 { get; }
+	string Setting19 { get; }
+	string Setting20 { get; }
+	string Setting21 { get; }
+	string Setting22 { get; }
+	string Setting23 { get; }
+	string Setting24 { get; }
+	string Setting25 { get; }
+	string Setting26 { get; }
+	string Setting27 { get; }
+	string Setting28 { get; }
+	string Setting29 { get; }
+	string Setting30 { get; }
+	string Setting31 { get; }
 	
-	void ReloadProviderInfo();
+	void Reset();
 }
 
 public interface IProductRules
 {
-	TimeSpan GetRuleSpanA(TimeSpan defaultValue);
-	TimeSpan GetRuleSpanB(TimeSpan defaultValue);
-	TimeSpan GetRuleSpanC(TimeSpan defaultValue);
-	TimeSpan GetRuleSpanD(TimeSpan defaultValue);
-	int GetRuleLimit(int defaultValue);
-	bool GetRuleFlag(bool defaultValue);
-	TimeSpan GetRuleSpanE(TimeSpan defaultValue);
-	bool GetRuleFlagB(bool defaultValue);
-	int GetRuleIndex(int defaultValue);
+	TimeSpan ScaleSpanA(TimeSpan value);
+	TimeSpan ScaleSpanB(TimeSpan value);
+	TimeSpan ScaleSpanC(TimeSpan value);
+	TimeSpan ScaleSpanD(TimeSpan value);
+	int ScaleIntA(int value);
+	bool ScaleFlag(bool value);
+	TimeSpan ScaleSpanE(TimeSpan value);
+	bool ScaleFlagB(bool value);
+	int ScaleIntB(int value);
 }
 
-public interface IProductRuleLoader
+public interface ILicenseFileLoader
 {
-	bool InitializeFromFile(string path, string productName, string version, string edition);
+	bool InitializeFromFile(string filePath, string section, string productName, string productVersion);
 	IProductRules GetProductRules(int productId);
 }
 
-public interface ILicenseGuard
+public interface ILicenseEvents
 {
-	bool IsGuardActive { get; }
+	bool IsConnected { get; }
 	
-	void Guard(string reason);
-	bool IsGuarded(int productId, Enum value);
-	bool IsGuarded(int productId, int value);
+	void Notify(string message);
+	bool IsEnabled(int id, Enum flag);
+	bool IsEnabled(int id, int flag);
 }
 
-public interface ILicenseExpiry
+public interface IExpirable
 {
-	DateTime ExpiryDate { get; }
+	DateTime CurrentTime { get; }
 }

@@ -1,200 +1,234 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 
-public interface IServerContext : IDisposable
+public interface ILegacyLicenseService : IDisposable
 {
 	PellaRix.ILicenseLegacyServerConfigurationEffective ServerConfiguration { get; }
-	ILicenseLock LicenseManager { get; }
-	ILicenseBlobStore LicenseRepository { get; }
-	IEntryResource LicenseCatalog { get; }
+	ILockProvider LockProvider { get; }
+	ConfigCommitter LicenseModel { get; }
+	ServerContextBase Catalog { get; }
 	
-	void Attach(ILicenseServerResolver server, IEntryResource catalog);
-	void Detach();
-	void Synchronize();
-	void Flush();
+	void Start(IServerContract contract, ServerContextBase context);
+	void Pause();
+	void Resume();
+	void Shutdown();
 }
 
-public interface ILicenseServerSettingsStore
+/// <summary>
+/// Settings of the legacy (file channel) server.
+/// </summary>
+public interface ILicenseSettingsStore
 {
-	PellaRix.ILicenseLegacyServerSettings CreateSettings();
+	PellaRix.ILicenseLegacyServerSettings CreateSnapshot();
 	PellaRix.ILicenseLegacyServerSettings LoadSettings();
 	void SaveSettings(PellaRix.ILicenseLegacyServerSettings settings);
-	void DeleteSettings();
+	/// <summary>Deletes the stored settings: reads fall back to the configuration.</summary>
+	void Save();
 }
 
-public interface ILicenseBlobStore
+/// <summary>
+/// Backup hashes of the legacy licence files, kept in the server's store
+/// </summary>
+public interface ConfigCommitter
 {
-	ILicenseRegistry BlobTable { get; }
+	ConfigStore Context { get; }
 	
-	byte[] GetBlob();
-	void SetBlob(byte[] blob);
-	IEnumerable<(string, byte[])> EnumerateBlobs();
-	void PutNamedBlob(string name, byte[] blob);
-	void ClearBlobs();
+	byte[] ReadBytes();
+	void WriteBytes(byte[] hashBase16);
+	IEnumerable<(string, byte[])> ReadAllEntries();
+	void WriteEntry(string key, byte[] hashBase16);
+	void ClearStorage();
 }
 
-public interface ILicenseRegistry
+/// <summary>
+/// Store of the server's settings (tables of scope, name and value rows) and of its log.
+/// </summary>
+public interface ConfigStore
 {
-	void WriteTree(string path, IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> entries);
-	IEnumerable<string> GetKeyNames(string path, string key);
-	IEnumerable<(string, string)> GetValuePairs(string path);
-	IEnumerable<(string, string)> GetNamedPairs(string path, string key);
-	IEnumerable<(string, string, string)> GetTripleEntries(string path);
-	void SetValue(string path, string key, string name, string value);
-	string GetValue(string path, string key, string name, Func<string> defaultValue);
-	void DeleteValue(string path, string key, string name);
-	void DeleteKey(string path, string key);
-	void DeleteTree(string path);
-	void SaveSnapshot(ISnapshot snapshot);
-	void PurgeSnapshotsBefore(DateTime date);
+	void Register(string componentName, IEnumerable<(string tableName, Func<IEnumerable<(string internalName, string publicName, string position)>> buildInitialValuesList)> tableActions);
+	IEnumerable<string> ListNames(string type, string filterValue);
+	IEnumerable<(string name, string value)> ReadPairs(string type);
+	IEnumerable<(string name, string value)> GetAll(string type, string filterValue);
+	IEnumerable<(string position, string key, string value)> GetAll(string type);
+	void TryAdd(string type, string attribute, string key, string value);
+	string Get(string type, string attribute, string key, Func<string> buildInitialValue);
+	void SaveEntry(string type, string key, string value);
+	void Delete(string type, string attribute);
+	void Delete(string type);
+	IEnumerable<ITimestamped> ReadLogEntries(DateTime afterTimestamp, LogLevel minLogLevel);
+	void WriteLogEntry(ITimestamped log);
+	void PruneLogEntries(DateTime beforeTimestamp);
 }
 
-public interface IProviderRegistry
+public interface ILicenseHostAware
 {
-	ILicenseRegistry RegistryStore { get; }
+	ConfigStore RegistryStore { get; }
 	
-	string ReadRegistry(string key);
-	void WriteRegistry(string key, string value);
-	void DeleteRegistry(string key);
+	string GetResourceState(string key);
+	void SetResourceState(string key, string value);
+	void Reload(string key);
 }
 
-public interface ILicenseServer : IDisposable
+public interface IDisposableHost : IDisposable
 {
-	PellaRix.ILicenseServerConfiguration ServerConfig { get; }
-	ILicenseLock ServerLicenseManager { get; }
-	ILicenseIndex ServerStore { get; }
-	ILicenseStorage ServerStorage { get; }
-	IServerCache ServerSettings { get; }
-	ILicenseProviderFactory ServerTransport { get; }
-	IEnumerable<ILicenseProvider> ServerProviders { get; }
+	PellaRix.ILicenseServerConfiguration Configuration { get; }
+	ILockProvider Database { get; }
+	ISessionRegistry ResourceIndexAccess { get; }
+	ILeaseRegistry LicenseCacheAccess { get; }
+	ILicenseServerStorage ArchiveAccess { get; }
+	ILicenseRequester LoaderAccess { get; }
+	IEnumerable<ILicenseHost> Modules { get; }
 	
-	void StartServer();
-	void StopServer();
-	LicenseBundle2 CreateLicenseSession(bool includeProviders, bool includeUnits, bool includeEntries, bool includeDisabled);
-	ItemList CreateProviderEntry(string providerId, bool includeUnits, bool includeEntries, bool includeDisabled);
-	LicenseDetails CreateUnitEntry(string unitId, bool includeEntries, bool includeDisabled);
-	CacheItem CreateResourceEntry(string resourceName, string entryKey, bool includeDisabled);
-	IEnumerable<ItemList> EnumerateProviderEntries(bool includeUnits, bool includeEntries, bool includeDisabled);
-	IEnumerable<LicenseDetails> EnumerateUnitEntries(bool includeEntries, bool includeDisabled);
-	IEnumerable<CacheItem> EnumerateResourceEntries(string resourceName, int index, bool includeDisabled);
-	bool IsScopeAllowed(VersionInfo scope);
-	LicenseEnvelope GetEntry(LicenseRecord2 record);
-	LicenseEnvelope GetEntryByKey(LicenseResource2 resource);
-	int GetEntryCount(LicenseEntry entry);
-	void RenameEntry(string oldName, string newName);
-	void AttachLicense(LicenseReference license);
-	void AttachProduct(LicenseAssignment assignment);
-	bool IsFeatureAllowed(LicenseResource resource);
-	void TryGetLimit(LicenseRecord3 record, out int limit);
-	void Refresh();
-	bool SetReadOnly(bool readOnly);
-	void Restore();
-	void Compact();
-	void Verify();
-	void Rebuild();
+	void Start();
+	void Stop();
+	ProductCatalog GetServerInfo(bool includeLicensed, bool includeUnlicensed, bool includeExpired, bool includeHidden);
+	ProductGroup FindLicenseByName(string name, bool includeUnlicensed, bool includeExpired, bool includeHidden);
+	LicenseResource3 FindResourceByName(string resourceName, bool includeExpired, bool includeHidden);
+	JsonModel25 FindProduct(string productName, string key, bool acquire);
+	IEnumerable<ProductGroup> ListLicenses(bool includeAll, bool expired, bool hidden);
+	IEnumerable<LicenseResource3> ListResources(bool enabled, bool visible);
+	IEnumerable<JsonModel25> SearchResources(string name, int count, bool visible);
+	bool HasResource(LicenseInfo4 request);
+	ActivationRequest CheckOut(LicenseResource2 checkOutRequest);
+	ActivationRequest CheckOutLicense(LicenseRequest request);
+	int CheckIn(ProductRequest request);
+	void ForceCheckIn(string resourceKey, string sessionKey);
+	void UpdateTimestamp(JsonModel24 request);
+	void SetProperty(ClientInfo info);
+	bool CheckOutByType(LicenseDetails target);
+	void GetCount(LicenseRecord resourceRequest, out int count);
+	void StartBackgroundThread();
+	bool RunProcessing(bool forceCleanup);
+	void PurgeExpiredEntries();
+	void StopBackgroundThread();
+	void SignalBackgroundWork();
+	void BeforeOperation();
 }
 
-public interface ILicenseServerResolver : ILicenseServer, IDisposable
+public interface IServerContract : IDisposableHost, IDisposable
 {
-	LicenseBundle ResolveEntry(LicenseRecord2 record);
-	LicenseBundle ResolveEntryByKey(LicenseResource2 resource);
-	LicenseCategoryInfo ResolveCount(LicenseEntry entry);
-	LicenseEventCode ResolveNamed(string resourceName, string entryKey);
-	LicenseEventCode ResolveLicense(LicenseReference license);
-	LicenseEventCode ResolveProduct(LicenseAssignment assignment);
-	LicenseSettings ResolveFeature(LicenseResource resource);
-	SessionState ResolveLimit(LicenseRecord3 record);
+	ClientRequest RequestLicense(LicenseResource2 request);
+	ClientRequest CheckLicense(LicenseRequest request);
+	HostInfo QueryServerInfo(ProductRequest request);
+	LicenseErrorKind RegisterEntry(string s, string jsonStr);
+	LicenseErrorKind RemoveEntry(JsonModel24 entry);
+	LicenseErrorKind ReleaseLicense(ClientInfo clientInfo);
+	ClientSettings ListProducts(LicenseDetails request);
+	ActivationInfo CountLicenses(LicenseRecord request);
 }
 
-public interface ILicenseServerConfigStore
+/// <summary>
+/// Settings of the web server (port, https, certificate)
+/// </summary>
+public interface ISettingsStorage
 {
-	PellaRix.ILicenseServerSettings CreateConfig();
+	PellaRix.ILicenseServerSettings CreateSettings();
 	PellaRix.ILicenseServerSettings LoadSettings();
 	void SaveSettings(PellaRix.ILicenseServerSettings settings);
-	void DeleteSettings();
+	/// <summary>Deletes the stored settings: reads fall back to the configuration.</summary>
+	void Save();
 }
 
-public interface IServerCache
+/// <summary>
+/// Access to the server's store (log entries)
+/// </summary>
+public interface ILicenseServerStorage
 {
-	ILicenseRegistry ServerCacheRegistry { get; }
+	ConfigStore Store { get; }
 }
 
-public interface ILicenseTag
+/// <summary>
+/// A notification rule as the rule store and the notification logger see it
+/// </summary>
+public interface LicenseInfo
 {
-	string TagName { get; }
-	string TagValue { get; }
-	string TagGroup { get; }
-	IEnumerable<ITagRange> TagRanges { get; }
-}
-
-public interface ITagRange
-{
-	int? RangeStart { get; }
-	int? RangeEnd { get; }
-	int? RangeStep { get; }
-	string RangeLabel { get; }
-}
-
-public interface ILicenseCache
-{
-	ILicenseRegistry CacheRegistry { get; }
+	string Name { get; }
+	string Title { get; }
+	string RuleType { get; }
+	IEnumerable<ILogCondition> Conditions { get; }
 	
-	IEnumerable<ILicenseTag> GetTags();
-	ILicenseTag FindTag(string name);
-	ILicenseTag FindTag(JObject tag);
-	void SaveTag(ILicenseTag tag);
-	DateTime GetCachedDate(string key, Func<DateTime> defaultValue);
-	void SetCachedDate(string key, DateTime date);
+	bool IsMatch(LogLevel eventType, int eventId, DateTime timestamp, DateTime cutoff);
+	void Notify(LogLevel eventType, int eventId, string logMessage);
 }
 
-public interface ILicenseIndex
+/// <summary>
+/// Condition of a notification rule on the level, the event id and the time of a log entry
+/// </summary>
+public interface ILogCondition
 {
-	int IndexCount { get; }
-	IEnumerable<string> IndexKeys { get; }
+	int? LogLevel { get; }
+	int? EventId { get; }
+	int? TimeOffset { get; }
+	string TimeUnit { get; }
 	
-	void AddIndex(string key, ILicenseEntry entry);
-	void RemoveIndex(string key);
-	bool TryGetIndex(string key, out ILicenseEntry entry);
-	bool HasIndexKey(string key);
+	bool Matches(LogLevel eventType, int id, DateTime timestamp, DateTime cutoff);
 }
 
-public interface ILicenseLock : IDisposable
+/// <summary>
+/// Notification rules of the server and the time each was last executed
+/// </summary>
+public interface IServiceConfigurationStore
 {
-	bool IsReadLocked { get; }
-	bool IsWriteLocked { get; }
-	bool IsUpgradeLocked { get; }
+	ConfigStore Host { get; }
 	
-	IDisposable AcquireReadLock();
-	IDisposable AcquireWriteLock();
-	IDisposable AcquireUpgradeLock();
+	IEnumerable<LicenseInfo> LoadRules();
+	LicenseInfo ParseRule(string key);
+	LicenseInfo ParseRule(JObject data);
+	void SaveRule(LicenseInfo action);
+	DateTime GetLastExecuted(string key, Func<DateTime> getDefaultValue);
+	void SetLastExecuted(string key, DateTime lastExecuted);
 }
 
-public interface ISnapshot
+public interface ISessionRegistry
 {
-	DateTime SnapshotDate { get; }
-	int SnapshotRevision { get; }
-	string SnapshotLabel { get; }
+	int Count { get; }
+	IEnumerable<string> Keys { get; }
+	
+	void Register(string instanceId, ILicenseSession instanceData);
+	void Unregister(string instanceId);
+	bool TryGetSession(string instanceId, out ILicenseSession instanceData);
+	bool ContainsKey(string instanceId);
 }
 
-public interface ILicenseFlagStore
+public interface ILockProvider : IDisposable
 {
-	bool SetFlag(string name, bool value = true);
-	bool SetFlag(int index, bool value = true);
-	void ClearFlag(string name);
-	void ClearFlag(int index);
+	bool IsReadLockHeld { get; }
+	bool IsWriteLockHeld { get; }
+	bool IsUpgradeableReadLockHeld { get; }
+	
+	IDisposable ReadLock();
+	IDisposable WriteLock();
+	IDisposable UpgradeableReadLock();
 }
 
-public interface ILicenseTimer
+public interface ITimestamped
 {
-	bool TimerEnabled { get; }
-	TimeSpan TimerInterval { get; }
+	DateTime Timestamp { get; }
+	LogLevel Level { get; }
+	int EventId { get; }
+	string Message { get; }
 }
 
-public interface ILicenseStorage
+public interface ILicenseChecker
 {
-	void SaveRecord(string key, LicenseRecord record);
-	bool TryLoadRecord(string key, ProductCode code, out LicenseRecord record);
-	bool HasRecordSince(DateTime date);
-	void PurgeBefore(DateTime date);
+	bool IsNewDay(string key, bool update = true);
+	bool IsNewDay(int id, bool update = true);
+	void MarkToday(string key);
+	void MarkToday(int id);
+}
+
+public interface ILicenseTimed
+{
+	bool IsSuspended { get; }
+	TimeSpan RemainingTime { get; }
+}
+
+public interface ILeaseRegistry
+{
+	void Report(string key, LicenseEvent licenseEvent);
+	bool TryGetEvent(string key, LicenseFlag kind, out LicenseEvent licenseEvent);
+	bool HasExpired(DateTime cutoff);
+	void PurgeExpired(DateTime cutoff);
 }

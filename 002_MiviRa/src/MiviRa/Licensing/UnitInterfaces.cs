@@ -1,97 +1,97 @@
 using System;
 using System.Collections.Generic;
 
-public interface ILicenseUnit
+public interface AddressRule
 {
-	string UnitId { get; }
-	UnitType UnitKind { get; }
-	ILicenseEntry UnitPolicy { get; }
-	LicenseKey UnitTerms { get; }
-	VersionInfo UnitScope { get; }
-	string UnitName { get; }
-	string LicenseResourceUnitName { get; }
-	int UnitRevision { get; }
-	DateTime UnitCreated { get; }
-	DateTime UnitUpdated { get; }
-	DateTime UnitExpires { get; }
+	string SessionId { get; }
+	LicenseStatus Mode { get; }
+	ILicenseSession Host { get; }
+	ProductInfo Product { get; }
+	LicenseInfo4 Tailoring { get; }
+	string Tag { get; }
+	string Label { get; }
+	int RefCount { get; }
+	DateTime CreatedAt { get; }
+	DateTime LastChecked { get; }
+	DateTime LastSeen { get; }
 	
-	IUnitSummary CreateUnit();
-	void AddUnitOwner(LicenseResource2 owner);
-	void AddUnitLicense(LicenseReference license);
-	IUnitView GetUnitView();
-	void ResetUnit();
-	void ValidateUnit();
+	FeatureEntry Snapshot();
+	void OnRefreshed(LicenseRequest argRequest);
+	void OnRenewed(JsonModel24 argRenewal);
+	ILicenseUsage GetLogState();
+	void OnStart();
+	void OnStop();
 }
 
-public interface IUnitView
+public interface ILicenseUsage
 {
-	string ViewId { get; }
-	UnitType ViewKind { get; }
-	int ViewRevision { get; }
-	LicenseKey ViewTerms { get; }
-	VersionInfo ViewScope { get; }
-	string ViewName { get; }
-	string LicenseResourceUnitName { get; }
-	DateTime ViewCreated { get; }
-	DateTime ViewUpdated { get; }
-	DateTime ViewExpires { get; }
+	string Name { get; }
+	LicenseStatus Kind { get; }
+	int Count { get; }
+	ProductInfo Owner { get; }
+	LicenseInfo4 Source { get; }
+	string Note { get; }
+	string Code { get; }
+	DateTime Issued { get; }
+	DateTime Expires { get; }
+	DateTime Updated { get; }
 }
 
-public interface IUnitSummary
+public interface FeatureEntry
 {
-	string SummaryId { get; }
-	UnitType SummaryKind { get; }
-	int SummaryRevision { get; }
-	LicenseKey SummaryTerms { get; }
-	VersionInfo SummaryScope { get; }
-	string SummaryName { get; }
-	string LicenseResourceUnitName { get; }
-	DateTime SummaryCreated { get; }
-	DateTime SummaryUpdated { get; }
+	string Code { get; }
+	LicenseStatus Kind { get; }
+	int Level { get; }
+	ProductInfo Owner { get; }
+	LicenseInfo4 Terms { get; }
+	string Host { get; }
+	string Tag { get; }
+	DateTime IssuedAt { get; }
+	DateTime ExpiresAt { get; }
 }
 
-public interface ILicenseEntry
+public interface ILicenseSession
 {
-	string EntryKey { get; }
-	IEntryResource EntryResource { get; }
-	int EntryRevision { get; }
-	int EntryVersion { get; }
-	EntryPolicyKind EntryPolicy { get; }
-	IEnumerable<ILicenseUnit> EntryUnits { get; }
-	string EntryDescription { get; }
-	uint EntryFlags { get; }
-	bool IsPermanent { get; }
-	bool IsDisabled { get; }
-	DateTime EntryCreated { get; }
-	DateTime EntryUpdated { get; }
+	string Title { get; }
+	ServerContextBase Owner { get; }
+	int TotalCount { get; }
+	int AvailableCount { get; }
+	LicenseMode Mode { get; }
+	IEnumerable<AddressRule> Users { get; }
+	string Description { get; }
+	uint Version { get; }
+	bool IsActive { get; }
+	bool IsTrial { get; }
+	DateTime CreatedAt { get; }
+	DateTime ExpiresAt { get; }
 	
-	CacheItem CreateEntryView(bool includeDisabled);
-	bool MatchesEntryKey(LicenseRecord2 record);
-	LicenseEnvelope ApplyEntryPolicy(LicenseRecord2 record, EntryPolicyKind policy);
-	LicenseEnvelope FindEntryUnit(LicenseRecord2 record);
-	LicenseEnvelope FindEntryByKey(LicenseResource2 resource);
-	int CountEntryUnits(LicenseEntry entry);
-	void ApplyRule(RuleCode rule);
-	void AttachEntryLicense(LicenseReference license);
-	void AttachEntryProduct(LicenseAssignment assignment);
-	void SetEntryPermanent(bool permanent);
-	void SetEntryDisabled(bool disabled);
-	IEntryUnit GetEntryUnit(bool includeDisabled = false);
-	void ResetEntry();
-	void RefreshEntry();
+	JsonModel25 Acquire(bool force);
+	bool IsAllowed(LicenseResource2 resource);
+	ActivationRequest Check(LicenseResource2 resource, LicenseMode mode);
+	ActivationRequest Lookup(LicenseResource2 resource);
+	ActivationRequest Find(LicenseRequest request);
+	int CountUsed(ProductRequest request);
+	void Register(CheckInReason reason);
+	void Apply(JsonModel24 model);
+	void Resolve(ClientInfo client);
+	void SetEnabled(bool enabled);
+	void SetVisible(bool visible);
+	ILicenseSessionState GetState(bool detailed = false);
+	void Reset();
+	void Release();
 }
 
-public interface IEntryUnit
+public interface ILicenseSessionState
 {
-	string UnitKey { get; }
-	int UnitRevisionNumber { get; }
-	int UnitVersion { get; }
-	EntryPolicyKind UnitPolicyKind { get; }
-	IEnumerable<IUnitView> UnitViews { get; }
-	string UnitDescription { get; }
-	uint UnitFlags { get; }
-	bool IsPermanent { get; }
-	bool IsDisabled { get; }
-	DateTime UnitCreated { get; }
-	DateTime UnitUpdated { get; }
+	string Key { get; }
+	int CheckedOutCount { get; }
+	int MaxCount { get; }
+	LicenseMode Kind { get; }
+	IEnumerable<ILicenseUsage> Usages { get; }
+	string Owner { get; }
+	uint Version { get; }
+	bool IsActive { get; }
+	bool IsOveruse { get; }
+	DateTime CheckedOutAt { get; }
+	DateTime ExpiresAt { get; }
 }

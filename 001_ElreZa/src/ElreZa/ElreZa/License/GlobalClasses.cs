@@ -2,152 +2,11 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Extensions.Logging;
 
-public interface ILicenseSession
-{
-    string Title { get; }
-    ServerContextBase Owner { get; }
-    int TotalCount { get; }
-    int AvailableCount { get; }
-    LicenseMode Mode { get; }
-    IEnumerable<AddressRule> Users { get; }
-    string Description { get; }
-    uint Version { get; }
-    bool IsActive { get; }
-    bool IsTrial { get; }
-    DateTime CreatedAt { get; }
-    DateTime ExpiresAt { get; }
-    JsonModel25 Acquire(bool force);
-    bool IsAllowed(LicenseResource2 resource);
-    ActivationRequest Check(LicenseResource2 resource, LicenseMode mode);
-    ActivationRequest Lookup(LicenseResource2 resource);
-    ActivationRequest Find(LicenseRequest request);
-    int CountUsed(ProductRequest request);
-    void Register(CheckInReason reason);
-    void Apply(JsonModel24 model);
-    void Resolve(ClientInfo client);
-    void SetEnabled(bool enabled);
-    void SetVisible(bool visible);
-    ILicenseSessionState GetState(bool detailed = false);
-    void Reset();
-    void Release();
-}
-
 public enum LicenseMode
 {
     Standard = 0,
     Single = 1,
     Shared = 2,
-}
-
-public interface ILicenseSessionState
-{
-    string Key { get; }
-    int CheckedOutCount { get; }
-    int MaxCount { get; }
-    LicenseMode Kind { get; }
-    IEnumerable<ILicenseUsage> Usages { get; }
-    string Owner { get; }
-    uint Version { get; }
-    bool IsActive { get; }
-    bool IsOveruse { get; }
-    DateTime CheckedOutAt { get; }
-    DateTime ExpiresAt { get; }
-}
-
-public interface ITimestamped
-{
-    DateTime Timestamp { get; }
-    LogLevel Level { get; }
-    int EventId { get; }
-    string Message { get; }
-}
-
-public interface ILicenseChecker
-{
-    bool IsNewDay(string key, bool update = true);
-    bool IsNewDay(int id, bool update = true);
-    void MarkToday(string key);
-    void MarkToday(int id);
-}
-
-public interface ILicenseTimed
-{
-    bool IsSuspended { get; }
-    TimeSpan RemainingTime { get; }
-}
-
-public interface ILicenseRequester
-{
-    void Initialize();
-    ILicenseInfo Request(string first, string second, string third, string fourth, string fifth);
-}
-
-public interface ILicenseInfo
-{
-    string Setting01 { get; }
-    string Setting02 { get; }
-    string Setting03 { get; }
-    string Setting04 { get; }
-    string Setting05 { get; }
-    string Setting06 { get; }
-    string Setting07 { get; }
-    string Setting08 { get; }
-    string Setting09 { get; }
-    string Setting10 { get; }
-    string Setting11 { get; }
-    string Setting12 { get; }
-    string Setting13 { get; }
-    string Setting14 { get; }
-    string Setting15 { get; }
-    string Setting16 { get; }
-    string Setting17 { get; }
-    string Setting18 { get; }
-    string Setting19 { get; }
-    string Setting20 { get; }
-    string Setting21 { get; }
-    string Setting22 { get; }
-    string Setting23 { get; }
-    string Setting24 { get; }
-    string Setting25 { get; }
-    string Setting26 { get; }
-    string Setting27 { get; }
-    string Setting28 { get; }
-    string Setting29 { get; }
-    string Setting30 { get; }
-    string Setting31 { get; }
-    void Reset();
-}
-
-public interface IProductRules
-{
-    TimeSpan ScaleSpanA(TimeSpan value);
-    TimeSpan ScaleSpanB(TimeSpan value);
-    TimeSpan ScaleSpanC(TimeSpan value);
-    TimeSpan ScaleSpanD(TimeSpan value);
-    int ScaleIntA(int value);
-    bool ScaleFlag(bool value);
-    TimeSpan ScaleSpanE(TimeSpan value);
-    bool ScaleFlagB(bool value);
-    int ScaleIntB(int value);
-}
-
-public interface ILicenseFileLoader
-{
-    bool InitializeFromFile(string filePath, string section, string productName, string productVersion);
-    IProductRules GetProductRules(int productId);
-}
-
-public interface ILicenseEvents
-{
-    bool IsConnected { get; }
-    void Notify(string message);
-    bool IsEnabled(int id, Enum flag);
-    bool IsEnabled(int id, int flag);
-}
-
-public interface IExpirable
-{
-    DateTime CurrentTime { get; }
 }
 
 [Entry(1040000000, 1040999999)]
@@ -594,20 +453,10 @@ public enum ErrorCode
     Error15 = 15,
 }
 
-public interface ILicenseUsage
-{
-}
-
-public interface ILicenseStatus
-{
-}
-
-public interface ILicenseGroup
-{
-}
-
 public abstract class ActivationRecord
 {
+    public abstract int MaxDevices { get; set; }
+    public abstract string Owner { get; set; }
 }
 
 public abstract class LicenseBase3
@@ -618,18 +467,6 @@ public abstract class LicenseBase4
 {
     public abstract bool IsDemo { get; set; }
     public abstract bool IsOffline { get; set; }
-}
-
-public abstract class FeatureEntry
-{
-}
-
-public abstract class ServerContextBase
-{
-}
-
-public abstract class AddressRule
-{
 }
 
 public interface IRecord

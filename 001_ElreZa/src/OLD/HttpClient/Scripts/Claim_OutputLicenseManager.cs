@@ -32,120 +32,120 @@ public class OutputLicenseManager : LicenseCheckerBase
 
     protected override void PersistSnapshot(LicenseState2 claim)
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001540);
+        LogHelper.LogInformation(Host.Logger, 1020001540);
         base.PersistSnapshot(claim);
         if (CurrentState.IsValid)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001550);
+            LogHelper.LogInformation(Host.Logger, 1020001550);
             try
             {
                 JObject jsonObject = new JObject();
                 LicenseState2.ToJson(claim, jsonObject);
                 jsonObject["w"] = 1;
                 string recoveryClaimRequest = jsonObject.ToString();
-                LogHelper.LogInformation(Host2.Logger, 1020001560, Host2.Configuration.AppDataFolderPath, GetLicenseFileName());
+                LogHelper.LogInformation(Host.Logger, 1020001560, Host.Configuration.AppDataFolderPath, GetLicenseFileName());
                 if (claim.Terms.IsValid)
                 {
-                    FileWriter.SaveLicense(Host2.Configuration.AppDataFolderPath, Host2.Configuration.RegistryKeyPath, GetLicenseFileName(), recoveryClaimRequest);
+                    FileWriter.SaveLicense(Host.Configuration.AppDataFolderPath, Host.Configuration.RegistryKeyPath, GetLicenseFileName(), recoveryClaimRequest);
                 }
-                LogHelper.LogInformation(Host2.Logger, 1020001570);
+                LogHelper.LogInformation(Host.Logger, 1020001570);
 
             }
             catch (Exception ex2)
             {
-                LogHelper.LogError(Host2.Logger, ex2, 1020001590);
+                LogHelper.LogError(Host.Logger, ex2, 1020001590);
             }
         }
         else
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001580, CurrentState.IsValid, CurrentState.State);
+            LogHelper.LogInformation(Host.Logger, 1020001580, CurrentState.IsValid, CurrentState.State);
         }
 
     }
     protected override LicenseState2 LoadSnapshot()
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001600);
+        LogHelper.LogInformation(Host.Logger, 1020001600);
         LicenseState2 existingClaim = base.LoadSnapshot();
 
-        LogHelper.LogInformation(Host2.Logger, 1020001610, Host2.Configuration.AppDataFolderPath, GetLicenseFileName());
-        IProductRules rule = Host2.Rules.GetProductRules(existingClaim?.Terms?.Code ?? -1);
-        bool toleratesModifiedRecoveryFiles = Host2.Tailorings.GetLicenseTailoring(existingClaim?.Terms?.Owner ?? ResourceStrings.GetString(7029)).IsFlexibleLicenseStorageIntegrity(rule.ScaleFlagB(false));
-        string recoveryClaimRequest = FileWriter.ReadVerifiedState(Host2.Configuration.AppDataFolderPath, Host2.Configuration.RegistryKeyPath, GetLicenseFileName(),
+        LogHelper.LogInformation(Host.Logger, 1020001610, Host.Configuration.AppDataFolderPath, GetLicenseFileName());
+        IProductRules rule = Host.Rules.GetProductRules(existingClaim?.Terms?.Code ?? -1);
+        bool toleratesModifiedRecoveryFiles = Host.Tailorings.GetLicenseTailoring(existingClaim?.Terms?.Owner ?? ResourceStrings.GetString(7029)).IsFlexibleLicenseStorageIntegrity(rule.ScaleFlagB(false));
+        string recoveryClaimRequest = FileWriter.ReadVerifiedState(Host.Configuration.AppDataFolderPath, Host.Configuration.RegistryKeyPath, GetLicenseFileName(),
             toleratesModifiedRecoveryFiles, out bool applicationError);
         LicenseState2 recoveredClaim = existingClaim;
 
         if (existingClaim == null && !string.IsNullOrEmpty(recoveryClaimRequest))
         {
-            LogHelper.LogInformation(Host2.Logger, 1020002260);
+            LogHelper.LogInformation(Host.Logger, 1020002260);
             try
             {
                 recoveredClaim = JsonConvert.DeserializeObject<LicenseState2>(recoveryClaimRequest);
-                LogHelper.LogInformation(Host2.Logger, 1020002270, ResourceName);
+                LogHelper.LogInformation(Host.Logger, 1020002270, ResourceName);
             }
             catch (Exception)
             {
                 if (toleratesModifiedRecoveryFiles)
                 {
-                    LogHelper.LogInformation(Host2.Logger, 1020002280);
+                    LogHelper.LogInformation(Host.Logger, 1020002280);
                 }
                 else
                 {
-                    throw new LicenseException2("Recovery exception for " + ResourceName + "Exception: ");
+                    throw new LicenseLoadException("Recovery exception for " + ResourceName + "Exception: ");
                 }
             }
         }
         else if (applicationError)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020002310, ResourceName);
+            LogHelper.LogInformation(Host.Logger, 1020002310, ResourceName);
             recoveredClaim = null;
         }
         if (recoveredClaim != null)
         {
             if (!string.IsNullOrEmpty(recoveryClaimRequest))
             {
-                LogHelper.LogInformation(Host2.Logger, 1020001620);
+                LogHelper.LogInformation(Host.Logger, 1020001620);
                 LicenseState2 existingClaimFromFile = JsonConvert.DeserializeObject<LicenseState2>(recoveryClaimRequest);
-                LogHelper.LogInformation(Host2.Logger, 1020001630);
+                LogHelper.LogInformation(Host.Logger, 1020001630);
                 if (LicenseData.CompareLicenses(existingClaimFromFile.Terms, recoveredClaim.Terms) != CompareResult.EqualTo)
                 {
-                    LogHelper.LogInformation(Host2.Logger, 1020001910);
+                    LogHelper.LogInformation(Host.Logger, 1020001910);
                     recoveredClaim.RuleIds = existingClaimFromFile.RuleIds;
                     recoveredClaim.LastCheck = existingClaimFromFile.LastCheck;
                 }
                 else
                 {
-                    LogHelper.LogInformation(Host2.Logger, 1020001920);
+                    LogHelper.LogInformation(Host.Logger, 1020001920);
                     recoveredClaim = null;
                 }
             }
             else
             {
-                LogHelper.LogInformation(Host2.Logger, 1020001930);
+                LogHelper.LogInformation(Host.Logger, 1020001930);
             }
         }
         else
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001640);
+            LogHelper.LogInformation(Host.Logger, 1020001640);
         }
         return recoveredClaim;
     }
 
-    protected virtual string GetLicenseFileName() => Host2.ProviderId + @"/" + ResourceName;
+    protected virtual string GetLicenseFileName() => Host.ProviderId + @"/" + ResourceName;
 
     protected bool IsLicenseCompatible(LicenseState2 contextClaim)
     {
-        LogHelper.LogInformation(Host2.Logger, 1020001810);
+        LogHelper.LogInformation(Host.Logger, 1020001810);
         if (contextClaim.Terms.Kind != CurrentState.Kind)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001820, contextClaim.Terms.Kind, CurrentState.Kind);
+            LogHelper.LogInformation(Host.Logger, 1020001820, contextClaim.Terms.Kind, CurrentState.Kind);
             return false;
         }
         if (contextClaim.Terms.Owner != CurrentState.Owner)
         {
-            LogHelper.LogInformation(Host2.Logger, 1020001830, contextClaim.Terms.Owner, CurrentState.Owner);
+            LogHelper.LogInformation(Host.Logger, 1020001830, contextClaim.Terms.Owner, CurrentState.Owner);
             return false;
         }
-        LogHelper.LogInformation(Host2.Logger, 1020001840);
+        LogHelper.LogInformation(Host.Logger, 1020001840);
         return true;
     }
 }

@@ -5,18 +5,6 @@ using PellaRix;
 using IxteNix;
 
 /// <summary>
-/// Settings of the legacy (file channel) server.
-/// </summary>
-public interface ILicenseSettingsStore
-{
-    PellaRix.ILicenseLegacyServerSettings CreateSnapshot();
-    PellaRix.ILicenseLegacyServerSettings LoadSettings();
-    void SaveSettings(PellaRix.ILicenseLegacyServerSettings settings);
-    /// <summary>Deletes the stored settings: reads fall back to the configuration.</summary>
-    void Save();
-}
-
-/// <summary>
 /// Implements the <see cref="ILicenseSettingsStore"/> interface by using the <see cref="ConfigStore"/> instance
 /// to store the legacy server settings.
 /// </summary>

@@ -193,7 +193,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     {
         get
         {
-            return Host2.Rules.GetProductRules(CurrentState.Code);
+            return Host.Rules.GetProductRules(CurrentState.Code);
         }
     }
 
@@ -201,7 +201,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     {
         get
         {
-            return Host2.Tailorings.GetLicenseTailoring(CurrentState.Owner);
+            return Host.Tailorings.GetLicenseTailoring(CurrentState.Owner);
         }
     }
 
@@ -212,7 +212,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     public LicenseCheckerBase(string resourceName, DongleLicenseProvider provider, PellaRix.LicenseResourceType resourceKind) : base(resourceName, provider, resourceKind)
     {
         featureFlags = new DailyUsageTracker(Host.Clock);
-        CurrentState = new LicenseData(Host.Clock.UtcNow);
+        CurrentState = new LicenseData(Host.Clock.CurrentTime);
     }
 
     #endregion
@@ -221,11 +221,11 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     public override LicenseResource3 CreateSession(bool includeConsumedLicenses, bool acquireLock)
     {
-        LogHelper.Debug(Host2.Logger, 1020000420, new object[] { GetStatus(false, false), includeConsumedLicenses });
+        LogHelper.Debug(Host.Logger, 1020000420, new object[] { GetStatus(false, false), includeConsumedLicenses });
 
-        using (Host2.Locks.EnterReadLock())
+        using (Host.Locks.ReadLock())
         {
-            DateTime timestamp = Host.Clock.UtcNow;
+            DateTime timestamp = Host.Clock.CurrentTime;
 
             LicenseResource3 info = new LicenseResource3();
             {
@@ -254,7 +254,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     public override void Activate()
     {
-        LogHelper.Debug(Host2.Logger, 1020001160, new object[] { ResourceName });
+        LogHelper.Debug(Host.Logger, 1020001160, new object[] { ResourceName });
 
         RestoreState();
 
@@ -267,22 +267,22 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
         CompareResult comparison = LicenseData.CompareLicenses(newLicense, CurrentState);
 
-        LogHelper.Debug(Host2.Logger, 1020001450, new object[] { newLicense, comparison });
+        LogHelper.Debug(Host.Logger, 1020001450, new object[] { newLicense, comparison });
 
         switch (comparison)
         {
             case CompareResult.FullStateChange:
             case CompareResult.MinorStateChange:
             case CompareResult.PartialStateChange:
-                _ = Activations;
+                _ = License;
 
                 if (comparison == CompareResult.FullStateChange)
                 {
-                    LogHelper.Debug(Host2.Logger, 1020000680, Array.Empty<object>());
+                    LogHelper.Debug(Host.Logger, 1020000680, Array.Empty<object>());
 
                     ApplyKeyState(newLicense);
 
-                    LogHelper.Information(Host2.Logger, 20000020, Resources.LogLicenseResourceMajorChange, new object[]
+                    LogHelper.Information(Host.Logger, 20000020, Resources.LogLicenseResourceMajorChange, new object[]
                     {
                         ResourceKind,
                         CurrentState?.Owner,
@@ -294,7 +294,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
                 }
                 else
                 {
-                    LogHelper.Debug(Host2.Logger, 1020000690, Array.Empty<object>());
+                    LogHelper.Debug(Host.Logger, 1020000690, Array.Empty<object>());
 
                     if (comparison == CompareResult.MinorStateChange && ResourceKind == PellaRix.LicenseResourceType.Printer)
                     {
@@ -308,13 +308,13 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
                 Info = newLicense.ToKeyRecord();
 
-                Activations = newLicense.ToLegacyRecord();
+                License = newLicense.ToLegacyRecord();
 
-                Policy = Host2.RuleSource.Request(CurrentState.Edition.ToString(), CurrentState.Level.ToString(), CurrentState.Seats.ToString(), CurrentState.Flags.ToString(), CurrentState.EncodedCode);
+                Policy = Host.RuleSource.Request(CurrentState.Edition.ToString(), CurrentState.Level.ToString(), CurrentState.Seats.ToString(), CurrentState.Flags.ToString(), CurrentState.EncodedCode);
 
                 if (Policy == null)
                 {
-                    LogHelper.Debug(Host2.Logger, 1020001340, Array.Empty<object>());
+                    LogHelper.Debug(Host.Logger, 1020001340, Array.Empty<object>());
 
                     Policy = new ProductSettings();
                 }
@@ -328,7 +328,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
                 return;
 
             case CompareResult.Unspecified:
-                LogHelper.Debug(Host2.Logger, 1020000700, Array.Empty<object>());
+                LogHelper.Debug(Host.Logger, 1020000700, Array.Empty<object>());
 
                 CurrentState = newLicense;
 
@@ -336,13 +336,13 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
                 Info = newLicense.ToKeyRecord();
 
-                Activations = newLicense.ToLegacyRecord();
+                License = newLicense.ToLegacyRecord();
 
-                Policy = Host2.RuleSource.Request(CurrentState.Edition.ToString(), CurrentState.Level.ToString(), CurrentState.Revision.ToString(), CurrentState.Flags.ToString(), CurrentState.EncodedCode);
+                Policy = Host.RuleSource.Request(CurrentState.Edition.ToString(), CurrentState.Level.ToString(), CurrentState.Revision.ToString(), CurrentState.Flags.ToString(), CurrentState.EncodedCode);
 
                 if (Policy == null)
                 {
-                    LogHelper.Debug(Host2.Logger, 1020001340, Array.Empty<object>());
+                    LogHelper.Debug(Host.Logger, 1020001340, Array.Empty<object>());
 
                     Policy = new ProductSettings();
                 }
@@ -358,11 +358,11 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     public override void SetOffline(bool offline)
     {
-        using (Host2.Locks.EnterWriteLock())
+        using (Host.Locks.WriteLock())
         {
-            LogHelper.Debug(Host2.Logger, 1020000540, new object[] { GetStatus(false, false), offline });
+            LogHelper.Debug(Host.Logger, 1020000540, new object[] { GetStatus(false, false), offline });
 
-            DateTime timestamp = Host.Clock.UtcNow;
+            DateTime timestamp = Host.Clock.CurrentTime;
 
             UpdateUsage(CurrentState.State, CurrentState.Kind, timestamp);
 
@@ -383,7 +383,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
             ResourceType = ResourceKind,
             LicenseRecord = Info,
             LicenseDetails = Policy,
-            Activation = Activations,
+            Activation = License,
             Limits = SessionCache,
             Terms = CurrentState,
             RuleIds = UsageHistory.ToArray(),
@@ -404,7 +404,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
         Info = state.LicenseRecord;
         Policy = state.LicenseDetails;
-        Activations = state.Activation;
+        License = state.Activation;
         SessionCache = state.Limits;
         CurrentState = state.Terms;
 
@@ -428,7 +428,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
             ResourceType = ResourceKind,
             Owner = Info,
             Key = Policy,
-            Policy = Activations,
+            Policy = License,
             Features = Array.Empty<ILicenseSessionState>(),
             Codes = Array.Empty<int>(),
             Ids = Array.Empty<int>(),
@@ -438,7 +438,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     public override void Validate()
     {
-        LogHelper.Debug(Host2.Logger, 1020002240, new object[] { ResourceKind, TotalLicenses, OveruseLicenses, WindowSize, RetentionMinutes, GracePeriod, ExtendedGracePeriod });
+        LogHelper.Debug(Host.Logger, 1020002240, new object[] { ResourceKind, TotalLicenses, OveruseLicenses, WindowSize, RetentionMinutes, GracePeriod, ExtendedGracePeriod });
     }
 
     public override void Reset()
@@ -457,9 +457,9 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     {
         bool result = false;
 
-        using (Host2.Locks.EnterWriteLock())
+        using (Host.Locks.WriteLock())
         {
-            DateTime timestamp = Host.Clock.UtcNow;
+            DateTime timestamp = Host.Clock.CurrentTime;
 
             UpdateUsage(CurrentState.State, CurrentState.Kind, timestamp);
 
@@ -469,7 +469,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
             if (!result)
             {
-                LogHelper.Warning(Host2.Logger, 20000190, Resources.LogLicenseResourceConsumeFailed, new object[] { CurrentState.Owner, ResourceKind, details.Seats, remaining, details.Version.ToString() });
+                LogHelper.Warning(Host.Logger, 20000190, Resources.LogLicenseResourceConsumeFailed, new object[] { CurrentState.Owner, ResourceKind, details.Seats, remaining, details.Version.ToString() });
             }
         }
 
@@ -478,9 +478,9 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     public void ConsumeLicense(LicenseRecord record, out int remaining)
     {
-        DateTime timestamp = Host.Clock.UtcNow;
+        DateTime timestamp = Host.Clock.CurrentTime;
 
-        using (Host2.Locks.EnterWriteLock())
+        using (Host.Locks.WriteLock())
         {
             UpdateUsage(CurrentState.State, CurrentState.Kind, timestamp);
 
@@ -494,7 +494,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
             remaining = GetRemainingLicenses();
 
-            LogHelper.Information(Host2.Logger, 20000180, Resources.LogLicenseResourceConsumeSuccess, new object[] { CurrentState.Owner, ResourceKind, record.Quantity, remaining, record.Product.ToString() });
+            LogHelper.Information(Host.Logger, 20000180, Resources.LogLicenseResourceConsumeSuccess, new object[] { CurrentState.Owner, ResourceKind, record.Quantity, remaining, record.Product.ToString() });
 
             CheckDepletionWarning();
         }
@@ -502,7 +502,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     protected virtual void ApplyKeyState(LicenseData license)
     {
-        DateTime timestamp = Host2.Clock.UtcNow;
+        DateTime timestamp = Host.Clock.CurrentTime;
 
         bool changed = false;
 
@@ -549,7 +549,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     {
         bool changed = false;
 
-        using (Host2.Locks.EnterWriteLock())
+        using (Host.Locks.WriteLock())
         {
             int previousCount = ActiveCount;
 
@@ -766,7 +766,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
             {
                 int licensesInUse = SumUsage(WindowSize, 0);
 
-                LogHelper.Information(Host2.Logger, 20000160, Resources.LogLicenseOveruseGracePeriodReset, new object[] { CurrentState.Owner, ResourceKind, licensesInUse, TotalLicenses });
+                LogHelper.Information(Host.Logger, 20000160, Resources.LogLicenseOveruseGracePeriodReset, new object[] { CurrentState.Owner, ResourceKind, licensesInUse, TotalLicenses });
             }
             break;
 
@@ -781,7 +781,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
                 featureFlags.MarkToday(20000140);
 
-                LogHelper.Warning(Host2.Logger, 20000140, Resources.LogLicenseOveruseGracePeriodActive, new object[] { CurrentState.Owner, ResourceKind, GetGraceSecondsLeft(timestamp), licensesInUse, TotalLicenses, true });
+                LogHelper.Warning(Host.Logger, 20000140, Resources.LogLicenseOveruseGracePeriodActive, new object[] { CurrentState.Owner, ResourceKind, GetGraceSecondsLeft(timestamp), licensesInUse, TotalLicenses, true });
             }
             break;
 
@@ -791,7 +791,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
                 featureFlags.MarkToday(20000150);
 
-                LogHelper.Warning(Host2.Logger, 20000150, Resources.LogLicenseOveruseGracePeriodExpired, new object[] { CurrentState.Owner, ResourceKind, licensesInUse, TotalLicenses, true });
+                LogHelper.Warning(Host.Logger, 20000150, Resources.LogLicenseOveruseGracePeriodExpired, new object[] { CurrentState.Owner, ResourceKind, licensesInUse, TotalLicenses, true });
             }
             break;
 
@@ -808,7 +808,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     protected virtual void LogGraceStatus()
     {
-        using (Host2.Locks.EnterReadLock())
+        using (Host.Locks.ReadLock())
         {
             switch (OveruseState)
             {
@@ -816,11 +816,11 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
                 {
                     if (featureFlags.IsNewDay(20000140, true))
                     {
-                        DateTime timestamp = Host2.Clock.UtcNow;
+                        DateTime timestamp = Host.Clock.CurrentTime;
 
                         int licensesInUse = SumUsage(WindowSize, 0);
 
-                        LogHelper.Warning(Host2.Logger, 20000140, Resources.LogLicenseOveruseGracePeriodActive, new object[] { CurrentState.Owner, ResourceKind, GetGraceSecondsLeft(timestamp), licensesInUse, TotalLicenses, true });
+                        LogHelper.Warning(Host.Logger, 20000140, Resources.LogLicenseOveruseGracePeriodActive, new object[] { CurrentState.Owner, ResourceKind, GetGraceSecondsLeft(timestamp), licensesInUse, TotalLicenses, true });
                     }
                 }
                 break;
@@ -829,11 +829,11 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
                 {
                     if (featureFlags.IsNewDay(20000150, true))
                     {
-                        _ = Host2.Clock.UtcNow;
+                        _ = Host.Clock.CurrentTime;
 
                         int licensesInUse = SumUsage(WindowSize, 0);
 
-                        LogHelper.Warning(Host2.Logger, 20000150, Resources.LogLicenseOveruseGracePeriodExpired, new object[] { CurrentState.Owner, ResourceKind, licensesInUse, TotalLicenses, true });
+                        LogHelper.Warning(Host.Logger, 20000150, Resources.LogLicenseOveruseGracePeriodExpired, new object[] { CurrentState.Owner, ResourceKind, licensesInUse, TotalLicenses, true });
                     }
                 }
                 break;
@@ -862,15 +862,15 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     protected virtual void CheckDepletionWarning()
     {
-        LogHelper.Debug(Host2.Logger, 1020002210, new object[] { GetStatus(false, false) });
+        LogHelper.Debug(Host.Logger, 1020002210, new object[] { GetStatus(false, false) });
 
         int licensesTotal = TotalLicenses;
 
         int licensesRemaining = GetRemainingLicenses();
 
-        int threshold = Math.Max((int)Math.Round(TotalLicenses * Host2.Configuration.LicensesDepletionWarningThreshold / 100d), 1);
+        int threshold = Math.Max((int)Math.Round(TotalLicenses * Host.Configuration.LicensesDepletionWarningThreshold / 100d), 1);
 
-        LogHelper.Debug(Host2.Logger, 1020002220, new object[] { licensesRemaining, threshold });
+        LogHelper.Debug(Host.Logger, 1020002220, new object[] { licensesRemaining, threshold });
 
         if (licensesTotal > 0 && 0 <= licensesRemaining && licensesRemaining <= threshold)
         {
@@ -878,7 +878,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
             if (featureFlags.IsNewDay($"{0}{separator}{20000030}{separator}{licensesRemaining}", true))
             {
-                LogHelper.WarningFor(Host2.Logger, 20000030, new OptionalString(Activations.Owner), Resources.LogLicenseResourceDepleted, new object[] { licensesRemaining, Activations.Owner, ResourceKind, 0 });
+                LogHelper.WarningFor(Host.Logger, 20000030, new OptionalString(License.Owner), Resources.LogLicenseResourceDepleted, new object[] { licensesRemaining, License.Owner, ResourceKind, 0 });
             }
         }
     }
@@ -1003,7 +1003,7 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
     protected virtual void SaveState()
     {
-        LogHelper.Debug(Host2.Logger, 1020001190, Array.Empty<object>());
+        LogHelper.Debug(Host.Logger, 1020001190, Array.Empty<object>());
 
         if (CurrentState.IsValid)
         {
@@ -1015,12 +1015,12 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
             }
             catch (Exception ex)
             {
-                LogHelper.DebugException(Host2.Logger, ex, 1020001370, Array.Empty<object>());
+                LogHelper.DebugException(Host.Logger, ex, 1020001370, Array.Empty<object>());
             }
         }
         else
         {
-            LogHelper.Debug(Host2.Logger, 1020001350, Array.Empty<object>());
+            LogHelper.Debug(Host.Logger, 1020001350, Array.Empty<object>());
         }
     }
 
@@ -1028,14 +1028,14 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     {
         string stateToSave = Newtonsoft.Json.JsonConvert.SerializeObject(state);
 
-        Host2.Catalog.SetResourceState(ResourceName, stateToSave);
+        Host.Catalog.SetResourceState(ResourceName, stateToSave);
 
-        LogHelper.Debug(Host2.Logger, 1020001360, Array.Empty<object>());
+        LogHelper.Debug(Host.Logger, 1020001360, Array.Empty<object>());
     }
 
     protected virtual void RestoreState()
     {
-        LogHelper.Debug(Host2.Logger, 1020001200, Array.Empty<object>());
+        LogHelper.Debug(Host.Logger, 1020001200, Array.Empty<object>());
 
         try
         {
@@ -1050,9 +1050,9 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
                 RestoreSnapshot(state);
 
-                LogHelper.Debug(Host2.Logger, 1020001230, Array.Empty<object>());
+                LogHelper.Debug(Host.Logger, 1020001230, Array.Empty<object>());
 
-                _ = Host.Clock.UtcNow;
+                _ = Host.Clock.CurrentTime;
 
                 SessionCache = Edition.NotSet;
 
@@ -1064,20 +1064,20 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
 
                 Release();
 
-                LogHelper.Debug(Host2.Logger, 1020001240, Array.Empty<object>());
+                LogHelper.Debug(Host.Logger, 1020001240, Array.Empty<object>());
 
                 IsRestored = true;
             }
         }
-        catch (LicenseException2)
+        catch (LicenseLoadException)
         {
             throw;
         }
         catch (Exception ex)
         {
-            LogHelper.DebugException(Host2.Logger, ex, 1020001250, Array.Empty<object>());
+            LogHelper.DebugException(Host.Logger, ex, 1020001250, Array.Empty<object>());
 
-            LogHelper.Warning(Host2.Logger, 20000100, Resources.LogFailedToRestoreLicenseProviderState, new object[] { ResourceName });
+            LogHelper.Warning(Host.Logger, 20000100, Resources.LogFailedToRestoreLicenseProviderState, new object[] { ResourceName });
         }
 
         if (IsRestored)
@@ -1085,36 +1085,36 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
             return;
         }
 
-        LogHelper.Debug(Host2.Logger, 1020001380, Array.Empty<object>());
+        LogHelper.Debug(Host.Logger, 1020001380, Array.Empty<object>());
 
         Info = new LicenseInfo4();
 
         Policy = new ProductSettings();
 
-        Activations = new LicenseData2();
+        License = new LicenseData2();
 
         SessionCache = Edition.Default;
 
-        LogHelper.Debug(Host2.Logger, 1020001390, Array.Empty<object>());
+        LogHelper.Debug(Host.Logger, 1020001390, Array.Empty<object>());
     }
 
     protected virtual LicenseState2 LoadSnapshot()
     {
-        string content = Host2.Catalog.GetResourceState(ResourceName);
+        string content = Host.Catalog.GetResourceState(ResourceName);
 
         if (!string.IsNullOrEmpty(content))
         {
-            LogHelper.Debug(Host2.Logger, 1020001220, Array.Empty<object>());
+            LogHelper.Debug(Host.Logger, 1020001220, Array.Empty<object>());
 
             LicenseState2 state = Newtonsoft.Json.JsonConvert.DeserializeObject<LicenseState2>(content);
 
-            LogHelper.Debug(Host2.Logger, 1020001500, Array.Empty<object>());
+            LogHelper.Debug(Host.Logger, 1020001500, Array.Empty<object>());
 
             return state;
         }
         else
         {
-            LogHelper.Debug(Host2.Logger, 1020001260, Array.Empty<object>());
+            LogHelper.Debug(Host.Logger, 1020001260, Array.Empty<object>());
         }
 
         return null;
@@ -1135,4 +1135,37 @@ public abstract class LicenseCheckerBase : LicensedResource, ILicenseProvider, I
     }
 
     #endregion
+}
+
+/// <summary>
+/// Day buckets of a usage history: the first bucket is today
+/// </summary>
+public static class RollingWindow
+{
+    /// <summary>
+    /// Shifts the buckets by the days since the last shift and keeps <paramref name="count"/> of them.
+    /// Returns true when the buckets changed.
+    /// </summary>
+    public static bool Advance(List<int> buckets, ref DateTime lastShift, int count, DateTime localTime)
+    {
+        bool changed = false;
+        int days = (int)Math.Min((localTime.Date - lastShift.Date).TotalDays, count);
+        if (days > 0)
+        {
+            buckets.InsertRange(0, new int[days]);
+            lastShift = localTime.Date;
+            changed = true;
+        }
+        while (buckets.Count < count)
+        {
+            buckets.Add(0);
+            changed = true;
+        }
+        if (buckets.Count > count)
+        {
+            buckets.RemoveRange(count, buckets.Count - count);
+            changed = true;
+        }
+        return changed;
+    }
 }

@@ -14,7 +14,7 @@ public class LicenseSession2 : AddressRule {
 		string? argSecurityToken         = null,
 		string? argSecurityTokenText     = null,
 		LicenseStatus argStationLicenseStatus = LicenseStatus.doesnt_have_license) {
-		ID = Guid.NewGuid().ToString();
+		SessionId = Guid.NewGuid().ToString();
 		Mode = argStationLicenseStatus;
 
 		owner = argLicenseServerContext;
@@ -24,10 +24,10 @@ public class LicenseSession2 : AddressRule {
 		Tailoring = new LicenseInfo4(argProductRules);
 		Tag = argSecurityToken;
 		Label = argSecurityTokenText;
-		CreatedAt = LastChecked = LastSeen = owner.Owner.Host2.Clock.CurrentTime;
+		CreatedAt = LastChecked = LastSeen = owner.Owner.Host.Clock.CurrentTime;
 	}
 
-	public String 			ID { get; private set; }
+	public String 			SessionId { get; private set; }
 
 	public LicenseStatus 	Mode { get; private set; }
 
@@ -46,7 +46,7 @@ public class LicenseSession2 : AddressRule {
 
 	public virtual FeatureEntry Snapshot () {
 		return new LicenseInfo3 () {
-			Code		= ID,
+			Code		= SessionId,
 			Kind		= Mode,
 			Level		= RefCount,
 			Owner		= Product,
@@ -60,20 +60,20 @@ public class LicenseSession2 : AddressRule {
 	} // Snapshot
 
 	public virtual void OnRefreshed (LicenseRequest argRequest) {
-		DateTime timestampNow = owner.Owner.Host2.Clock.CurrentTime;
+		DateTime timestampNow = owner.Owner.Host.Clock.CurrentTime;
 		LastChecked = timestampNow;
 		LastSeen = DateFormatter.FromTimestamp (argRequest.Timestamp);
-		LogHelper.WriteInformation (Host.Owner.Host2.Logger, 1020000330, new object[] { GetLogState (), DateFormatter.ToTimestampSpec (LastChecked) });
+		LogHelper.WriteInformation (Host.Owner.Host.Logger, 1020000330, new object[] { GetLogState (), DateFormatter.ToTimestampSpec (LastChecked) });
 	} // OnRefreshed
 
 	public virtual void OnRenewed (JsonModel24 argRenewal) {
-		LastChecked = owner.Owner.Host2.Clock.CurrentTime;
-		LogHelper.WriteInformation (Host.Owner.Host2.Logger, 1020001960, new object[] { GetLogState (), DateFormatter.ToTimestampSpec (LastChecked) });
+		LastChecked = owner.Owner.Host.Clock.CurrentTime;
+		LogHelper.WriteInformation (Host.Owner.Host.Logger, 1020001960, new object[] { GetLogState (), DateFormatter.ToTimestampSpec (LastChecked) });
 	} // OnRenewed
 
 	public virtual LicenseSessionState SaveState () {
 		return new LicenseSessionState () {
-			SessionId		= ID,
+			SessionId		= SessionId,
 			Mode			= Mode,
 			RefCount		= RefCount,
 			Product			= Product,
@@ -88,7 +88,7 @@ public class LicenseSession2 : AddressRule {
 
 	public virtual ILicenseUsage GetLogState () {
 		return new LicenseEntry () {
-			Name		= ID,
+			Name		= SessionId,
 			Kind		= Mode,
 			Count		= RefCount,
 			Owner		= Product,
@@ -102,7 +102,7 @@ public class LicenseSession2 : AddressRule {
 	} // GetLogState
 
 	public virtual void RestoreState (LicenseSessionState argState) {
-		ID			= argState.SessionId!;
+		SessionId			= argState.SessionId!;
 		Mode		= argState.Mode;
 		RefCount	= argState.RefCount;
 		Product		= argState.Product!;
@@ -112,7 +112,7 @@ public class LicenseSession2 : AddressRule {
 		CreatedAt	= argState.CreatedAt;
 		LastChecked	= argState.LastChecked;
 		LastSeen	= argState.LastSeen;
-		LogHelper.WriteInformation (Host.Owner.Host2.Logger, 1020001150, new object[] { ID });
+		LogHelper.WriteInformation (Host.Owner.Host.Logger, 1020001150, new object[] { SessionId });
 	} // RestoreState
 
 	public virtual void OnStart () {
@@ -122,15 +122,15 @@ public class LicenseSession2 : AddressRule {
 	}
 
 	public virtual int Release () {
-		LogHelper.WriteInformation (Host.Owner.Host2.Logger, 1020000340, new object[] { GetLogState (), RefCount });
+		LogHelper.WriteInformation (Host.Owner.Host.Logger, 1020000340, new object[] { GetLogState (), RefCount });
 
 		return --RefCount;
 	} // Release
 
 	internal virtual void Reattach (ClientLockSession argClientCoordinator, DateTime argTimestampNow) {
 		owner = argClientCoordinator;
-		LogHelper.WriteInformation (Host.Owner.Host2.Logger, 1020001150, new object[] { ID });
-		Host.Owner.Host2.Registry.Register (ID, Host);
+		LogHelper.WriteInformation (Host.Owner.Host.Logger, 1020001150, new object[] { SessionId });
+		Host.Owner.Host.Registry.Register (SessionId, Host);
 	} // Reattach
 
 	public override string ToString() {

@@ -1,11 +1,3 @@
-/// <summary>
-/// Access to the server's store (log entries)
-/// </summary>
-public interface ILicenseServerStorage
-{
-	ConfigStore Store { get; }
-}
-
 public class LicenseServerStorage : DeferredReportBase, ILicenseServerStorage
 {
 	public const string StorageKey = "LicenseServerStorage";

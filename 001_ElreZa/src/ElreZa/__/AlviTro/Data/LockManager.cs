@@ -4,7 +4,7 @@ using System.Threading;
 using Microsoft.Extensions.Logging;
 
 // See https://dotnetcoretutorials.com/2019/12/25/implementing-a-read-write-lock-with-reader-writerlockslim-in-c/
-public class LockManager : ILockManager, IDisposable
+public class LockManager : ILockProvider, IDisposable
 {
 	private readonly ReaderWriterLockSlim lockSlim;
 
@@ -22,7 +22,7 @@ public class LockManager : ILockManager, IDisposable
 
 	protected ReaderWriterLockSlim LockSlim { get { return lockSlim; } }
 
-	public IDisposable EnterRead()
+	public IDisposable ReadLock()
 	{
 		LogHelper.LogEvent(this.Logger, 1010000520);
 		this.LockSlim.EnterReadLock();
@@ -30,7 +30,7 @@ public class LockManager : ILockManager, IDisposable
 		return new LockReleaser(this.LockSlim, (l) => { LogHelper.LogEvent(this.Logger, 1010000540); l.ExitReadLock(); });
 	}
 
-	public IDisposable EnterUpgradeableRead()
+	public IDisposable UpgradeableReadLock()
 	{
 		LogHelper.LogEvent(this.Logger, 1010000550);
 		this.LockSlim.EnterUpgradeableReadLock();
@@ -38,7 +38,7 @@ public class LockManager : ILockManager, IDisposable
 		return new LockReleaser(this.LockSlim, (l) => { LogHelper.LogEvent(this.Logger, 1010000570); l.ExitUpgradeableReadLock(); });
 	}
 
-	public IDisposable EnterWrite()
+	public IDisposable WriteLock()
 	{
 		LogHelper.LogEvent(this.Logger, 1010000580);
 		this.LockSlim.EnterWriteLock();

@@ -1,23 +1,23 @@
 using System.Collections.Generic;
 
-public class ValueDictionary : IValueDictionary
+public class ValueDictionary : ISessionRegistry
 {
 	protected Dictionary<string, ILicenseSession> values = new Dictionary<string, ILicenseSession>();
 
 	public int Count { get { return values.Count; } }
 	public IEnumerable<string> Keys { get { return values.Keys; } }
 
-	public void Set(string instanceId, ILicenseSession instanceData)
+	public void Register(string instanceId, ILicenseSession instanceData)
 	{
 		values[instanceId] = instanceData;
 	}
 
-	public bool TryGet(string instanceId, out ILicenseSession instanceData)
+	public bool TryGetSession(string instanceId, out ILicenseSession instanceData)
 	{
 		return values.TryGetValue(instanceId, out instanceData);
 	}
 
-	public void Remove(string instanceId)
+	public void Unregister(string instanceId)
 	{
 		values.Remove(instanceId);
 	}

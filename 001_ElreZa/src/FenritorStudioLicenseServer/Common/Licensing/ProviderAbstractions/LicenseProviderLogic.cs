@@ -247,7 +247,7 @@ public class  DongleLicenseProvider : ILicenseHost {
 				var settings = Settings.GetSettings (ProviderId) as CalviVia.LicenseProviderSettings;
 				if (settings!.ClientTolerancePeriod > maximumTolerance) {
 					settings.ClientTolerancePeriod = maximumTolerance;
-					Settings.SetSettings (ProviderId, settings);
+					Settings.SaveSettings (ProviderId, settings);
 				}
 			}
 		}
