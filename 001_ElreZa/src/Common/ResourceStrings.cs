@@ -247,7 +247,7 @@ public static class ResourceStrings
         { 7464, "Resource type '" },
         { 7507, "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ" },
         { 7562, "Unexpected result: " },
-        { 7609, "en-US" },
+        { 7609, "" },
         { 7637, "payload" },
         { 7671, "timestamp" },
         { 7741, "IxteNix.Properties.Resources" },

@@ -309,9 +309,10 @@ public abstract class LicenseBase2 : LicensedResource, ServerContextBase
         {
             slots[index] = index < previous.Length ? previous[index] : new List<ClientLockSession>();
         }
-        foreach (ClientLockSession session in previous.Skip(limits.Length).SelectMany(slot => slot).ToArray())
+        // the lock blocks that the new limits no longer hold are checked in
+        foreach (ClientLockSession session in previous.SelectMany((slot, index) => slot.Where(block => index >= limits.Length || block.AvailableCount > limits[index])).ToArray())
         {
-            session.ResetLocks(null, CheckInReason.Normal);
+            session.ResetLocks(null, CheckInReason.Forced);
         }
         foreach (LicenseSummary summary in restored)
         {
