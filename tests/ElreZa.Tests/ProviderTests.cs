@@ -228,6 +228,25 @@ public class ProviderTests : IDisposable
         Assert.Empty(Initialized().Products.OfType<PrinterLicense>().Single().Slots[0]);
     }
 
+    [Fact]
+    public void OutputUsageIsRecoveredFromItsVerifiedFileCopyWhenTheStoreLostIt()
+    {
+        DateTime today = DateTime.UtcNow;
+        var saved = new LicenseState2(new LicenseInfo4(), new ProductSettings(), new LicenseData2())
+        {
+            ResourceType = LicenseResourceType.EOutput,
+            Terms = new LicenseData(today) { State = KeyStatus.Failed, ErrorCode = 7 },
+            RuleIds = new[] { 40, 0, 0, 0, 0, 0, 0 },
+            LastCheck = today.ToLocalTime().Date,
+        };
+        new LicenseFileStore(logger).SaveLicense(folder, configuration.RegistryKeyPath, "CalviVia/CalviVia/outputs", JsonConvert.SerializeObject(saved));
+
+        var outputs = Initialized().Products.OfType<OutputLicenseManager>().Single();
+
+        Assert.True(outputs.IsRestored);
+        Assert.Equal(40, outputs.UsageHistory.Sum());
+    }
+
     private DongleLicenseProvider Initialized()
     {
         var provider = BuildProvider();

@@ -106,7 +106,7 @@ public class OutputLicenseManager : LicenseCheckerBase
                 LogHelper.LogInformation(Host.Logger, 1020001620);
                 LicenseState2 existingClaimFromFile = JsonConvert.DeserializeObject<LicenseState2>(recoveryClaimRequest);
                 LogHelper.LogInformation(Host.Logger, 1020001630);
-                if (LicenseData.CompareLicenses(existingClaimFromFile.Terms, recoveredClaim.Terms) != CompareResult.EqualTo)
+                if (LicenseData.CompareLicenses(existingClaimFromFile.Terms, recoveredClaim.Terms) != CompareResult.Different)
                 {
                     LogHelper.LogInformation(Host.Logger, 1020001910);
                     recoveredClaim.RuleIds = existingClaimFromFile.RuleIds;
