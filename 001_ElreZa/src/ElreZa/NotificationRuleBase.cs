@@ -33,6 +33,10 @@ public abstract class NotificationRuleBase : LicenseInfo
 		set { conditions = value; }
 	}
 
+	string LicenseInfo.Code => RuleType;
+
+	string LicenseInfo.Path => Name;
+
 	public bool IsMatch(LogLevel eventType, int eventId, DateTime timestamp, DateTime cutoff)
 	{
 		return Conditions.Any(condition => condition.Matches(eventType, eventId, timestamp, cutoff));

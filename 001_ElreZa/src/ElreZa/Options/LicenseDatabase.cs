@@ -215,7 +215,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public virtual IEnumerable<ITimestamped> ReadLogEntries (DateTime afterTimestamp, LogLevel minLogLevel)
+	public virtual IEnumerable<ITimestamped> ReadLogs (DateTime afterTimestamp, LogLevel minLogLevel)
 	{
 		// Caution: this is lazy evaluated. The sequential approach => dataReader.Close() does not apply!
 		LogHelper.Write (this.Logger, 1010000410, DateFormatter.Format (afterTimestamp), minLogLevel.ToString ());
@@ -260,7 +260,7 @@ public class LicenseDatabase : ConfigStore
 		}
 	}
 
-	public virtual void PruneLogEntries (DateTime beforeTimestamp)
+	public virtual void RemoveOlderThan (DateTime beforeTimestamp)
 	{
 		LogHelper.Write (this.Logger, 1010000450, DateFormatter.Format (beforeTimestamp));
 

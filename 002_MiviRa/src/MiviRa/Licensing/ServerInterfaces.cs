@@ -57,9 +57,9 @@ public interface ConfigStore
 	void SaveEntry(string type, string key, string value);
 	void Delete(string type, string attribute);
 	void Delete(string type);
-	IEnumerable<ITimestamped> ReadLogEntries(DateTime afterTimestamp, LogLevel minLogLevel);
+	IEnumerable<ITimestamped> ReadLogs(DateTime afterTimestamp, LogLevel minLogLevel);
 	void WriteLogEntry(ITimestamped log);
-	void PruneLogEntries(DateTime beforeTimestamp);
+	void RemoveOlderThan(DateTime beforeTimestamp);
 }
 
 public interface ILicenseHostAware
@@ -145,9 +145,10 @@ public interface ILicenseServerStorage
 public interface LicenseInfo
 {
 	string Name { get; }
+	string Code { get; }
 	string Title { get; }
-	string RuleType { get; }
 	IEnumerable<ILogCondition> Conditions { get; }
+	string Path { get; }
 	
 	bool IsMatch(LogLevel eventType, int eventId, DateTime timestamp, DateTime cutoff);
 	void Notify(LogLevel eventType, int eventId, string logMessage);
