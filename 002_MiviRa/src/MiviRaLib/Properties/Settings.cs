@@ -10,7 +10,8 @@ public class ServerConfig
     private string _LanguageCode = "en-US";
     private int _PortNumber = 55174;
     private int _PortNumberLastUsed = -1;
-    private string _ProtocolLastUsed = "IPv4";
+    private string _ProtocolLastUsed = "https://";
+    private string _ProductName = "localhost";
 
     // Constructors
     public ServerConfig()
@@ -31,7 +32,8 @@ public class ServerConfig
 
     public virtual string ProductName
     {
-        get { return "ElreZa"; }
+        get { return _ProductName; }
+        set { _ProductName = value; }
     }
 
     public virtual string Passcode

@@ -50,58 +50,58 @@ public class LicenseServerClient
 
     public void Logout()
     {
-        SendRequest<object>(new HttpMethod("HEAD"), "requests/stop", null);
+        Settings.Token = null;
     }
 
     public LicenseBundle2 GetLicenseInfo(bool system, bool dongle, bool legacy, bool web)
     {
-        return SendRequest<LicenseBundle2>(HttpMethod.Get, $"server/serverstatus?system={system.ToString()}&dongle={dongle.ToString()}&legacy={legacy.ToString()}&web={web.ToString()}");
+        return SendRequest<LicenseBundle2>(HttpMethod.Get, $"api1/server/information?includeProviders={system.ToString()}&includeResources={dongle.ToString()}&includeUsages={legacy.ToString()}&includeLocks={web.ToString()}");
     }
 
     public IEnumerable<ItemList> GetFeatureList(bool socket, bool rest, bool legacy)
     {
-        return SendRequest<IEnumerable<ItemList>>(HttpMethod.Get, $"server/serverdetails?socket={socket.ToString()}&rest={rest.ToString()}&legacy={legacy.ToString()}");
+        return SendRequest<IEnumerable<ItemList>>(HttpMethod.Get, $"api1/licenses/providers?includeResources={socket.ToString()}&includeUsages={rest.ToString()}&includeLocks={legacy.ToString()}");
     }
 
     public ILicenseServerSettings GetLicenseServerSettings()
     {
-        return SendRequest<LicenseServerSettings>(HttpMethod.Get, $"server/settings");
+        return SendRequest<LicenseServerSettings>(HttpMethod.Get, $"api1/server/defaultsettings");
     }
     public ILicenseServerSettings GetDefaultServerSettings()
     {
-        return SendRequest<LicenseServerSettings>(HttpMethod.Get, $"server/settings/system");
+        return SendRequest<LicenseServerSettings>(HttpMethod.Get, $"api1/server/settings");
     }
     public void SetLicenseServerSettings(ILicenseServerSettings settings)
     {
-        SendRequest<object>(HttpMethod.Put, $"server/settings/system", settings);
+        SendRequest<object>(HttpMethod.Put, $"api1/server/settings", settings);
     }
 
     public bool GetServerEnabled()
     {
-        return SendRequest<bool>(HttpMethod.Get, $"server/settings/legacy");
+        return SendRequest<bool>(HttpMethod.Get, $"api1/server/ignoredelay");
     }
 
     public void SetServerEnabled(bool allow)
     {
-        SendRequest<object>(HttpMethod.Put, $"server/settings/legacy?allow={allow}");
+        SendRequest<object>(HttpMethod.Put, $"api1/server/ignoredelay?value={allow}");
     }
 
     public ILicenseProviderSettings GetProviderSettings()
     {
-        return SendRequest<LicenseProviderSettings>(HttpMethod.Get, $"server/dongleconfig");
+        return SendRequest<LicenseProviderSettings>(HttpMethod.Get, $"api1/licenses/providers/defaultsettings");
     }
     public ILicenseProviderSettings GetProviderSettingsByName(string id)
     {
-        return SendRequest<LicenseProviderSettings>(HttpMethod.Get, $"server/dongleconfig/{id}");
+        return SendRequest<LicenseProviderSettings>(HttpMethod.Get, $"api1/licenses/providers/{id}/settings");
     }
     public void SetProviderSettings(string id, ILicenseProviderSettings sccl)
     {
-        SendRequest<object>(HttpMethod.Put, $"server/dongleconfig/{id}", sccl);
+        SendRequest<object>(HttpMethod.Put, $"api1/licenses/providers/{id}/settings", sccl);
     }
 
     public void SetProviderOption(string id, bool mode)
     {
-        SendRequest<object>(new HttpMethod("HEAD"), $"server/dongleconfig/{id}/goodwill?mode={mode}");
+        SendRequest<object>(HttpMethod.Patch, $"api1/licenses/resources/{Uri.EscapeDataString(id)}/updatelicense?deepUpdate={mode}");
     }
 
     public void RestartServer()
@@ -111,29 +111,29 @@ public class LicenseServerClient
 
     public ILicenseLegacyServerSettings GetLegacyServerSettings()
     {
-        return SendRequest<LicenseLegacyServerSettings>(HttpMethod.Get, $"legacy/dongleconfig");
+        return SendRequest<LicenseLegacyServerSettings>(HttpMethod.Get, $"api1/legacyserver/defaultsettings");
     }
     public ILicenseLegacyServerSettings GetLegacyProviderSettings()
     {
-        return SendRequest<LicenseLegacyServerSettings>(HttpMethod.Get, $"legacy/dongleconfig/system");
+        return SendRequest<LicenseLegacyServerSettings>(HttpMethod.Get, $"api1/legacyserver/settings");
     }
     public void SetLegacyServerSettings(ILicenseLegacyServerSettings sccl)
     {
-        SendRequest<object>(HttpMethod.Put, $"legacy/dongleconfig/system", sccl);
+        SendRequest<object>(HttpMethod.Put, $"api1/legacyserver/settings", sccl);
     }
 
     public void RegisterLicenseKey(string id)
     {
-        SendRequest<object>(new HttpMethod("HEAD"), $"legacy/dongleconfig/{id}");
+        SendRequest<object>(HttpMethod.Patch, $"api1/licenses/forcecheckin/{id}");
     }
 
     public bool IsLicenseValid()
     {
-        return SendRequest<bool>(HttpMethod.Get, $"legacy/dongleconfig/goodwill");
+        return SendRequest<bool>(HttpMethod.Get, $"api1/server/extendedtoleranceeanbled");
     }
     public void SetLicenseFlag(string id, bool mode)
     {
-        SendRequest<object>(new HttpMethod("HEAD"), $"legacy/dongleconfig/{id}/goodwill?mode={mode}");
+        SendRequest<object>(HttpMethod.Patch, $"api1/licenses/setproperty/{id}/Returnable/{mode}");
     }
     #endregion
 
@@ -144,7 +144,7 @@ public class LicenseServerClient
 
         if (m_httpCode == HttpStatusCode.Unauthorized)
         {
-            var res = SendWithRetry<TokenResponse>(HttpMethod.Post, "requests/login", new LoginModel { Passcode = Settings.Passcode });
+            var res = SendWithRetry<TokenResponse>(HttpMethod.Post, "api1/token", new LoginModel { Passcode = Settings.Passcode });
             if (!HttpStatusCodeExtensions.IsSuccessStatusCode(LastStatusCode))
             {
                 throw new Exception("server passcode seems to be not set or no longer valid");

@@ -50,9 +50,10 @@ public static partial class SignedPayloadVerifier
 
     #region Private variables
 
-    private static byte[] s_firstMask = new byte[11];
-    private static byte[] s_secondMask = new byte[13];
-    private static byte[] s_thirdMask = new byte[17];
+    // the masks are the keys of the server's half (ScrambleBuffer), so that client and middleware scramble the same way
+    private static byte[] s_firstMask => firstKey;
+    private static byte[] s_secondMask => secondKey;
+    private static byte[] s_thirdMask => thirdKey;
 
     #endregion
 }
