@@ -114,7 +114,7 @@ public class MonitorRulesTests
     }
 
     [Fact]
-    public void ResourcePortsComeFromTheKeyPerResourceAndUsersHaveNone()
+    public void ResourcePortsComeFromTheKeyPerResource()
     {
         var rule = PrinterRule(GracePeriodState.Pending);
         rule.ResourceType = LicenseResourceType.EOutput;
@@ -122,7 +122,7 @@ public class MonitorRulesTests
         Assert.Equal(new[] { 7, 8 }, rule.GetResourcePorts());
 
         rule.ResourceType = LicenseResourceType.User;
-        Assert.Throws<InvalidOperationException>(() => rule.GetResourcePorts());
+        Assert.Equal(new[] { 7, 8 }, rule.GetResourcePorts());
     }
 
     [Fact]

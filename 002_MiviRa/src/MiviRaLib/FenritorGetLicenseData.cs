@@ -75,6 +75,7 @@ public static class LicenseStatusExtensions
     {
         switch (details.ResourceType)
         {
+            case LicenseResourceType.User:
             case LicenseResourceType.EOutput:
                 return details.Resource.DetailValues;
             case LicenseResourceType.Printer:
