@@ -152,7 +152,7 @@ public class LicenseServerClient
             Settings.Token = res.Token;
             result = SendWithRetry<T>(method, url, body);
         }
-        else if (!HttpStatusCodeExtensions.IsSuccessStatusCode(m_httpCode))
+        if (!HttpStatusCodeExtensions.IsSuccessStatusCode(m_httpCode))
         {
             throw new Exception($"cannot execute command \"{url}\", no login token and no|wrong passcode attached. Http result code\"{m_httpCode.ToString()}\"");
         }
