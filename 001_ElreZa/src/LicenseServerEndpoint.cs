@@ -7,15 +7,15 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 	/// 构造函数
 	/// </summary>
 	public LicenseServerEndpoint(PellaRix.ILicenseServerConfigurationEffective configuration,
-				IRequestCodec requestCodec,
-				IResponseCodec responseCodec,
+				ILockProvider requestCodec,
+				ISessionRegistry responseCodec,
 				ILeaseRegistry leaseRegistry,
-				IMachineIdProvider machineIdProvider,
+				ILicenseServerStorage machineIdProvider,
 				ILicenseRequester licenseRequester,
 				ILicenseEvents licenseEvents,
 				IExpirable expirable,
 				ILogger<LicenseServerLogCategory> logger,
-				ILicenseFileStore licenseFileStore)
+				ILicenseHostSource licenseFileStore)
 	: base(
 	configuration,
 	requestCodec,
@@ -39,7 +39,7 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 					 Request = CheckOut(request),
 					 Policy = LicenseErrorKind.Ok,
 					 Timeout = request.MaxSeats,
-					 Enabled = string.Compare(request.Owner.MachineName,System.Environment.MachineName,true)==0
+					 Enabled = string.Compare(request.Owner.Name,System.Environment.MachineName,true)==0
 				};
 				return r;
 			} catch (LicenseStateException licErr) {
@@ -48,7 +48,7 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 					 Scope = licErr.State,
 					 Request = new ActivationRequest(){Identity = licErr.Request},
 					 Timeout = request.MaxSeats,
-					 Enabled = string.Compare(request.Owner.MachineName,System.Environment.MachineName,true)==0
+					 Enabled = string.Compare(request.Owner.Name,System.Environment.MachineName,true)==0
 				};
 			} catch (System.Exception excep) {
 				return new ClientRequest() {
@@ -70,7 +70,7 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 					 Request = CheckOutLicense(request),
 					 Policy = LicenseErrorKind.Ok,
 					 Timeout = request.Level,
-					 Enabled = string.Compare(request.Product.MachineName,System.Environment.MachineName,true)==0
+					 Enabled = string.Compare(request.Product.Name,System.Environment.MachineName,true)==0
 				};
 				return r;
 			} catch (System.Exception excep) {
@@ -155,7 +155,7 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 					 IsActive = CheckOutByType(request),
 					 Mode = LicenseErrorKind.Ok,
 					 MaxRetries = request.Level,
-					 Verbose = string.Compare(request.Version.MachineName,System.Environment.MachineName,true)==0
+					 Verbose = string.Compare(request.Version.Name,System.Environment.MachineName,true)==0
 				};
 				return r;
 			} catch (System.Exception excep) {
@@ -179,7 +179,7 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 					 Retries = newFuncCode,
 					 Start = LicenseErrorKind.Ok,
 					 Offset = request.Limit,
-					 Enabled = string.Compare(request.Product.MachineName,System.Environment.MachineName,true)==0
+					 Enabled = string.Compare(request.Product.Name,System.Environment.MachineName,true)==0
 				};
 				return r;
 			} catch (System.Exception excep) {
@@ -211,7 +211,7 @@ public class LicenseServerEndpoint : LicenseServer, IServerContract, IDisposable
 		using (LogHelper.BeginScope(Logger, new EventId(1010000770))) {
 			try {
 				base.LoadConfiguration();
-			} catch (LicenseException2) {
+			} catch (LicenseLoadException) {
 				throw;
 			} catch (System.Exception excep) {
 				ToStatusCode(excep);

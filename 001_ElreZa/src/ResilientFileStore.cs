@@ -198,6 +198,14 @@ public static class IniFileReader
 		parser.WriteFile(path, data);
 	}
 
+	public static string GetKeyValue(string path, string section, string key, string defaultValue)
+	{
+		lock (syncRoot)
+		{
+			return File.Exists(path) ? new IniParser.FileIniDataParser().ReadFile(path)[section][key] ?? defaultValue : defaultValue;
+		}
+	}
+
 	public static string ReadIni(string folder, string file, string key, string defaultValue)
 	{
 		string path = Path.Combine(folder, file);

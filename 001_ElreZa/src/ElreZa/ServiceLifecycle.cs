@@ -18,6 +18,6 @@ public class ServiceLifecycle
 	public void ApplyChanges()
 	{
 		this.Host.Reload(ResourceStrings.GetString(5710));
-		this.Committer.Commit();
+		this.Committer.ClearStorage();
 	}
 }

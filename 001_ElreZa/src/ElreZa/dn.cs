@@ -16,16 +16,17 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   #region Fields
 
   private readonly ILicenseServerConfiguration _Configuration;
-  private readonly ILicenseDatabase _Database;
-  private readonly ISessionIndex _ResourceIndex;
+  private readonly ILockProvider _Database;
+  private readonly ISessionRegistry _ResourceIndex;
   private readonly ILeaseRegistry _LicenseCache;
-  private readonly ILogArchive _Archive;
+  private readonly ILicenseServerStorage _Archive;
   private readonly ILicenseRequester _Loader;
   private readonly ILicenseEvents _Persistence;
   private readonly IExpirable _Timing;
+  protected ILogger logger;
 
   protected List<ILicenseHost> modules;
-  protected ILicenseHostFactory moduleProvider;
+  protected ILicenseHostSource moduleProvider;
   protected Thread backgroundThread;
   protected ManualResetEventSlim stopSignal;
   protected ManualResetEventSlim wakeSignal;
@@ -37,15 +38,15 @@ public partial class LicenseServer : IDisposableHost, IDisposable
 
   public LicenseServer(
     ILicenseServerConfigurationEffective configuration,
-    ILicenseDatabase database,
-    ISessionIndex resourceIndex,
+    ILockProvider database,
+    ISessionRegistry resourceIndex,
     ILeaseRegistry licenseCache,
-    ILogArchive archive,
+    ILicenseServerStorage archive,
     ILicenseRequester loader,
     ILicenseEvents persistence,
     IExpirable timing,
     ILogger<LicenseServerLogCategory> serverLogger,
-    ILicenseHostFactory hostFactory)
+    ILicenseHostSource hostFactory)
   {
     modules = new List<ILicenseHost>();
     lastMaintenanceDate = DateTime.MinValue;
@@ -74,7 +75,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
     }
   }
 
-  public ILicenseDatabase Database
+  public ILockProvider Database
   {
     get
     {
@@ -82,7 +83,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
     }
   }
 
-  public ISessionIndex ResourceIndexAccess
+  public ISessionRegistry ResourceIndexAccess
   {
     get
     {
@@ -98,7 +99,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
     }
   }
 
-  public ILogArchive ArchiveAccess
+  public ILicenseServerStorage ArchiveAccess
   {
     get
     {
@@ -149,7 +150,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   {
     get
     {
-      return Modules.SelectMany(module => module.Resources);
+      return Modules.SelectMany(module => module.Products);
     }
   }
 
@@ -163,7 +164,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
     return
       Resources
       .OfType<ServerContextBase>()
-      .Where(context => context.ResourceType == resourceType)
+      .Where(context => context.ResourceKind == resourceType)
       .SelectMany(context => context.GetSessions(quantity));
   }
 
@@ -189,11 +190,11 @@ public partial class LicenseServer : IDisposableHost, IDisposable
 
       // iterate in reverse order
       {
-        using (Database.Lock())
+        using (Database.UpgradeableReadLock())
         {
           for (int i = modules.Count - 1; i >= 0; i--)
           {
-            modules[i].Stop();
+            modules[i].Shutdown();
             modules.RemoveAt(i);
           }
         }
@@ -226,7 +227,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   {
     using (LogHelper.BeginOperation(Logger, 1010000800))
     {
-      using (Database.Lock())
+      using (Database.UpgradeableReadLock())
       {
         LoaderAccess.Initialize();
         string persistedFile = Path.Combine(AppPaths.GetDataDirectory(), "license.persisted");
@@ -243,16 +244,16 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   protected virtual void InitializeModules()
   {
     LogHelper.Debug(Logger, 1010000020, Array.Empty<object>());
-    modules.AddRange(moduleProvider.CreateModules());
+    modules.AddRange(moduleProvider.GetItems());
     foreach (ILicenseHost module in this.Modules)
-      module.Start();
+      module.LogStatus();
   }
 
   protected virtual void StartModules()
   {
     LogHelper.Debug(Logger, 1010000030, Array.Empty<object>());
     foreach (ILicenseHost module in this.Modules)
-      module.StartResources();
+      module.Initialize();
   }
 
   #endregion Methods: Server
@@ -280,7 +281,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       LogHelper.Debug(Logger, 1010000040, Array.Empty<object>());
       foreach (ILicenseHost module in this.Modules)
       {
-        module.Process(forceCleanup);
+        module.CompleteCheck(forceCleanup);
       }
 
       return true;
@@ -293,7 +294,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
     DateTime expiryTime = Timing.CurrentTime + delay;
     if (LicenseCacheAccess.HasExpired(expiryTime))
     {
-      using (Database.Lock())
+      using (Database.UpgradeableReadLock())
       {
         LicenseCacheAccess.PurgeExpired(expiryTime);
       }
@@ -318,7 +319,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   {
     using (LogHelper.BeginOperation(Logger, 1010000850))
     {
-      using (Database.Lock())
+      using (Database.UpgradeableReadLock())
       {
         lock (wakeSignal)
         {
@@ -357,7 +358,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
     {
       LogHelper.Debug(Logger, 1010000130, Array.Empty<object>());
       //purge log entries older than the preserved days
-      ArchiveAccess.Log.RemoveOlderThan(DateTime.Today.AddDays(-this.Configuration.LogDaysPreserved));
+      ArchiveAccess.Store.RemoveOlderThan(DateTime.Today.AddDays(-this.Configuration.LogDaysPreserved));
       //remember the last time we did this
       lastMaintenanceDate = DateTime.Today;
     }
@@ -378,13 +379,13 @@ public partial class LicenseServer : IDisposableHost, IDisposable
           Title = Assembly.GetExecutingAssembly().GetName().Version.ToString(),
           Items = Modules
             .Select(module => includeLicensed
-              ? module.GetInfo(includeUnlicensed, includeExpired, includeHidden)
-              : new ProductGroup { Name = module.Name })
+              ? module.BuildReport(includeUnlicensed, includeExpired, includeHidden)
+              : new ProductGroup { Name = module.ProviderId })
             .ToArray(),
           Groups = Resources
             .Select(resource => includeUnlicensed
-              ? resource.GetInfo(includeExpired, includeHidden)
-              : new LicenseResource3 { Name = resource.Name })
+              ? resource.CreateSession(includeExpired, includeHidden)
+              : new LicenseResource3 { Name = resource.ResourceName })
             .ToArray()
         };
       }
@@ -398,7 +399,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.ReadLock())
       {
         LogHelper.Debug(Logger, 1010000890, new object[] { name, includeUnlicensed, includeExpired });
-        return Modules.FirstOrDefault(module => module.Name == name)?.GetInfo(includeUnlicensed, includeExpired, includeHidden);
+        return Modules.FirstOrDefault(module => module.ProviderId == name)?.BuildReport(includeUnlicensed, includeExpired, includeHidden);
       }
     }
   }
@@ -410,7 +411,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.ReadLock())
       {
         LogHelper.Debug(Logger, 1010000910, new object[] { resourceName, includeExpired });
-        return Resources.FirstOrDefault(resource => resource.Name == resourceName)?.GetInfo(includeExpired, includeHidden);
+        return Resources.FirstOrDefault(resource => resource.ResourceName == resourceName)?.CreateSession(includeExpired, includeHidden);
       }
     }
   }
@@ -426,7 +427,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
         {
           return Resources
             .OfType<ServerContextBase>()
-            .FirstOrDefault(context => context.Name == productName)
+            .FirstOrDefault(context => context.ResourceName == productName)
             ?.GetProduct(key, acquire);
         }
         return FindResourceByKey(key)?.Acquire(acquire);
@@ -441,7 +442,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.ReadLock())
       {
         LogHelper.Debug(Logger, 1010000950, new object[] { includeAll, expired });
-        return Modules.Select(module => module.GetInfo(includeAll, expired, hidden));
+        return Modules.Select(module => module.BuildReport(includeAll, expired, hidden));
       }
     }
   }
@@ -453,7 +454,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.ReadLock())
       {
         LogHelper.Debug(Logger, 1010000970, new object[] { enabled });
-        return Resources.Select(resource => resource.GetInfo(enabled, visible));
+        return Resources.Select(resource => resource.CreateSession(enabled, visible));
       }
     }
   }
@@ -467,7 +468,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
         LogHelper.Debug(Logger, 1010000990, new object[] { name, count });
         bool matchAll = string.IsNullOrEmpty(name);
         bool allGroups = count < 0;
-        foreach (ILicenseCarrier carrier in Resources.Where(resource => matchAll || resource.Name == name))
+        foreach (ILicenseCarrier carrier in Resources.OfType<ServerContextBase>().Where(resource => matchAll || resource.ResourceName == name))
         {
           ServerContextBase context = (ServerContextBase)carrier;
           if (allGroups)
@@ -496,7 +497,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.ReadLock())
       {
         LogHelper.Debug(Logger, 1010001010, new object[] { request });
-        return Resources.Any(resource => VersionComparer.IsCompatibleWith(resource.Version, request) || resource.License.IsUnrestricted);
+        return Resources.Any(resource => VersionComparer.IsCompatibleWith(resource.Info, request) || resource.License.IsTrial);
       }
     }
   }
@@ -504,7 +505,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   protected virtual ILicenseSession FindResourceByKey(string key)
   {
     LogHelper.Debug(Logger, 1010000140, new object[] { key });
-    foreach (ILicenseCarrier carrier in Resources)
+    foreach (ILicenseCarrier carrier in Resources.OfType<ServerContextBase>())
     {
       ILicenseSession session;
       if (((ServerContextBase)carrier).Sessions.TryGetValue(key, out session))
@@ -528,16 +529,16 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.WriteLock())
       {
         ILicenseProvider provider = Modules
-          .SelectMany(module => module.Resources)
+          .SelectMany(module => module.Products)
           .OfType<ILicenseProvider>()
-          .FirstOrDefault(candidate => candidate.ResourceType == target.ResourceType);
+          .FirstOrDefault(candidate => candidate.ResourceKind == target.ResourceType);
         if (provider == null)
         {
           throw new UnsupportedResourceTypeException(
             $"{ResourceStrings.GetString(3299)}{target.Product}{ResourceStrings.GetString(3257)}{target.Version}{ResourceStrings.GetString(3214)}{target.ResourceType}{ResourceStrings.GetString(2943)}",
             target.ResourceType);
         }
-        return provider.CheckOut(target);
+        return provider.TryConsume(target);
       }
     }
   }
@@ -549,16 +550,16 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       using (Database.WriteLock())
       {
         ILicenseProvider provider = Modules
-          .SelectMany(module => module.Resources)
+          .SelectMany(module => module.Products)
           .OfType<ILicenseProvider>()
-          .FirstOrDefault(candidate => candidate.ResourceType == resourceRequest.ResourceType);
+          .FirstOrDefault(candidate => candidate.ResourceKind == resourceRequest.ResourceType);
         if (provider == null)
         {
           throw new UnsupportedResourceTypeException(
             $"{ResourceStrings.GetString(2898)}{resourceRequest.Info}{ResourceStrings.GetString(3043)}{resourceRequest.Product}{ResourceStrings.GetString(12954)}{resourceRequest.ResourceType}{ResourceStrings.GetString(15331)}",
             resourceRequest.ResourceType);
         }
-        provider.GetCount(resourceRequest, out count);
+        provider.ConsumeLicense(resourceRequest, out count);
       }
     }
   }
@@ -578,9 +579,9 @@ public partial class LicenseServer : IDisposableHost, IDisposable
           result = session.Lookup(checkOutRequest);
           LogHelper.Info(Logger, 10000050, AlviTro.Properties.Resources.LogLicenseReCheckOut, new object[]
           {
-            result.Identity.Name, checkOutRequest.ResourceType, checkOutRequest.Key, checkOutRequest.Secret,
+            result.Identity.Owner, checkOutRequest.ResourceType, checkOutRequest.Key, checkOutRequest.Secret,
             checkOutRequest.Lifetime, result.Version, result.Token, checkOutRequest.Owner.ToString(),
-            ((ILicenseCarrier)session.Owner).Source?.Address
+            ((ILicenseCarrier)session.Owner).Host?.ProviderId
           });
           BeforeOperation();
           Trace.WriteLine(ResourceStrings.GetString(15314));
@@ -590,7 +591,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
 
         IEnumerable<ServerContextBase> candidates = Resources
           .OfType<ServerContextBase>()
-          .Where(context => context.ResourceType == checkOutRequest.ResourceType && context.CanCheckOut(checkOutRequest));
+          .Where(context => context.ResourceKind == checkOutRequest.ResourceType && context.CanCheckOut(checkOutRequest));
         if (!candidates.Any())
         {
           LogHelper.Warning(Logger, 10000060, AlviTro.Properties.Resources.LogLicenseCheckOutFailure, new object[]
@@ -609,9 +610,9 @@ public partial class LicenseServer : IDisposableHost, IDisposable
           {
             LogHelper.Info(Logger, 10000070, AlviTro.Properties.Resources.LogLicenseCheckOutSuccess, new object[]
             {
-              result.Identity.Name, checkOutRequest.ResourceType, checkOutRequest.Key, checkOutRequest.Secret,
+              result.Identity.Owner, checkOutRequest.ResourceType, checkOutRequest.Key, checkOutRequest.Secret,
               checkOutRequest.Lifetime, result.Version, result.Token, checkOutRequest.Owner.ToString(),
-              ((ILicenseCarrier)context).Source?.Address
+              ((ILicenseCarrier)context).Host?.ProviderId
             });
             BeforeOperation();
             Trace.WriteLine(ResourceStrings.GetString(14962));
@@ -637,7 +638,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
           ActivationRequest result = session.Owner.CheckOutLicense(request, session);
           LogHelper.Info(Logger, 10000080, AlviTro.Properties.Resources.LogLicenseCheckSuccess, new object[]
           {
-            result.Identity.Name, request.ResourceType, request.Signature, request.Host, result.Version, result.Token
+            result.Identity.Owner, request.ResourceType, request.Signature, request.Host, result.Version, result.Token
           });
           BeforeOperation();
           Trace.WriteLine(ResourceStrings.GetString(14920));
@@ -674,7 +675,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
           int result = session.Owner.CheckIn(request, session);
           LogHelper.Info(Logger, 10000100, AlviTro.Properties.Resources.LogLicenseCheckInSuccess, new object[]
           {
-            session.Owner.License.Name, session.Owner.ResourceType, session.Description,
+            session.Owner.License.Owner, session.Owner.ResourceKind, session.Description,
             session.TotalCount, session.AvailableCount, request.Name
           });
           BeforeOperation();
@@ -712,7 +713,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
         session.Register(CheckInReason.Forced);
         LogHelper.Info(Logger, 10000120, AlviTro.Properties.Resources.LogLicenseCheckedInForcefully, new object[]
         {
-          session.Owner.License.Name, session.Owner.ResourceType, session.Description, sessionKey, session.AvailableCount
+          session.Owner.License.Owner, session.Owner.ResourceKind, session.Description, sessionKey, session.AvailableCount
         });
         BeforeOperation();
         Trace.WriteLine(ResourceStrings.GetString(9969));
@@ -729,21 +730,21 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       {
         LogHelper.Debug(Logger, 1010001070, new object[] { request });
         ILicenseSession session;
-        if (ResourceIndexAccess.TryGetSession(request.Key, out session))
+        if (ResourceIndexAccess.TryGetSession(request.Settings, out session))
         {
           session.Owner.UpdateTimestamp(request, session);
           LogHelper.Info(Logger, 10000150, AlviTro.Properties.Resources.LogLicenseUpdateTimeStampSuccess, new object[]
           {
-            session.Owner.License.Name, session.Owner.ResourceType, session.Description,
-            session.TotalCount, session.AvailableCount, request.Key
+            session.Owner.License.Owner, session.Owner.ResourceKind, session.Description,
+            session.TotalCount, session.AvailableCount, request.Settings
           });
           BeforeOperation();
           Trace.WriteLine(ResourceStrings.GetString(9946));
           AfterOperation();
           return;
         }
-        LogHelper.Warning(Logger, 10000140, AlviTro.Properties.Resources.LogLicenseUpdateTimeStampFailure, new object[] { request.Key });
-        throw new TimestampUpdateException(string.Concat(ResourceStrings.GetString(9894), request.Key, ResourceStrings.GetString(9878)));
+        LogHelper.Warning(Logger, 10000140, AlviTro.Properties.Resources.LogLicenseUpdateTimeStampFailure, new object[] { request.Settings });
+        throw new TimestampUpdateException(string.Concat(ResourceStrings.GetString(9894), request.Settings, ResourceStrings.GetString(9878)));
       }
     }
   }
@@ -761,7 +762,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
           session.Owner.SetProperty(info, session);
           LogHelper.Info(Logger, 10000160, AlviTro.Properties.Resources.LogLicenseSetPropertyInSuccess, new object[]
           {
-            session.Owner.License.Name, session.Owner.ResourceType, session.Description,
+            session.Owner.License.Owner, session.Owner.ResourceKind, session.Description,
             session.TotalCount, session.AvailableCount, info.Label, info.Email, info.Tag
           });
           BeforeOperation();
@@ -785,7 +786,7 @@ public partial class LicenseServer : IDisposableHost, IDisposable
       return result;
     if (!string.IsNullOrEmpty(request.Signature))
     {
-      result = candidates.FirstOrDefault(session => session.Users.Any(user => user.Value == request.Signature));
+      result = candidates.FirstOrDefault(session => session.Users.Any(user => user.SessionId == request.Signature));
     }
     if (result == null)
     {
@@ -828,4 +829,15 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   }
 
   #endregion Methods: License operations
+}
+
+/// <summary>
+/// Folders of the server's data files (the common application data folder, as the other data files)
+/// </summary>
+public static class AppPaths
+{
+  public static string GetDataDirectory()
+  {
+    return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ResourceStrings.GetString(5278));
+  }
 }

@@ -12,6 +12,7 @@ public partial class LicenseFileManager2 {
     public readonly TimeSpan QuickTimeout = TimeSpan.FromMilliseconds(200);
     private readonly PellaRix.ILicenseLegacyServerConfiguration FConfiguration;
     private readonly ResilientFileStore FService;
+    private readonly ILogger FLogger;
 
     public LicenseFileManager2(PellaRix.ILicenseLegacyServerConfigurationEffective AConfiguration, ResilientFileStore AService,
         Microsoft.Extensions.Logging.ILogger<LicenseServerLogCategory> ALogger) {
@@ -263,5 +264,40 @@ public partial class LicenseFileManager2 {
     public static uint DecodeValue(uint AUint32) {
         AUint32 ^= 1951649461u;
         return BitOperations.RotateLeft(AUint32, 5);
+    }
+}
+
+/// <summary>
+/// Strings of the lease and licence files: a 32-bit count of UTF-16 characters, then the characters
+/// </summary>
+public static class BinaryStringReader {
+    public static string ReadString(BinaryReader AReader) {
+        int length = AReader.ReadInt32();
+        return length <= 0 ? "" : Encoding.Unicode.GetString(AReader.ReadBytes(length * 2));
+    }
+}
+
+public static class BinaryStringWriter {
+    /// <summary>Writes the string as BinaryStringReader reads it, cut to AMaxLength characters unless AMaxLength is negative</summary>
+    public static void WriteString(BinaryWriter AWriter, string AText, int AMaxLength) {
+        string text = AText ?? "";
+        if (AMaxLength >= 0 && text.Length > AMaxLength) {
+            text = text.Substring(0, AMaxLength);
+        }
+        AWriter.Write(text.Length);
+        AWriter.Write(Encoding.Unicode.GetBytes(text));
+    }
+
+    /// <summary>Exactly ALength bytes: the ASCII characters, cut or filled with zeros</summary>
+    public static void WriteFixed(BinaryWriter AWriter, string AText, int ALength) {
+        var bytes = new byte[ALength];
+        Encoding.ASCII.GetBytes(AText ?? "", 0, Math.Min((AText ?? "").Length, ALength), bytes, 0);
+        AWriter.Write(bytes);
+    }
+
+    /// <summary>Exactly ALength bytes, ending with at least one zero</summary>
+    public static void WritePadded(BinaryWriter AWriter, string AText, int ALength) {
+        string text = AText ?? "";
+        WriteFixed(AWriter, text.Length >= ALength ? text.Substring(0, ALength - 1) : text, ALength);
     }
 }

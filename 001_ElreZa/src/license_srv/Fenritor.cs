@@ -41,9 +41,9 @@ public class LicenseData2 : ActivationRecord
     [JsonProperty("g")]
     public int Level { get => delta_pport; set => delta_pport = value; }
     [JsonProperty("h")]
-    public int[] Features { get => delta_intari; set => delta_intari = value; }
+    public override int[] Features { get => delta_intari; set => delta_intari = value; }
     [JsonProperty("i")]
-    public int Flags { get => delta_holder2agent; set => delta_holder2agent = value; }
+    public override int Flags { get => delta_holder2agent; set => delta_holder2agent = value; }
     [JsonProperty("j")]
     public int Revision { get => delta_holder2part; set => delta_holder2part = value; }
     [JsonProperty("k")]
@@ -51,13 +51,13 @@ public class LicenseData2 : ActivationRecord
     [JsonProperty("l")]
     public string Email { get => delta_key_option; set => delta_key_option = value; }
     [JsonProperty("m")]
-    public JaldeVik.KeyStatus Status { get => delta_status; set => delta_status = value; }
+    public override JaldeVik.KeyStatus Status { get => delta_status; set => delta_status = value; }
     [JsonProperty("n")]
     public TimeSpan Duration { get => delta_expiration_date; set => delta_expiration_date = value; }
     [JsonProperty("o")]
     public DateTime IssuedAt { get => delta_lastUpdate; set => delta_lastUpdate = value; }
     [JsonProperty("p")]
-    public bool IsTrial { get => delta_master; set => delta_master = value; }
+    public override bool IsTrial { get => delta_master; set => delta_master = value; }
     [JsonProperty("q")]
     public JaldeVik.KeyType KeyType { get => delta_keyType; set => delta_keyType = value; }
     [JsonProperty("r")]

@@ -77,6 +77,7 @@ public abstract class LicenseBase2 : LicensedResource, ServerContextBase
     private readonly Dictionary<string, ILicenseSession> sessions = new Dictionary<string, ILicenseSession>();
     private List<ClientLockSession>[] slots;
     private int[] limits = Array.Empty<int>();
+    private HashSet<(int, int)> importedCounters = new HashSet<(int, int)>();
     private LicenseSummary[] restored = Array.Empty<LicenseSummary>();
     private LicenseData currentProfile;
     private GracePeriodState overuseState;
@@ -276,12 +277,20 @@ public abstract class LicenseBase2 : LicensedResource, ServerContextBase
         }
     }
 
+    /// <summary>
+    /// The positions that the lease files of legacy clients hold (row = slot, column = position): no lock block takes them
+    /// </summary>
+    public void ImportCounters(IEnumerable<SlotItem> records)
+    {
+        importedCounters = new HashSet<(int, int)>(records.Select(record => (record.Row, record.Column)));
+    }
+
     protected int FindFreePosition(int index)
     {
         int limit = index < limits.Length ? limits[index] : 0;
         for (int position = 1; position <= limit; position++)
         {
-            if (!slots[index].Any(session => session.AvailableCount == position))
+            if (!slots[index].Any(session => session.AvailableCount == position) && !importedCounters.Contains((index, position)))
             {
                 return position;
             }

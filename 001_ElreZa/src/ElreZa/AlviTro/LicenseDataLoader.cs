@@ -92,3 +92,38 @@ public class LicenseDataLoader : ILicenseRequester
 		return value?.Replace("'", "''");
 	}
 }
+
+namespace AlviTro
+{
+	/// <summary>
+	/// The licence data file beside the server's assembly and the columns that LicenseDataLoader looks rows up by
+	/// </summary>
+	public static class Constants
+	{
+		public const string LicenseDataFilename = "LicenseData.dat";
+		public const string LicenseDataProductCodeField = "ProductCode";
+		public const string LicenseDataCustomerCodeField = "CustomerCode";
+		public const string LicenseDataInstanceIdField = "InstanceId";
+		public const string LicenseDataStationCodeField = "StationCode";
+		public const string LicenseDataProgNumberField = "ProgNumber";
+		public const string LicenseDataLicenseNoField = "LicenseNo";
+	}
+}
+
+/// <summary>
+/// Reads a table written by DataTable.WriteXml with its schema
+/// </summary>
+public static class DataTableDeserializer
+{
+	public static System.Data.DataTable Deserialize(Stream stream)
+	{
+		var table = new System.Data.DataTable();
+		table.ReadXml(stream);
+		return table;
+	}
+
+	public static string PrettyPrint(this System.Data.DataRow row)
+	{
+		return string.Join(", ", row.Table.Columns.Cast<System.Data.DataColumn>().Select(column => $"{column.ColumnName}={row[column]}"));
+	}
+}

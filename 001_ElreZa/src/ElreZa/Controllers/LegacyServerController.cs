@@ -25,9 +25,9 @@ namespace ElreZa.Controllers
     [Microsoft.AspNetCore.Mvc.ApiController]
     public class LegacyServerController : ControllerBase
     {
-        private readonly ILegacyLicenseServer _LegacyServer;
+        private readonly ILegacyLicenseService _LegacyServer;
         private readonly ILicenseSettingsStore _SettingsStorage;
-        public LegacyServerController(ILegacyLicenseServer legacyServer, ILicenseSettingsStore settingsStorage)
+        public LegacyServerController(ILegacyLicenseService legacyServer, ILicenseSettingsStore settingsStorage)
         {
             _LegacyServer = legacyServer; _SettingsStorage = settingsStorage;
         }
@@ -36,7 +36,7 @@ namespace ElreZa.Controllers
         [HttpPatch("update")]
         public ActionResult Update()
         {
-            _LegacyServer.Update();
+            _LegacyServer.Shutdown();
             return StatusCode(StatusCodes.Status200OK);
         }
 

@@ -27,7 +27,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("checkout")]
 		public ActionResult<ClientRequest> CheckOutLicense(LicenseResource2 request)
 		{
-			var data = _LicenseServer.CheckOutLicense(request);
+			var data = _LicenseServer.RequestLicense(request);
 			return new JsonResult(data) { StatusCode = 201 };
 		}
 
@@ -49,7 +49,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("checkin")]
 		public ActionResult<ClientRequest> CheckInLicense(ProductRequest request)
 		{
-			var data = _LicenseServer.CheckInLicense(request);
+			var data = _LicenseServer.QueryServerInfo(request);
 			return new JsonResult(data);
 		}
 
@@ -80,25 +80,25 @@ namespace ElreZa.Controllers
 				Edition = userName
 			};
 
-			_LicenseServer.VerifyProviders(true);
-			foreach (var provider in _LicenseServer.GetLicenseProviders(true, true, true))
+			_LicenseServer.RunProcessing(true);
+			foreach (var provider in _LicenseServer.ListLicenses(true, true, true))
 			{
 				foreach (var resource in provider.Items.Where(lr => lr.ResourceType == resourceType))
 				{
 					providerOuter.ResourceType = resource.ResourceType;
 					foreach (var usage in resource.Quotas)
 					{
-						if (exposeUdLockStates || !usage.mIsBorrowed)
+						if (exposeUdLockStates || !usage.IsT1)
 						{
-							var tsLockState = usage.mLocks.FirstOrDefault(ll => ProductInfo.IsSameProduct(ll.mLockingClient, client, true));
+							var tsLockState = usage.Base.FirstOrDefault(ll => ProductInfo.IsSameProduct(ll.Owner, client, true));
 							var resourceOuter = new LicenseResource4()
 							{
 								ResourceType = resourceType,
-								Name = usage.mID,
-								Description = tsLockState?.mCheckOutUser,
-								IsEnabled = usage.mOemFeatureNumber,
-								IsHidden = usage.mIsBorrowed,
-								Activations = usage.mLocks.Select(ll => new ActivationInfo2(ll.mLockingClient, ll.mCheckOutTime, ll.mLastPingReceivedTime, ll.mLicenseTimeStamp)).ToArray()
+								Name = usage.Sign,
+								Description = tsLockState?.Code,
+								IsEnabled = usage.ServerDynamic,
+								IsHidden = usage.IsT1,
+								Activations = usage.Base.Select(ll => new ActivationInfo2(ll.Owner, ll.Host, ll.Tag, ll.ExpiresAt)).ToArray()
 							};
 							resourceOuters.Add(resourceOuter);
 						}
@@ -126,7 +126,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("forcecheckin/{id}")]
 		public ActionResult ForceCheckInLicense([FromRoute(Name = "id")] string id)
 		{
-			var me = _LicenseServer.ForceCheckInLicense(id, null);
+			var me = _LicenseServer.RegisterEntry(id, null);
 			return StatusCode(me.GetStatusCode());
 		}
 
@@ -137,7 +137,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("updatetimestamp")]
 		public ActionResult UpdateTimeStamp(JsonModel24 request)
 		{
-			var me = _LicenseServer.UpdateTimeStamp(request);
+			var me = _LicenseServer.RemoveEntry(request);
 			return StatusCode(me.GetStatusCode());
 		}
 
@@ -148,7 +148,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("setproperty")]
 		public ActionResult SetProperty(ClientInfo request)
 		{
-			var me = _LicenseServer.SetProperty(request);
+			var me = _LicenseServer.ReleaseLicense(request);
 			return StatusCode(me.GetStatusCode());
 		}
 
@@ -159,7 +159,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("checkconsumableavailable")]
 		public ActionResult<ClientSettings> CheckConsumableAvailable(LicenseDetails request)
 		{
-			var data = _LicenseServer.CheckConsumableAvailable(request);
+			var data = _LicenseServer.ListProducts(request);
 
 			return new JsonResult(data) { StatusCode = 200 };
 		}
@@ -171,7 +171,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("consumelicenseresource")]
 		public ActionResult<ActivationInfo> ConsumeLicenseResource(LicenseRecord request)
 		{
-			var data = _LicenseServer.ConsumeLicenseResource(request);
+			var data = _LicenseServer.CountLicenses(request);
 			return new JsonResult(data) { StatusCode = 200 };
 		}
 
@@ -195,7 +195,7 @@ namespace ElreZa.Controllers
 				Email = idProperty,
 				Tag = value
 			};
-			var me = _LicenseServer.SetProperty(request);
+			var me = _LicenseServer.ReleaseLicense(request);
 			return StatusCode(me.GetStatusCode());
 		}
 
@@ -213,7 +213,7 @@ namespace ElreZa.Controllers
 		[HttpGet("providers")]
 		public ActionResult<IEnumerable<ProductGroup>> GetLicenseProviders([FromQuery(Name = "includeResources")] bool includeResources, [FromQuery(Name = "includeUsages")] bool includeUsages, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			var restLicenseProviders = _LicenseServer.GetLicenseProviders(includeResources, includeUsages, includeLocks);
+			var restLicenseProviders = _LicenseServer.ListLicenses(includeResources, includeUsages, includeLocks);
 			return new JsonResult(restLicenseProviders);
 		}
 
@@ -232,7 +232,7 @@ namespace ElreZa.Controllers
 		[HttpGet("providers/{id}")]
 		public ActionResult<ProductGroup> GetLicenseProvider([FromRoute(Name = "id")] string id, [FromQuery(Name = "includeResources")] bool includeResources, [FromQuery(Name = "includeUsages")] bool includeUsages, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			var restLicenseProvider = _LicenseServer.GetLicenseProvider(id, includeResources, includeUsages, includeLocks);
+			var restLicenseProvider = _LicenseServer.FindLicenseByName(id, includeResources, includeUsages, includeLocks);
 			if (restLicenseProvider != null)
 			{
 				return new JsonResult(restLicenseProvider);
@@ -297,7 +297,7 @@ namespace ElreZa.Controllers
 		[HttpGet("resources")]
 		public ActionResult<IEnumerable<LicenseResource3>> GetLicenseResources([FromQuery(Name = "includeUsages")] bool includeUsages, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			var restLicenseResources = _LicenseServer.GetLicenseResources(includeUsages, includeLocks);
+			var restLicenseResources = _LicenseServer.ListResources(includeUsages, includeLocks);
 			return new JsonResult(restLicenseResources);
 		}
 
@@ -312,7 +312,7 @@ namespace ElreZa.Controllers
 		[HttpGet("resources/{id}")]
 		public ActionResult<LicenseResource3> GetLicenseResource([FromRoute(Name = "id")] string id, [FromQuery(Name = "includeUsages")] bool includeUsages, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			var restLicenseResources = _LicenseServer.GetLicenseResource(id, includeUsages, includeLocks);
+			var restLicenseResources = _LicenseServer.FindResourceByName(id, includeUsages, includeLocks);
 			if (restLicenseResources != null)
 			{
 				return new JsonResult(restLicenseResources);
@@ -330,7 +330,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("resources/{id}/updatelicense")]
 		public ActionResult PatchLicenseResourceUpdateLicense([FromRoute(Name = "id")] string id, [FromQuery(Name = "deepUpdate")] bool deepUpdate)
 		{
-			var restLicenseResourceOuter = _LicenseServer.mLicenseProviders.SelectMany(p => p.mResources).FirstOrDefault(r => r.mID == id);
+			var restLicenseResourceOuter = _LicenseServer.Modules.SelectMany(p => p.Products).FirstOrDefault(r => r.ResourceName == id);
 			if (restLicenseResourceOuter == null)
 			{
 				return StatusCode(404);
@@ -338,9 +338,9 @@ namespace ElreZa.Controllers
 
 			if (deepUpdate)
 			{
-				restLicenseResourceOuter.mLicenseProvider.VerifyLicense();
+				restLicenseResourceOuter.Host.RequestCheck();
 			}
-			restLicenseResourceOuter.mLicenseProvider.UpdateLicense(true);
+			restLicenseResourceOuter.Host.CompleteCheck(true);
 			return StatusCode(200);
 		}
 
@@ -357,7 +357,7 @@ namespace ElreZa.Controllers
 		[HttpGet("usages")]
 		public ActionResult<IEnumerable<JsonModel25>> GetLicenseUsages([FromQuery(Name = "idLicenseResource")] string idLicenseResource, [FromQuery(Name = "role")] int role, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			var restLicenseUsages = _LicenseServer.GetLicenseUsages(idLicenseResource, role, includeLocks);
+			var restLicenseUsages = _LicenseServer.SearchResources(idLicenseResource, role, includeLocks);
 			return new JsonResult(restLicenseUsages);
 		}
 
@@ -371,7 +371,7 @@ namespace ElreZa.Controllers
 		[HttpGet("usages/{id}")]
 		public ActionResult<JsonModel25> GetLicenseUsage([FromRoute(Name = "id")] string id, [FromQuery(Name = "includeLock")] bool includeLocks)
 		{
-			var restLicenseUsage = _LicenseServer.GetLicenseUsage(null, id, includeLocks);
+			var restLicenseUsage = _LicenseServer.FindProduct(null, id, includeLocks);
 			if (restLicenseUsage != null)
 			{
 				return new JsonResult(restLicenseUsage);
@@ -387,6 +387,10 @@ namespace ElreZa.Controllers
 		[HttpGet("statusPdf")]
 		public ActionResult LicenseStatusPdf()
 		{
+			if (!System.IO.File.Exists("y:\\license.pdf"))
+			{
+				return StatusCode(404);
+			}
 			var buf = System.IO.File.ReadAllBytes("y:\\license.pdf");
 			return File(buf, "application/octet-stream");
 		}

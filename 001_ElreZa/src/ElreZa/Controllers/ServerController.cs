@@ -47,11 +47,11 @@ namespace ElreZa.Controllers
 		{
 			var request = new LicenseInfo4()
 			{
-				Category = category,
-				OemProductNumber = oem,
-				ProductVersion = version
+				Usage = category,
+				Version = oem,
+				EOutput = version
 			};
-			var isSupported = _LicenseServer.IsProductSupported(request);
+			var isSupported = _LicenseServer.HasResource(request);
 			return StatusCode(isSupported ? 200 : 404);
 		}
 
@@ -96,7 +96,7 @@ namespace ElreZa.Controllers
 		[HttpGet("information")]
 		public ActionResult<ProductCatalog> GetInformation([FromQuery(Name = "includeProviders")] bool includeProviders, [FromQuery(Name = "includeResources")] bool includeResources, [FromQuery(Name = "includeUsages")] bool includeUsages, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			return new JsonResult(_LicenseServer.GetInformation(includeProviders, includeResources, includeUsages, includeLocks));
+			return new JsonResult(_LicenseServer.GetServerInfo(includeProviders, includeResources, includeUsages, includeLocks));
 		}
 
 		/// <summary>
@@ -107,11 +107,11 @@ namespace ElreZa.Controllers
 		[HttpPatch("update")]
 		public ActionResult Update()
 		{
-			foreach (var lp in _LicenseServer.mLicenseProviders)
+			foreach (var lp in _LicenseServer.Modules)
 			{
-				lp.mIgnoreDelay = true;
+				lp.IsStarting = true;
 			}
-			_LicenseServer.UpdateLicenseProviders();
+			_LicenseServer.SignalBackgroundWork();
 			return StatusCode(200);
 		}
 
@@ -124,7 +124,7 @@ namespace ElreZa.Controllers
 		{
 			var minTimeStamp = !string.IsNullOrEmpty(sMinTimeStamp) ?
 				DateFormatter.FromServerString(sMinTimeStamp) : System.DateTime.Today;
-			return new JsonResult(_LicenseServer._LicenseServerLogger.ReadLogs(minTimeStamp, (Microsoft.Extensions.Logging.LogLevel)minLogLevel));
+			return new JsonResult(_LicenseServer.ArchiveAccess.Store.ReadLogs(minTimeStamp, (Microsoft.Extensions.Logging.LogLevel)minLogLevel));
 		}
 
 		/// <summary>
@@ -183,8 +183,8 @@ namespace ElreZa.Controllers
 		[HttpGet("ignoredelay")]
 		public ActionResult<ILicenseServerSettings> GetIgnoreDelay()
 		{
-			var lp = _LicenseServer.mLicenseProviders.FirstOrDefault();
-			var bIgnoreDelay = lp?.mIgnoreDelay ?? false;
+			var lp = _LicenseServer.Modules.FirstOrDefault();
+			var bIgnoreDelay = lp?.IsStarting ?? false;
 			return new JsonResult(bIgnoreDelay);
 		}
 
@@ -196,13 +196,13 @@ namespace ElreZa.Controllers
 		[HttpPut("ignoredelay")]
 		public ActionResult PutIgnoreDelay([FromQuery(Name = "value")] bool value)
 		{
-			foreach (var lp in _LicenseServer.mLicenseProviders)
+			foreach (var lp in _LicenseServer.Modules)
 			{
-				lp.mIgnoreDelay = value;
+				lp.IsStarting = value;
 			}
 			if (value)
 			{
-				_LicenseServer.UpdateLicenseProviders();
+				_LicenseServer.SignalBackgroundWork();
 			}
 			return StatusCode(200);
 		}
@@ -214,7 +214,7 @@ namespace ElreZa.Controllers
 		[HttpGet("extendedtoleranceeanbled")]
 		public ActionResult<bool> GetExtendedToleranceEanbled([FromQuery(Name = "value")] bool value)
 		{
-			var b = _LicenseServer.mLicenseProviders.Any(licenseProvider => licenseProvider.mExtendedToleranceEnabled);
+			var b = _LicenseServer.Modules.Any(licenseProvider => licenseProvider.IsTolerancePeriodExtended);
 			return b;
 		}
 	}

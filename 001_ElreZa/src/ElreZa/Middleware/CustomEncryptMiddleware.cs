@@ -63,6 +63,7 @@ namespace ElreZa.Middleware
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

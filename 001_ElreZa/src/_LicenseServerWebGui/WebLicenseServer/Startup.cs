@@ -52,8 +52,8 @@ namespace ElreZa
             #region серверная часть лицензирования
 
             services
-                .AddSingleton<ILockManager, LockManager>()
-                .AddSingleton<IValueDictionary, ValueDictionary>()
+                .AddSingleton<ILockProvider, LockManager>()
+                .AddSingleton<ISessionRegistry, ValueDictionary>()
                 .AddSingleton<ILeaseRegistry, LeaseRegistry>()
                 .AddSingleton<ConfigStore, LicenseDatabase>()
                 .AddSingleton<ILicenseServerStorage, LicenseServerStorage>()
@@ -74,7 +74,7 @@ namespace ElreZa
                 .AddSingleton<ILicenseFileLoader, ProductRulesProvider>()
                 .AddSingleton<ILicenseTailoringProvider, LicenseTailoringProvider>()
                 .AddSingleton<ILicenseHost, DongleLicenseProvider>()
-                .AddSingleton<ISingleItemHolder, SingleItemHolder>()
+                .AddSingleton<ILicenseHostSource, SingleItemHolder>()
                 .AddSingleton<IExpirable, LicenseServerConfigProvider>()
                 .AddSingleton<ILicenseTimed, PowerStateMonitor>()
                 .AddSingleton<ILegacyLicenseService, LegacyLicenseService>()
@@ -224,6 +224,21 @@ namespace ElreZa
 
             app.UseMiddleware<Middleware.CustomEncryptMiddleware>();
 
+
+            // the JSON models' writers and readers, before the first state is saved and the first request comes
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(JsonModelRegistry).TypeHandle);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(JsonTypeRegistry).TypeHandle);
+
+            // the server's log providers: the log store and the rule store log through the factory themselves, so they are added once it is built
+            var clock = app.ApplicationServices.GetService<IExpirable>();
+            var loggerFactory = app.ApplicationServices.GetService<ILoggerFactory>();
+            loggerFactory.AddProvider(new LoggerProvider(app.ApplicationServices.GetService<ConfigStore>(), clock));
+            loggerFactory.AddProvider(new NotificationLoggerProvider(app.ApplicationServices.GetService<IServiceConfigurationStore>(), clock));
+            loggerFactory.AddProvider(new FileLoggerProvider(new LoggerSettings().LoadFromConfiguration(Configuration.GetSection("Logging:" + LoggerSettings.ProviderName)), clock));
+            if (OperatingSystem.IsWindows())
+            {
+                loggerFactory.AddProvider(new EventLogLoggerProvider(clock));
+            }
 
             var licenseServer = app.ApplicationServices.GetService<IServerContract>();
             var alviTro = app.ApplicationServices.GetService<ILegacyLicenseService>();

@@ -7,13 +7,13 @@ using Microsoft.Extensions.Logging;
 
 using PellaRix;
 
-public class LegacyLicenseService : eu, IDisposable
+public class LegacyLicenseService : ILegacyLicenseService, IDisposable
 {
     public const int SlotLimit = 5;
 
 
     private readonly ILicenseLegacyServerConfigurationEffective serverConfiguration = null;
-    private readonly gd lockProvider = null;
+    private readonly ILockProvider lockProvider = null;
     private readonly ConfigCommitter licenseModel = null;
     private readonly LicenseSyncWorker server = null;
     private readonly LicenseFileWatcher resourceService = null;
@@ -21,9 +21,10 @@ public class LegacyLicenseService : eu, IDisposable
     private readonly LicenseFileManager2 fileService = null;
     private readonly SlotStore dataService = null;
     private ServerContextBase catalog = null;
+    private readonly ILogger yr;
 
 
-    public LegacyLicenseService( ILicenseLegacyServerConfigurationEffective configuration, gd locks, ConfigCommitter committer, ILogger<LicenseServerLogCategory> logger, LicenseSyncWorker syncWorker, LicenseFileWatcher fileWatcher, LicenseLegacyWriter legacyWriter, LicenseFileManager2 fileManager, SlotStore slotStore )
+    public LegacyLicenseService( ILicenseLegacyServerConfigurationEffective configuration, ILockProvider locks, ConfigCommitter committer, ILogger<LicenseServerLogCategory> logger, LicenseSyncWorker syncWorker, LicenseFileWatcher fileWatcher, LicenseLegacyWriter legacyWriter, LicenseFileManager2 fileManager, SlotStore slotStore )
     {
         serverConfiguration = configuration;
         lockProvider = locks;
@@ -37,7 +38,7 @@ public class LegacyLicenseService : eu, IDisposable
     }
 
     public ILicenseLegacyServerConfigurationEffective ServerConfiguration => serverConfiguration;
-    public gd LockProvider => lockProvider;
+    public ILockProvider LockProvider => lockProvider;
     public ConfigCommitter LicenseModel => licenseModel;
     public ILogger Logger => yr;
     public LicenseSyncWorker Server => server;
@@ -50,8 +51,9 @@ public class LegacyLicenseService : eu, IDisposable
 
     public virtual void Start( IServerContract contract, ServerContextBase context )
     {
-        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000100), new Object[] { ((ILicenseCarrier)context).dv(false, false) });
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000100), new Object[] { ((ILicenseCarrier)context).GetStatus(false, false) });
         Catalog = context;
+        Directory.CreateDirectory( ServerConfiguration.LicenseFilesFolderPath );
 
         Server.SetLicense( context );
         Server.FilesChanged += this.SyncLicenses;
@@ -59,11 +61,11 @@ public class LegacyLicenseService : eu, IDisposable
         if ( ServerConfiguration.IsLegacyServerEnabled )
         {
             LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000110), Array.Empty< Object >() );
-            Catalog.m += this.OnLicenseRequested;
-            Catalog.r += this.OnLicenseReturned;
-            Catalog.af += this.OnLicenseChanged;
-            Catalog.ag += this.OnLicenseReleased;
-            Catalog.ah += this.OnServerEvent;
+            Catalog.LicenseRequested += this.OnLicenseRequested;
+            Catalog.LicenseReturned += this.OnLicenseReturned;
+            Catalog.LicenseChanged += this.OnLicenseChanged;
+            Catalog.LicenseReleased += this.OnLicenseReleased;
+            Catalog.ServerEvent += this.OnServerEvent;
 
             LoadLicenses();
             SaveLicenses();
@@ -81,69 +83,69 @@ public class LegacyLicenseService : eu, IDisposable
     public virtual void Pause()
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000120), Array.Empty<Object>() );
-        Server.lr();
-        ResourceService.lr();
+        Server.Start();
+        ResourceService.Start();
     }
 
     public virtual void Resume()
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000130), Array.Empty< Object >() );
-        Server.lt();
-        ResourceService.lt();
+        Server.Stop();
+        ResourceService.Stop();
     }
 
     public virtual void Shutdown()
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000310), Array.Empty< Object >() );
         Server.RequestRestart();
-        Server.ls();
+        Server.Wake();
     }
 
 
-    protected virtual void OnLicenseRequested( object sender, fs args )
+    protected virtual void OnLicenseRequested( object sender, ProductEventArgs args )
     {
-        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000140), new Object[] { args.f.GetState( false ) } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000140), new Object[] { args.ClientInfo.GetState( false ) } );
 
         SlotItem item = new SlotItem
         {
-            Label = FileService.GetFilePath( args.f.TotalCount,args.f.AvailableCount ),
-            Row = args.f.TotalCount,
-            Column = args.f.AvailableCount,
-            Bin = Bin.b,
-            Code = args.e.o.Name,
-            Tag = args.e.o.Edition
+            Label = FileService.GetFilePath( args.ClientInfo.TotalCount,args.ClientInfo.AvailableCount ),
+            Row = args.ClientInfo.TotalCount,
+            Column = args.ClientInfo.AvailableCount,
+            Bin = Bin.Current,
+            Code = args.ProductInfo.Owner.Name,
+            Tag = args.ProductInfo.Owner.Edition
         };
 
         if( FileService.CreateFileStream( item.Label ) is System.IO.FileStream stream )
         {
             item.Stream = stream;
-            args.g = true;
-            args.h = item;
+            args.IsHandled = true;
+            args.State = item;
         }
         else
         {
-            args.g = false;
+            args.IsHandled = false;
         }
 
-        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000150), new Object[] { args.g } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000150), new Object[] { args.IsHandled } );
     }
 
-    protected virtual void OnLicenseReturned( object sender, ft args )
+    protected virtual void OnLicenseReturned( object sender, ActivationEventArgs args )
     {
-        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000160), new Object[] { args.g } );
-        var item = (SlotItem)args.h;
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000160), new Object[] { args.ServerContext } );
+        var item = (SlotItem)args.Payload;
         DataService.Add( item );
     }
 
-    protected virtual void OnLicenseChanged( object sender, fu args )
+    protected virtual void OnLicenseChanged( object sender, SessionEventArgs args )
     {
     }
 
-    protected virtual void OnLicenseReleased( object sender, fv args )
+    protected virtual void OnLicenseReleased( object sender, ReportEventArgs args )
     {
-        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000170), new Object[] { args.e.GetState( false ), args.f } );
+        LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000170), new Object[] { args.ClientInfo.GetState( false ), args.ReportInfo } );
 
-        SlotItem item = DataService.TakeAt( args.e.TotalCount,args.e.AvailableCount );
+        SlotItem item = DataService.TakeAt( args.ClientInfo.TotalCount,args.ClientInfo.AvailableCount );
 
         if( item != null )
         {
@@ -154,7 +156,7 @@ public class LegacyLicenseService : eu, IDisposable
         FileService.DeleteFileQuickly( item.Label );
     }
 
-    protected virtual void OnServerEvent( object sender, fw args )
+    protected virtual void OnServerEvent( object sender, LicenseOptionsEventArgs args )
     {
     }
 
@@ -162,7 +164,7 @@ public class LegacyLicenseService : eu, IDisposable
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000360), Array.Empty< Object >() );
 
-        var licenseItems = args.Files.Where( r => r.Bin == Bin.a ).ToArray();
+        var licenseItems = args.Files.Where( r => r.Bin == Bin.Legacy ).ToArray();
         var validItems = licenseItems.Where( this.IsWithinSlotRange ).ToArray();
 
         if( validItems.Length < licenseItems.Length )
@@ -170,8 +172,8 @@ public class LegacyLicenseService : eu, IDisposable
             LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000430), new Object[] { licenseItems.Length, validItems.Length } );
         }
 
-        using var lockHandle = LockProvider.kg();
-        Catalog.fc( validItems );
+        using var lockHandle = LockProvider.WriteLock();
+        Catalog.ImportCounters( validItems );
         Server.ComputeChecksum( licenseItems );
     }
 
@@ -179,16 +181,16 @@ public class LegacyLicenseService : eu, IDisposable
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000370), Array.Empty< Object >() );
 
-        foreach( ILicenseSession session in Catalog.bk.SelectMany( s => s ).Where( s => s.Mode == LicenseMode.Single ) )
+        foreach( ILicenseSession session in Catalog.SessionGroups.SelectMany( s => s ).Where( s => s.Mode == LicenseMode.Single ) )
         {
             SlotItem item = new SlotItem
             {
                 Label = FileService.GetFilePath( session.TotalCount,session.AvailableCount ),
                 Row = session.TotalCount,
                 Column = session.AvailableCount,
-                Bin = Bin.b,
-                Code = session.Users.FirstOrDefault()?.ab?.Name,
-                Tag = session.Users.FirstOrDefault()?.ab?.Edition
+                Bin = Bin.Current,
+                Code = session.Users.FirstOrDefault()?.Product?.Name,
+                Tag = session.Users.FirstOrDefault()?.Product?.Edition
             };
 
             item.Stream = FileService.CreateFileStream( item.Label );
@@ -200,11 +202,11 @@ public class LegacyLicenseService : eu, IDisposable
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000380), Array.Empty< Object >() );
 
-        for( int index = 0; index < Catalog.ay.es; ++index )
+        for( int index = 0; index < Catalog.License.Flags; ++index )
         {
-            foreach( SlotItem item in FileService.EnumerateAllRecords( index,0 ).Where( r => r.Bin == Bin.b ) )
+            foreach( SlotItem item in FileService.EnumerateAllRecords( index,0 ).Where( r => r.Bin == Bin.Current ) )
             {
-                if( Catalog.bk[index].Any( r => r.AvailableCount == item.Column ) )
+                if( Catalog.SessionGroups[index].Any( r => r.AvailableCount == item.Column ) )
                 {
                     continue;
                 }
@@ -237,7 +239,7 @@ public class LegacyLicenseService : eu, IDisposable
             bool exists = System.IO.File.Exists( iniPath );
             LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000760), new Object[] { iniPath,folderPath,exists } );
 
-            IniFileReader.b( iniPath,ResourceStrings.GetString(8150),ResourceStrings.GetString(8118),folderPath );
+            IniFileReader.WriteValue( iniPath,ResourceStrings.GetString(8150),ResourceStrings.GetString(8118),folderPath );
 
             if( !exists )
             {
@@ -256,7 +258,7 @@ public class LegacyLicenseService : eu, IDisposable
     }
 
 
-    private bool IsWithinSlotRange( SlotItem item ) => ArrayBitExtensions.IsWithinLimit( Catalog.ay, item.Row, item.Column );
+    private bool IsWithinSlotRange( SlotItem item ) => ArrayBitExtensions.IsWithinLimit( Catalog.License, item.Row, item.Column );
 }
 
 public class HttpStatusException : Exception
@@ -281,6 +283,7 @@ public partial class ApiRequestProcessor
 {
     protected Dictionary< string,Func< System.Collections.Specialized.NameValueCollection,string,string > > handlers = null;
     private IServerContract configuration = null;
+    private readonly ILogger yz;
 
 
     public ApiRequestProcessor( ILogger<LicenseServerLogCategory> logger )
@@ -365,7 +368,7 @@ public partial class ApiRequestProcessor
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000680), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< LicenseResource2 >(body);
-        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.iu(request) );
+        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.RequestLicense(request) );
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000690), Array.Empty< Object >() );
         return response;
     }
@@ -374,7 +377,7 @@ public partial class ApiRequestProcessor
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000700), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< ProductRequest >(body);
-        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.iw(request) );
+        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.QueryServerInfo(request) );
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000710), Array.Empty< Object >() );
         return response;
     }
@@ -420,9 +423,9 @@ public partial class ApiRequestProcessor
             Edition = productEdition
         };
 
-        Configuration.ht( true );
+        Configuration.RunProcessing( true );
 
-        foreach( var group in Configuration.id( true,true,true ) )
+        foreach( var group in Configuration.ListLicenses( true,true,true ) )
         {
             foreach( var resource in group.Items.Where( r => r.ResourceType == resourceType ) )
             {
@@ -430,18 +433,18 @@ public partial class ApiRequestProcessor
 
                 foreach( var quota in resource.Quotas )
                 {
-                    if( includeHidden || !quota.v )
+                    if( includeHidden || !quota.IsT1 )
                     {
-                        string description = quota.t.FirstOrDefault( r => ProductInfo.IsSameProduct( r.gt,product,true ) )?.gq;
+                        string description = quota.Base.FirstOrDefault( r => ProductInfo.IsSameProduct( r.Owner,product,true ) )?.Code;
 
                         LicenseResource4 entry = new LicenseResource4
                         {
                             ResourceType = resourceType,
-                            Name = quota.s,
+                            Name = quota.Sign,
                             Description = description,
-                            IsEnabled = quota.u,
-                            IsHidden = quota.v,
-                            Activations = quota.t.Select( r => new ActivationInfo2( r.gt,r.gv,r.gw,r.gy ) ).ToArray()
+                            IsEnabled = quota.ServerDynamic,
+                            IsHidden = quota.IsT1,
+                            Activations = quota.Base.Select( r => new ActivationInfo2( r.Owner,r.Host,r.Tag,r.ExpiresAt ) ).ToArray()
                         };
 
                         resources.Add( entry );
@@ -473,7 +476,7 @@ public partial class ApiRequestProcessor
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000780), Array.Empty< Object >() );
         JsonModel24 request = Newtonsoft.Json.JsonConvert.DeserializeObject< JsonModel24 >(body);
-        LicenseErrorKind result = Configuration.iy(request);
+        LicenseErrorKind result = Configuration.RemoveEntry(request);
 
         if( result != default( LicenseErrorKind ) )
         {
@@ -488,7 +491,7 @@ public partial class ApiRequestProcessor
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000800), Array.Empty< Object >() );
         ClientInfo request = Newtonsoft.Json.JsonConvert.DeserializeObject< ClientInfo >(body);
-        LicenseErrorKind result = Configuration.iz(request);
+        LicenseErrorKind result = Configuration.ReleaseLicense(request);
 
         if( result != default( LicenseErrorKind ) )
         {
@@ -503,7 +506,7 @@ public partial class ApiRequestProcessor
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000900), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< LicenseDetails >(body);
-        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.ja(request) );
+        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.ListProducts(request) );
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000910), Array.Empty< Object >() );
         return response;
     }
@@ -512,8 +515,88 @@ public partial class ApiRequestProcessor
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000920), Array.Empty< Object >() );
         var request = Newtonsoft.Json.JsonConvert.DeserializeObject< LicenseRecord >(body);
-        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.jb(request) );
+        string response = Newtonsoft.Json.JsonConvert.SerializeObject( Configuration.CountLicenses(request) );
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000930), Array.Empty< Object >() );
         return response;
+    }
+}
+
+/// <summary>
+/// The lease files that LicenseFileManager2 read, when they changed
+/// </summary>
+public class FilesChangedEventArgs : EventArgs
+{
+    public FilesChangedEventArgs( SlotItem[] files )
+    {
+        Files = files;
+    }
+
+    public SlotItem[] Files { get; }
+}
+
+/// <summary>
+/// Reads the lease files of the legacy clients (LicenseFileManager2) periodically and raises FilesChanged
+/// when the clients' files differ from those last synchronised (ComputeChecksum) or a restart was requested
+/// </summary>
+public class LicenseSyncWorker : PeriodicWorker
+{
+    private readonly LicenseFileManager2 fileService;
+    private readonly ILogger logger;
+    private ServerContextBase license;
+    private uint checksum;
+    private bool restartRequested = true;
+
+    public LicenseSyncWorker( LicenseFileManager2 fileManager, ILogger<LicenseServerLogCategory> logger ) : base( TimeSpan.FromSeconds(5), "License Management Server.Lease Files Thread" )
+    {
+        this.fileService = fileManager;
+        this.logger = logger;
+    }
+
+    public event EventHandler< FilesChangedEventArgs > FilesChanged;
+
+    public ServerContextBase License => license;
+
+    public void SetLicense( ServerContextBase context )
+    {
+        license = context;
+    }
+
+    /// <summary>The next pass raises FilesChanged whatever the files are</summary>
+    public void RequestRestart()
+    {
+        restartRequested = true;
+    }
+
+    /// <summary>Remembers the files as synchronised</summary>
+    public uint ComputeChecksum( SlotItem[] items )
+    {
+        checksum = Checksum( items );
+        return checksum;
+    }
+
+    protected override void OnStart()
+    {
+    }
+
+    public override bool RunIteration()
+    {
+        SlotItem[] items = Enumerable.Range( 0,LegacyLicenseService.SlotLimit ).SelectMany( row => fileService.EnumerateActiveRecords( row,0 ) ).ToArray();
+        if( restartRequested || Checksum( items.Where( r => r.Bin == Bin.Legacy ).ToArray() ) != checksum )
+        {
+            restartRequested = false;
+            logger.LogDebug( "Lease files changed: {Count}", items.Length );
+            FilesChanged?.Invoke( this, new FilesChangedEventArgs( items ) );
+        }
+        return true;
+    }
+
+    protected override void OnStop()
+    {
+    }
+
+    private static uint Checksum( SlotItem[] items )
+    {
+        string text = string.Join( "\n", items.Select( r => $"{r.Label}|{r.Row}|{r.Column}|{r.Size}|{r.Code}|{r.Tag}" ) );
+        return new Crc32().ComputeChecksum( System.Text.Encoding.UTF8.GetBytes( text ) );
     }
 }

@@ -119,6 +119,7 @@ public interface ServerContextBase : ILicenseCarrier
 	bool TryAcquire(ILicenseSession session, LicenseResource2 request);
 	bool IsAllowed(LicenseResource2 request);
 	bool IsOverLimit(int count);
+	void ImportCounters(IEnumerable<SlotItem> records);
 }
 
 public delegate void LicenseChangedHandler(object sender, ProductEventArgs e);

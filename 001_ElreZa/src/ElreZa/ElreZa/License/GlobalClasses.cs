@@ -457,6 +457,13 @@ public abstract class ActivationRecord
 {
     public abstract int MaxDevices { get; set; }
     public abstract string Owner { get; set; }
+    public abstract JaldeVik.KeyStatus Status { get; set; }
+    /// <summary>Perpetual licence: no version restriction</summary>
+    public abstract bool IsTrial { get; set; }
+    /// <summary>Seat count of each dongle resource</summary>
+    public abstract int[] Features { get; set; }
+    /// <summary>Number of dongle resources</summary>
+    public abstract int Flags { get; set; }
 }
 
 public abstract class LicenseBase3
@@ -467,6 +474,26 @@ public abstract class LicenseBase4
 {
     public abstract bool IsDemo { get; set; }
     public abstract bool IsOffline { get; set; }
+
+    // the key record as LicenseLegacyWriter writes it into the legacy licence files
+    public int Type { get; set; }
+    public bool Storage_type_has { get; set; }
+    public int Activation_digest_count { get; set; }
+    public int[] Activation_digest { get; set; } = Array.Empty<int>();
+    public JaldeVik.KeyType KeyType { get; set; }
+    public int Major { get; set; }
+    public int Minor { get; set; }
+    public int Time_up { get; set; }
+    public int Max_time_up { get; set; }
+    public int Expiration_date { get; set; }
+    public int Id { get; set; }
+    public int Max_channels { get; set; }
+    public int Max_users { get; set; }
+    public int Max_clients { get; set; }
+    public int storage_type { get; set; }
+    public string Hash { get; set; }
+    public int storage_type_controller_nr { get; set; }
+    public int num_versions { get; set; }
 }
 
 public interface IRecord

@@ -107,3 +107,12 @@ public class SlotItem : IDisposable, IRecord
         item.Size = JsonMapper.GetValue<uint>(json, ResourceStrings.GetString(3503));
     }
 }
+
+/// <summary>
+/// Who made a lease file: an old client (formats 100 to 102 and older) or this server (format 200)
+/// </summary>
+public enum Bin
+{
+    Legacy = 0,
+    Current = 1,
+}

@@ -9,13 +9,14 @@ using PellaRix;
 /// <summary>
 /// Class <c>LicenseFileWatcher</c> stores and uses offline entitlement request.
 /// </summary>
-public class LicenseFileWatcher : li
+public class LicenseFileWatcher : PeriodicWorker
 {
     private readonly PellaRix.ILicenseLegacyServerConfiguration configuration;
     private readonly ConfigCommitter files;
     private readonly LicenseFileManager storage;
     private readonly ApiRequestProcessor converter;
     protected FileSystemWatcher watcher;
+    private readonly ILogger xs;
 
     /// <summary>
     /// paths of the files being processed
@@ -86,7 +87,7 @@ public class LicenseFileWatcher : li
     /// <summary>
     /// Initializes monitoring entitlement file folder.
     /// </summary>
-    protected override void Start()
+    protected override void OnStart()
     {
         LogHelper.Log(
             this.Logger,
@@ -104,14 +105,14 @@ public class LicenseFileWatcher : li
 
     private void OnFileChanged(object sender, FileSystemEventArgs e)
     {
-        this.ls();
+        this.Wake();
     }
 
     /// <summary>
     /// Monitors entitlement files and process offline request
     /// </summary>
     /// <returns>true if this works properly</returns>
-    public override bool ScanFiles()
+    public override bool RunIteration()
     {
         foreach(var path in Storage.ListFilePaths(this.Configuration.LicenseFilesFolderPath))
         {
@@ -165,7 +166,7 @@ public class LicenseFileWatcher : li
     /// <summary>
     /// Stops monitoring entitlement files
     /// </summary>
-    protected override void Stop()
+    protected override void OnStop()
     {
         LogHelper.Log(
             this.Logger,
