@@ -26,16 +26,18 @@ namespace ElreZa
 
             IHost host = null;
             ILogger logger = null;
+            int port = 0;
             try
             {
                 host = CreateHostBuilder(args).Build();
                 logger = host.Services.GetService<ILogger<LicenseServerLogCategory>>();
+                port = host.Services.GetService<ILicenseServerConfigurationEffective>().PortNumber;
                 host.Run();
                 Log(logger, LogLevel.Information, Resources.LogServerApplicationStopped);
             }
             catch (System.IO.IOException e) when (e.InnerException is Microsoft.AspNetCore.Connections.AddressInUseException)
             {
-                Log(logger, LogLevel.Critical, string.Format(Resources.LogPortAddressAlreadyInUse, host.Services.GetService<ILicenseServerConfigurationEffective>().PortNumber));
+                Log(logger, LogLevel.Critical, string.Format(Resources.LogPortAddressAlreadyInUse, port));
                 Environment.ExitCode = 1;
             }
             catch (Exception e)
