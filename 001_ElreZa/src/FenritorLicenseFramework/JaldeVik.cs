@@ -140,7 +140,7 @@ public class LicenseInfo2: LicenseBase4
     }
 
     [JsonProperty("o")]
-    public KeyType KeyType
+    public override KeyType KeyType
     {
         get => _keyType;
         set => _keyType = value;

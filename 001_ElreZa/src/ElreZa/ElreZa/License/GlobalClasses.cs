@@ -480,7 +480,7 @@ public abstract class LicenseBase4
     public bool Storage_type_has { get; set; }
     public int Activation_digest_count { get; set; }
     public int[] Activation_digest { get; set; } = Array.Empty<int>();
-    public JaldeVik.KeyType KeyType { get; set; }
+    public abstract JaldeVik.KeyType KeyType { get; set; }
     public int Major { get; set; }
     public int Minor { get; set; }
     public int Time_up { get; set; }
