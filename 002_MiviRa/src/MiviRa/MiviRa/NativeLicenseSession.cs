@@ -92,7 +92,7 @@ public class NativeLicenseSession:
         details = detailsBuffer.ToString();
     }
     public System.String
-    GetFeatureText(
+    GetFeatureName(
         LicenseFeature feature,
         System.String key = null)
     {
@@ -322,9 +322,9 @@ public class NativeLicenseSession:
     private readonly System.IntPtr session;
 }
 
-public class LicenseState
+public class MonitorLicenseState
 {
-    public static LicenseState
+    public static MonitorLicenseState
     Instance
     {
         get
@@ -332,21 +332,21 @@ public class LicenseState
             lock (syncRoot)
             {
                 if (instance == null)
-                    instance = new LicenseState();
+                    instance = new MonitorLicenseState();
             }
             return instance;
         }
     }
-    private static LicenseState instance = null;
+    private static MonitorLicenseState instance = null;
     private static readonly System.Object syncRoot = new System.Object();
 
     private
-    LicenseState()
+    MonitorLicenseState()
     {
-        licenseId = LicenseDefaults.ewi;
-        currentStatus = (ProductEdition)LicenseDefaults.ewf;
-        trialDays = LicenseDefaults.ewg;
-        gracePeriod = LicenseDefaults.ewh;
+        licenseId = LicenseInteropClient.BuildNumber;
+        currentStatus = (ProductEdition)LicenseInteropClient.LastErrorCode;
+        trialDays = LicenseInteropClient.MajorVersion;
+        gracePeriod = LicenseInteropClient.MinorVersion;
     }
 
     public System.Int32
