@@ -831,13 +831,3 @@ public partial class LicenseServer : IDisposableHost, IDisposable
   #endregion Methods: License operations
 }
 
-/// <summary>
-/// Folders of the server's data files (the common application data folder, as the other data files)
-/// </summary>
-public static class AppPaths
-{
-  public static string GetDataDirectory()
-  {
-    return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ResourceStrings.GetString(5278));
-  }
-}
