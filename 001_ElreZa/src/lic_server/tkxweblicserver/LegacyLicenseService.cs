@@ -574,6 +574,15 @@ public class LicenseSyncWorker : PeriodicWorker
         return checksum;
     }
 
+    /// <summary>While the legacy server does not run there is nothing to wake: a requested restart waits for Start</summary>
+    public override void Wake()
+    {
+        if( worker != null )
+        {
+            base.Wake();
+        }
+    }
+
     protected override void OnStart()
     {
     }
