@@ -330,7 +330,7 @@ namespace ElreZa.Controllers
 		[HttpPatch("resources/{id}/updatelicense")]
 		public ActionResult PatchLicenseResourceUpdateLicense([FromRoute(Name = "id")] string id, [FromQuery(Name = "deepUpdate")] bool deepUpdate)
 		{
-			var restLicenseResourceOuter = _LicenseServer.Modules.SelectMany(p => p.Products).FirstOrDefault(r => r.ResourceName == id);
+			var restLicenseResourceOuter = _LicenseServer.Modules.SelectMany(p => p.Products).FirstOrDefault(r => r.ResourceName == Uri.UnescapeDataString(id));
 			if (restLicenseResourceOuter == null)
 			{
 				return StatusCode(404);
