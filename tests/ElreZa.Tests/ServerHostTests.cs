@@ -120,6 +120,17 @@ public class ServerHostTests : IClassFixture<ServerHostFixture>
     }
 
     [Fact]
+    public async Task ResourceIsFoundByItsEscapedName()
+    {
+        string admin = await server.TokenAsync("licence-controller");
+
+        var (status, body) = await server.SendAsync(HttpMethod.Get, "/api1/licenses/resources/CalviVia%2Fusers?includeUsages=true", null, admin);
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal("CalviVia/users", (string)JObject.Parse(body)["Name"]);
+        Assert.Equal(HttpStatusCode.NotFound, (await server.SendAsync(HttpMethod.Get, "/api1/licenses/resources/nosuch", null, admin)).Item1);
+    }
+
+    [Fact]
     public async Task LegacyRequestFileIsAnswered()
     {
         await server.TokenAsync("licence-client");

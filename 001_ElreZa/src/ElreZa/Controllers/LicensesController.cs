@@ -312,7 +312,7 @@ namespace ElreZa.Controllers
 		[HttpGet("resources/{id}")]
 		public ActionResult<LicenseResource3> GetLicenseResource([FromRoute(Name = "id")] string id, [FromQuery(Name = "includeUsages")] bool includeUsages, [FromQuery(Name = "includeLocks")] bool includeLocks)
 		{
-			var restLicenseResources = _LicenseServer.FindResourceByName(id, includeUsages, includeLocks);
+			var restLicenseResources = _LicenseServer.FindResourceByName(Uri.UnescapeDataString(id), includeUsages, includeLocks);
 			if (restLicenseResources != null)
 			{
 				return new JsonResult(restLicenseResources);
