@@ -28,11 +28,11 @@ public class FactoryConverter<T> : Newtonsoft.Json.JsonConverter<T>
                 return default(T);
             default:
                 T value = this.Factory.Invoke();
-                this.CreateSerializer(value);
-                serializer.Populate(reader, value);
+                this.CreateSerializer(value).Populate(reader, value);
                 return value;
         }
     }
+    public override bool CanWrite => false;
     public override void WriteJson(JsonWriter writer, T value, JsonSerializer serializer)
     {
         serializer.Serialize(writer, value);
