@@ -15,7 +15,7 @@ public class JsonWrapper
     }
 
 
-    public bool IsObject => this.Json.Type == JTokenType.Null;
+    public bool IsObject => this.Json.Type == JTokenType.Object;
 
     // Extraction methods.
     public JsonWrapper GetObject(string key)
