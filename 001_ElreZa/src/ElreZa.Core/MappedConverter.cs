@@ -20,6 +20,9 @@ public class MappedConverter<T> : Newtonsoft.Json.JsonConverter<T>
     }
     public override T ReadJson(JsonReader reader, Type objectType, T existingValue, bool hasExistingValue, JsonSerializer serializer)
     {
+        if (reader.TokenType == JsonToken.Null) {
+            return default(T);
+        }
         if (hasExistingValue == true) {
             if (existingValue == null) {
                 return existingValue;
