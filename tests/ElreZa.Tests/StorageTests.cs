@@ -139,13 +139,14 @@ public class StorageTests : IDisposable
         var rule = new SendMailRule { Name = "mail", Title = "Licence warnings", Recipient = "admin@example.org", Conditions = new[] { new LogCondition { LogLevel = 3 } } };
 
         store.SaveRule(rule);
-        store.SetLastExecuted("mail_7", DateTime.MinValue);
+        var executed = new DateTime(2026, 12, 1, 8, 30, 0, DateTimeKind.Utc);
+        store.SetLastExecuted("mail_7", executed);
 
         var read = Assert.IsType<SendMailRule>(store.ParseRule("mail"));
         Assert.Equal(("Licence warnings", "admin@example.org"), (read.Title, read.Recipient));
         Assert.True(read.IsMatch(LogLevel.Warning, 7, DateTime.UtcNow, DateTime.MinValue));
         Assert.Equal("mail", Assert.Single(store.LoadRules()).Name);
-        Assert.True(store.GetLastExecuted("mail_7", () => DateTime.MinValue) > DateTime.UtcNow.AddMinutes(-1));
+        Assert.Equal(executed, store.GetLastExecuted("mail_7", () => DateTime.MinValue));
         Assert.Null(store.ParseRule("none"));
     }
 

@@ -79,7 +79,7 @@ public class ActionRuleStore : DeferredReportBase, IServiceConfigurationStore
 	{
 		EnsureSaved();
 
-		StoreExtensions.SetDateTime(Store, LastExecutedKey, KeySeparator, key, Clock.CurrentTime);
+		StoreExtensions.SetDateTime(Store, LastExecutedKey, KeySeparator, key, lastExecuted);
 	}
 
 	protected override IEnumerable<(string, Func<IEnumerable<(string, string, string)>>)> BuildEntries()
