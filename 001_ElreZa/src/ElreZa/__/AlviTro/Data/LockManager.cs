@@ -18,7 +18,7 @@ public class LockManager : ILockProvider, IDisposable
 
 	public bool IsReadLockHeld { get { return (this.LockSlim.IsReadLockHeld || this.LockSlim.IsUpgradeableReadLockHeld || this.LockSlim.IsWriteLockHeld); } }
 	public bool IsWriteLockHeld { get { return (this.LockSlim.IsWriteLockHeld); } }
-	public bool IsUpgradeableReadLockHeld { get { return (this.LockSlim.IsReadLockHeld); } }
+	public bool IsUpgradeableReadLockHeld { get { return (this.LockSlim.IsUpgradeableReadLockHeld); } }
 
 	protected ReaderWriterLockSlim LockSlim { get { return lockSlim; } }
 
