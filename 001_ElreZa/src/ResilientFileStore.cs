@@ -202,7 +202,7 @@ public static class IniFileReader
 	{
 		lock (syncRoot)
 		{
-			return File.Exists(path) ? new IniParser.FileIniDataParser().ReadFile(path)[section][key] ?? defaultValue : defaultValue;
+			return File.Exists(path) ? new IniParser.FileIniDataParser().ReadFile(path)[section]?[key] ?? defaultValue : defaultValue;
 		}
 	}
 
