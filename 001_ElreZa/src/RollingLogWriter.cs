@@ -134,7 +134,7 @@ public class RollingLogWriter
                         try
                         {
                             File.Delete(fname);
-                            result = false;
+                            result = true;
                         }
                         catch
                         {

@@ -82,6 +82,16 @@ public class LoggingTests : IDisposable
         }
     }
 
+    [Fact]
+    public void UsageLogKeepsTheEntryWhosePurgeDeletesAnExpiredFile()
+    {
+        var writer = new RollingLogWriter(folder, "usage", "#usage", 60);
+
+        Assert.True(writer.AppendEntry(DateTime.Now.AddDays(-90), "old\n"));
+        Assert.True(writer.AppendEntry(DateTime.Now, "new\n"));
+        Assert.Equal("#usagenew\n", File.ReadAllText(Assert.Single(Directory.GetFiles(folder))));
+    }
+
     private class TestClock : IExpirable
     {
         public DateTime CurrentTime { get; set; }
