@@ -82,6 +82,10 @@ public class ServerHostTests : IClassFixture<ServerHostFixture>
         Assert.Equal("Controller", new JwtSecurityTokenHandler().ReadJwtToken(await server.TokenAsync("licence-controller")).Claims.Single(c => c.Type == "usergroup").Value);
         Assert.Null(await server.TokenAsync("wrong"));
         Assert.Null(await server.TokenAsync(null));
+
+        // without the licence clients' passcode in the settings, a login without passcode gets no token
+        var settings = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Jwt:Key"] = new string('k', 32), ["Passcodes:Controller"] = "licence-controller" }).Build();
+        Assert.IsType<Microsoft.AspNetCore.Mvc.UnauthorizedResult>(new ElreZa.Controllers.TokenController(settings).CreateToken(new ElreZa.Models.Security.LoginModel()));
     }
 
     [Fact]

@@ -42,6 +42,10 @@ namespace ElreZa.Controllers
 
         protected string Authenticate(string passcode)
 		{
+            if (passcode == null)
+            {
+                return "None";
+            }
             if (passcode == _Config["Passcodes:LicenseClient"])
             {
                 return "LicenseClient";
