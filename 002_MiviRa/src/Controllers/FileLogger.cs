@@ -54,8 +54,8 @@ public class LoggerSettings {
         var filter = configuration.GetValue("AddTimestamp", filterEnabled);
         filterEnabled = filter;
         enableSplitting = configuration.GetValue("FullMessage", enableSplitting);
-        IncludedEventIds = configuration.GetSection("IgnoreEventIds").Get<int[]>() ?? Array.Empty<int>();
-        ExcludedEventIds = configuration.GetSection("IncludeEventIds").Get<int[]>() ?? Array.Empty<int>();
+        IncludedEventIds = configuration.GetSection("IncludeEventIds").Get<int[]>() ?? Array.Empty<int>();
+        ExcludedEventIds = configuration.GetSection("IgnoreEventIds").Get<int[]>() ?? Array.Empty<int>();
         return this;
     }
 }
