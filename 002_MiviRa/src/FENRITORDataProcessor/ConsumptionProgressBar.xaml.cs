@@ -75,9 +75,6 @@ namespace MiviRa
 
         void OnUnloaded(object sender, RoutedEventArgs args)
         {
-            Loaded -= OnLoaded;
-            Unloaded -= OnUnloaded;
-
             _pb.SizeChanged -= OnProgressSizeChanged;
         }
 
