@@ -6,9 +6,9 @@ using System.Threading;
 
 public abstract class NativeLibraryLoader
 {
-	private static string libraryPath;
+	private string libraryPath;
 
-	private static IntPtr libraryHandle;
+	private IntPtr libraryHandle;
 
 	private static object syncRoot = new object();
 
