@@ -204,6 +204,21 @@ public class ServerClientTests : IClassFixture<ServerClientTests.RunningServer>
     }
 
     [Fact]
+    public void ServerThatStopsAnsweringOnItsOnePortIsReported()
+    {
+        var connection = Connection("licence-controller");
+        var client = new LicenseServerClient(connection);
+        Assert.Equal(server.Port, client.GetDefaultServerSettings().PortNumber);
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        connection.ConfiguredPort = connection.PortNumberLastUsed = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+
+        Assert.Throws<HttpRequestException>(() => client.GetDefaultServerSettings());
+    }
+
+    [Fact]
     public void WrongPasscodeInSettingsIniIsReported()
     {
         var client = new LicenseServerClient(Connection("not-the-passcode"));

@@ -183,7 +183,7 @@ public class LicenseServerClient
                 }
                 catch (HttpRequestException)
                 {
-                    if (portIndex == 1)
+                    if (portIndex == 1 || (portCount == 1 && retryCount == 1))
                     {
                         throw;
                     }
