@@ -24,13 +24,14 @@ public class PopulatingJsonConverter<T> : JsonConverter<T>
         {
             default:
                 var existing = Creator();
-                CreateSerializer(existing);
-                serializer.Populate(reader, existing);
+                CreateSerializer(existing).Populate(reader, existing);
                 return existing;
             case JsonToken.Null:
                 return default;
         }
     }
+
+    public override bool CanWrite => false;
 
     public override void WriteJson(JsonWriter writer, T value, JsonSerializer serializer)
     {
@@ -410,6 +411,10 @@ public class RegisteredJsonConverter<T> : JsonConverter<T>
 
     public override T ReadJson(JsonReader reader, Type objectType, T existingValue, bool hasExistingValue, JsonSerializer serializer)
     {
+        if (reader.TokenType == JsonToken.Null)
+        {
+            return default;
+        }
         if (hasExistingValue)
         {
             if (existingValue == null)
