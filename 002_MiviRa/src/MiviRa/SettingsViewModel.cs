@@ -477,6 +477,13 @@ namespace MiviRa
             }
             catch (Exception)
             {
+                // Failed to save the settings - report it on the UI thread
+                Application.Current.Dispatcher.BeginInvoke(
+                    (Action)(() =>
+                    {
+                        IsServerUnavailable = true;
+                    }));
+                throw;
             }
         }
 
