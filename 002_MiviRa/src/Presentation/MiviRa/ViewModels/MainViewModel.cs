@@ -398,10 +398,13 @@ namespace MiviRa
                     var dlg = new SettingsDialog { Owner = Application.Current.MainWindow };
 
                     var oldLanguage = dlg.ViewModel.LanguageCode;
-                    if (dlg.ShowDialog() == true && dlg.ViewModel.LanguageCode != oldLanguage) 
+                    var confirmed = dlg.ShowDialog() == true;
+                    if (confirmed)
                     {
                         ((IServerSettings)Configuration.Settings).CanStopServiceInUse = dlg.ViewModel.CanStopServiceInUse;
-
+                    }
+                    if (confirmed && dlg.ViewModel.LanguageCode != oldLanguage) 
+                    {
                         // Changes in the UI must happen in the main thread
                         LocalizationStrings.Instance.NameCulture = dlg.ViewModel.LanguageCode;
                         ProductConfigViewModel.Language = dlg.ViewModel.LanguageCode;
