@@ -32,7 +32,8 @@ public class ScopedLogger : ILogger
     /// <summary>
     /// Current nested level, reset when the last scope is disposed
     /// </summary>
-    private static int nestedLevel = 0;
+    [ThreadStatic]
+    private static int nestedLevel;
 
     private readonly FileLoggerProvider fileLoggerProvider;
 
