@@ -31,7 +31,7 @@ public static class ListExtensions
 			throw new ArgumentException("fillget　indexの値がマイナスでした", "index");
 		if (index >= list.Count)
 			list.AddRange(Enumerable.Repeat(value, index + 1 - list.Count));
-		return value;
+		return list[index];
 	}
 
 	/// <summary>
