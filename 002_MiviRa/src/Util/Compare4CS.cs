@@ -1,10 +1,16 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 //オブジェクトの中身を再帰的に比較するクラス
 public class DeepComparer
 {
 	public static bool DeepEquals(object obj1, object obj2)
+	{
+		return DeepEquals(obj1, obj2, new List<KeyValuePair<object, object>>());
+	}
+
+	private static bool DeepEquals(object obj1, object obj2, List<KeyValuePair<object, object>> visited)
 	{
 		// 同じReferenceの場合は等価
 		if (ReferenceEquals(obj1, obj2))
@@ -28,6 +34,12 @@ public class DeepComparer
 		if (type1.IsPrimitive || type1.IsEnum || type1.Equals(typeof(string)) || type1.Equals(typeof(DateTime)) || type1.Equals(typeof(TimeSpan)))
 			return obj1.Equals(obj2);
 
+		// 比較中または比較済みの組み合わせは等価とみなす
+		foreach (var pair in visited)
+			if (ReferenceEquals(pair.Key, obj1) && ReferenceEquals(pair.Value, obj2))
+				return true;
+		visited.Add(new KeyValuePair<object, object>(obj1, obj2));
+
 		// コレクションの場合は要素の比較を行う
 		var enum1 = obj1 as IEnumerable;
 
@@ -48,7 +60,7 @@ public class DeepComparer
 
 				if (next1)
 				{
-					if (!DeepEquals(e1.Current, e2.Current))
+					if (!DeepEquals(e1.Current, e2.Current, visited))
 						return false;
 				}
 				else
@@ -71,7 +83,7 @@ public class DeepComparer
 			var pro1 = pro.GetValue(obj1);
 			var pro2 = pro.GetValue(obj2);
 
-			if (!DeepEquals(pro1, pro2))
+			if (!DeepEquals(pro1, pro2, visited))
 				return false;
 		}
 
@@ -89,7 +101,7 @@ public class DeepComparer
 			var fld1 = field.GetValue(obj1);
 			var fld2 = field.GetValue(obj2);
 
-			if (!DeepEquals(fld1, fld2))
+			if (!DeepEquals(fld1, fld2, visited))
 				return false;
 		}
 		// 上までチェックして問題なしと判定されたら...
