@@ -67,7 +67,8 @@ public static class DataTableExtensions
 	public static string ToCsvText(this DataTable obj, bool addHeader = true)
 	{
 		var sb = new StringBuilder();
-		sb.Append(obj.Columns.JoinColumnNames()).Append('\n');//obj.Columns.JoinColumnNames()　列をカンマ区切りの文字にして最後に改行入れる
+		if (addHeader)
+			sb.Append(obj.Columns.JoinColumnNames()).Append('\n');//obj.Columns.JoinColumnNames()　列をカンマ区切りの文字にして最後に改行入れる
 
 		foreach (DataRow row in obj.Rows)
 			sb.Append(row.ToCsvLine()).Append('\n');
