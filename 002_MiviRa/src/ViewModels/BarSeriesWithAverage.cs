@@ -49,8 +49,18 @@ namespace MiviRa
                 var categoryIndex = this.GetCategoryIndex(
                     this.ValidItems[i], i);
                 var value = item.Value;
-                var baseValue = this.BaseValue;
+                var stackIndex = this.IsStacked ? this.Manager.GetStackIndex(this.StackGroup) : 0;
+                var baseValue = this.IsStacked ? this.Manager.GetCurrentBaseValue(stackIndex, categoryIndex, value < 0) : double.NaN;
+                if (double.IsNaN(baseValue))
+                {
+                    baseValue = this.BaseValue;
+                }
+
                 var currentValue = this.IsStacked ? baseValue + value : value;
+                if (this.IsStacked)
+                {
+                    this.Manager.SetCurrentBaseValue(stackIndex, categoryIndex, value < 0, currentValue);
+                }
                 var categoryValue = categoryIndex - 0.5 + this.Manager.GetCurrentBarOffset(categoryIndex);
 
                 var rectangle = new OxyRect(
