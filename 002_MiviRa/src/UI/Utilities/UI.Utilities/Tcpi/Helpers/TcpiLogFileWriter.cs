@@ -125,7 +125,7 @@ public class DailyFileLogger
                 try
                 {
                     File.Delete(baseFileName);
-                    result = false;
+                    result = true;
                 }
                 catch
                 {
