@@ -10,6 +10,7 @@ public class LogWriter : ILogger
     [ThreadStatic]
     private static List<object> _scopes;
     private static int _scopeCounter = 1;
+    [ThreadStatic]
     private static int _currentScopeId;
 
     private readonly FileLoggerProvider _provider;
