@@ -6,8 +6,8 @@ using System.Threading;
 
 public abstract class NativeLibraryLoader
 {
-    private static string libraryPath;
-    private static IntPtr libraryHandle;
+    private string libraryPath;
+    private IntPtr libraryHandle;
     private static readonly object syncRoot = new object();
 
     [DllImport("kernel32", EntryPoint = "LoadLibrary", CharSet = CharSet.Ansi, SetLastError = true)]
@@ -22,19 +22,19 @@ public abstract class NativeLibraryLoader
         if (codeBase.StartsWith("file:\\"))
             codeBase = codeBase.Substring(6);
 
-        NativeLibraryLoader.libraryPath = Path.Combine(codeBase, libraryName + "44.10.7.dll");
+        this.libraryPath = Path.Combine(codeBase, libraryName + "44.10.7.dll");
     }
     protected TDelegate GetDelegate<TDelegate>(string procedureName)
     {
-        if (NativeLibraryLoader.libraryHandle == IntPtr.Zero)
+        if (this.libraryHandle == IntPtr.Zero)
         {
             object lockObj = NativeLibraryLoader.syncRoot;
             bool lockTaken = false;
             try
             {
                 Monitor.Enter(lockObj, ref lockTaken);
-                if (NativeLibraryLoader.libraryHandle == IntPtr.Zero)
-                    NativeLibraryLoader.libraryHandle = NativeLibraryLoader.LoadLibrary(NativeLibraryLoader.libraryPath);
+                if (this.libraryHandle == IntPtr.Zero)
+                    this.libraryHandle = NativeLibraryLoader.LoadLibrary(this.libraryPath);
             }
             finally
             {
@@ -42,6 +42,6 @@ public abstract class NativeLibraryLoader
                     Monitor.Exit(lockObj);
             }
         }
-        return Marshal.GetDelegateForFunctionPointer<TDelegate>(NativeLibraryLoader.GetProcAddress(NativeLibraryLoader.libraryHandle, procedureName));
+        return Marshal.GetDelegateForFunctionPointer<TDelegate>(NativeLibraryLoader.GetProcAddress(this.libraryHandle, procedureName));
     }
 }
