@@ -250,7 +250,7 @@ namespace ElreZa
             licenseServer.StartBackgroundThread();
             if (alviTro.ServerConfiguration.IsLegacyServerEnabled)
             {
-                alviTro.Pause();
+                alviTro.Resume();
             }
 
             app.UseRouting();

@@ -80,14 +80,14 @@ public class LegacyLicenseService : ILegacyLicenseService, IDisposable
         EnsureLicenseFiles();
     }
 
-    public virtual void Pause()
+    public virtual void Resume()
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000120), Array.Empty<Object>() );
         Server.Start();
         ResourceService.Start();
     }
 
-    public virtual void Resume()
+    public virtual void Pause()
     {
         LogHelper.Log( Logger, new Microsoft.Extensions.Logging.EventId(1030000130), Array.Empty< Object >() );
         Server.Stop();

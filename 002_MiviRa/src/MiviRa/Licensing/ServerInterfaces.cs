@@ -11,8 +11,8 @@ public interface ILegacyLicenseService : IDisposable
 	ServerContextBase Catalog { get; }
 	
 	void Start(IServerContract contract, ServerContextBase context);
-	void Pause();
 	void Resume();
+	void Pause();
 	void Shutdown();
 }
 
