@@ -21,7 +21,7 @@ public class LegacyLicenseService : ILegacyLicenseService, IDisposable
     private readonly LicenseFileManager2 fileService = null;
     private readonly SlotStore dataService = null;
     private ServerContextBase catalog = null;
-    private readonly ILogger yr;
+    private readonly ILogger logger;
 
 
     public LegacyLicenseService( ILicenseLegacyServerConfigurationEffective configuration, ILockProvider locks, ConfigCommitter committer, ILogger<LicenseServerLogCategory> logger, LicenseSyncWorker syncWorker, LicenseFileWatcher fileWatcher, LicenseLegacyWriter legacyWriter, LicenseFileManager2 fileManager, SlotStore slotStore )
@@ -29,7 +29,7 @@ public class LegacyLicenseService : ILegacyLicenseService, IDisposable
         serverConfiguration = configuration;
         lockProvider = locks;
         licenseModel = committer;
-        yr = logger;
+        this.logger = logger;
         server = syncWorker;
         this.resourceService = fileWatcher;
         this.expiryService = legacyWriter;
@@ -40,7 +40,7 @@ public class LegacyLicenseService : ILegacyLicenseService, IDisposable
     public ILicenseLegacyServerConfigurationEffective ServerConfiguration => serverConfiguration;
     public ILockProvider LockProvider => lockProvider;
     public ConfigCommitter LicenseModel => licenseModel;
-    public ILogger Logger => yr;
+    public ILogger Logger => logger;
     public LicenseSyncWorker Server => server;
     public LicenseFileWatcher ResourceService => resourceService;
     public LicenseLegacyWriter ExpiryService => expiryService;
@@ -283,12 +283,12 @@ public partial class ApiRequestProcessor
 {
     protected Dictionary< string,Func< System.Collections.Specialized.NameValueCollection,string,string > > handlers = null;
     private IServerContract configuration = null;
-    private readonly ILogger yz;
+    private readonly ILogger logger;
 
 
     public ApiRequestProcessor( ILogger<LicenseServerLogCategory> logger )
     {
-        yz = logger;
+        this.logger = logger;
         handlers = new Dictionary< string,Func< System.Collections.Specialized.NameValueCollection,string,string > >
         {
             { ResourceStrings.GetString(4291), this.ExecuteSettingsQuery },
@@ -301,7 +301,7 @@ public partial class ApiRequestProcessor
         };
     }
 
-    public ILogger Logger => yz;
+    public ILogger Logger => logger;
     public IServerContract Configuration { get => configuration; private set => configuration = value; }
 
 

@@ -30,7 +30,7 @@ public abstract class LayoutNode
     public virtual string ToString2() => Render();
 
     /// <summary>The paragraph alignment control word.</summary>
-    protected string rk()
+    protected string AlignmentControlWord()
     {
         switch (Align)
         {
@@ -251,7 +251,7 @@ public class CellStyle
     }
 
     /// <summary>Opens the group of the range with its control words.</summary>
-    internal string ws()
+    internal string OpenGroup()
     {
         var text = new StringBuilder("{");
         if (Font != null)
@@ -275,10 +275,10 @@ public class CellStyle
     }
 
     /// <summary>Closes the group of the range.</summary>
-    internal string wt() => "}";
+    internal string CloseGroup() => "}";
 }
 
-/// <summary>A bookmark at a character of a paragraph (ekz).</summary>
+/// <summary>A bookmark at a character of a paragraph.</summary>
 public class Bookmark
 {
     private static int count;
@@ -296,7 +296,7 @@ public class Bookmark
     public string Render() => @"{\*\bkmkstart " + name + @"}{\*\bkmkend " + name + "}";
 }
 
-/// <summary>A field inserted after a character of a paragraph (eky): page number, page count, date or time.</summary>
+/// <summary>A field inserted after a character of a paragraph: page number, page count, date or time.</summary>
 public class Decoration
 {
     public enum DecorationKind { Page, NumPages, Date, Time }

@@ -92,7 +92,7 @@ public class Section : LayoutNode
 
         if (this.Layout == LayoutKind.Normal)
         {
-            text.AppendLine(string.Format(StringTable.egc(35736), this.TabWidth, this.rk()));
+            text.AppendLine(string.Format(StringTable.egc(35736), this.TabWidth, this.AlignmentControlWord()));
 
             if (this.PageSize == PageSizeKind.Landscape)
                 text.Append(StringTable.egc(35710));

@@ -261,7 +261,7 @@ public class RichText : LayoutNode
                 Piece _tmpPiece;
                 _tmpPiece = new Piece();
                 _tmpPiece.IsMarker = true;
-                _tmpPiece.Text = _segment.Span.ws();
+                _tmpPiece.Text = _segment.Span.OpenGroup();
                 list.AddFirst(_tmpPiece);
             }
             else
@@ -278,7 +278,7 @@ public class RichText : LayoutNode
                             Piece tmp3;
                             tmp3 = new Piece();
                             tmp3.IsMarker = true;
-                            tmp3.Text = _segment.Span.ws();
+                            tmp3.Text = _segment.Span.OpenGroup();
                             for (; tmpListNode.Next != null && tmpListNode.Next.Value.IsMarker; tmpListNode = tmpListNode.Next)
                             {
                             }
@@ -298,7 +298,7 @@ public class RichText : LayoutNode
                             Piece tmp3;
                             tmp3 = new Piece();
                             tmp3.IsMarker = true;
-                            tmp3.Text = _segment.Span.ws();
+                            tmp3.Text = _segment.Span.OpenGroup();
                             wlListNode = list.AddAfter(wlListNode, tmp3);
 
                             Piece tmp1;
@@ -328,7 +328,7 @@ public class RichText : LayoutNode
                         Piece tmp3;
                         tmp3 = new Piece();
                         tmp3.IsMarker = true;
-                        tmp3.Text = _segment.Span.wt();
+                        tmp3.Text = _segment.Span.CloseGroup();
                         list.AddAfter(tmpListNode, tmp3);
                         break;
                     }
@@ -344,7 +344,7 @@ public class RichText : LayoutNode
                         Piece tmp3;
                         tmp3 = new Piece();
                         tmp3.IsMarker = true;
-                        tmp3.Text = _segment.Span.wt();
+                        tmp3.Text = _segment.Span.CloseGroup();
                         wlListNode = list.AddAfter(wlListNode, tmp3);
 
                         Piece tmp1;
@@ -499,12 +499,12 @@ public class RichText : LayoutNode
         if (this.margins[BorderSide.Right] > 0f) builder.Append(string.Concat(StringTable.egc(36094), RtfFormatter.PointsToTwips(this.margins[BorderSide.Right]).ToString()));
         builder.Append(string.Concat(StringTable.egc(36090), RtfFormatter.PointsToTwips(this.indent).ToString()));
 
-        builder.Append(this.rk());
+        builder.Append(this.AlignmentControlWord());
         builder.AppendLine();
 
-        if (this.span != null) builder.AppendLine(this.span.ws());
+        if (this.span != null) builder.AppendLine(this.span.OpenGroup());
         builder.AppendLine(this.JoinPieces(list));
-        if (this.span != null) builder.Append(this.span.wt());
+        if (this.span != null) builder.Append(this.span.CloseGroup());
 
         builder.AppendLine(this.suffix);
         return builder.ToString();

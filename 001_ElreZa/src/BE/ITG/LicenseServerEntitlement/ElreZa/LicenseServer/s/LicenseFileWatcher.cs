@@ -16,7 +16,7 @@ public class LicenseFileWatcher : PeriodicWorker
     private readonly LicenseFileManager storage;
     private readonly ApiRequestProcessor converter;
     protected FileSystemWatcher watcher;
-    private readonly ILogger xs;
+    private readonly ILogger logger;
 
     /// <summary>
     /// paths of the files being processed
@@ -42,7 +42,7 @@ public class LicenseFileWatcher : PeriodicWorker
         this.files = files;
         this.storage = storage;
         this.converter = converter;
-        xs = logger;
+        this.logger = logger;
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ public class LicenseFileWatcher : PeriodicWorker
     /// <summary>
     /// Returns interface of logger
     ///</summary>
-    public ILogger Logger => xs;
+    public ILogger Logger => logger;
 
     /// <summary>
     /// Passes the given server contract to the request processor.
