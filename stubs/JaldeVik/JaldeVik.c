@@ -37,7 +37,7 @@ static void copy_text(wchar16 *target, int32_t capacity, const wchar16 *source)
 	target[i] = 0;
 }
 
-/* a-series: the key client (LicenseInteropClient, legacy/src/CSharpTkHasp/aw.cs) */
+/* a-series: the key client (LicenseInteropClient, legacy/src/CSharpTkHasp/LicenseInteropClient.cs) */
 
 typedef struct
 {
@@ -91,18 +91,18 @@ int32_t __ent_f2Q0(void) { return 0; }
 int32_t __ent_f3Q0(void) { return 0; }
 int32_t __ent_f4Q0(void) { return 0; }
 
-/* b-series: library-wide values (LicenseNative, conf/interop/ee.cs); b2 is the clock in Unix seconds */
+/* b-series: library-wide values (LicenseNative, conf/interop/LicenseNative.cs); b2 is the clock in Unix seconds */
 
 int32_t _ent_b1Q0(void) { return 0; }
 int32_t __ent_b2Q0(void) { return (int32_t)time(NULL); }
 const wchar16 *__ent_b3Q0(void) { return empty_text; }
 int32_t __ent_b4Q0(void) { return 0; }
 
-/* c1: key registration (NativeRegistration, conf/interop/c1.cs): nothing to register without a key */
+/* c1: key registration (NativeRegistration, conf/interop/NativeRegistration.cs): nothing to register without a key */
 
 void __ent_c1Q16(const wchar16 *first, const wchar16 *second, const wchar16 *third, int32_t code) { }
 
-/* d-series: key file session (LicenseSession, conf/interop/d.cs); d2 frees, d7 resets */
+/* d-series: key file session (LicenseSession, conf/interop/LicenseSession.cs); d2 frees, d7 resets */
 
 typedef struct
 {
@@ -128,7 +128,7 @@ void __ent_d7Q4(KeySession *session)
 	*session = cleared;
 }
 
-/* e-series: licence handle (LicenseHandle, conf/interop/e.cs; NativeLicenseSession in the monitor).
+/* e-series: licence handle (LicenseHandle, conf/interop/LicenseHandle.cs; NativeLicenseSession in the monitor).
    Each getter reads what the setter after it wrote: e5/e6, e7/e8, e10/e11, e12/e13, e14/e15, e16/e17,
    e18/e19, e20/e21, e29/e30. */
 
