@@ -167,8 +167,7 @@ public class EventLogLoggerProvider : ILoggerProvider, IDisposable
             Frequency = ThrottleMode.PerDay,
             MessageBuilder = (Microsoft.Extensions.Logging.EventId eventId, object[] values) =>
             {
-                string eventLogTimeStamp = eventId.Id.ToString() + ResourceStrings.GetString(4929) + values[2].ToString();
-                return eventLogTimeStamp;
+                return eventId.Id.ToString() + ResourceStrings.GetString(4929) + values[2].ToString();
             }
         };
         s_eventIds[10000070] = new(1073742930u, new Func<object[], object>[]

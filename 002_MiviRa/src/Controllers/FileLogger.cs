@@ -49,10 +49,8 @@ public class LoggerSettings {
     }
 
     public LoggerSettings LoadFromConfiguration(IConfigurationSection configuration) {
-        var days = configuration.GetValue("RetainPeriodDays", retentionDays);
-        retentionDays = days;
-        var filter = configuration.GetValue("AddTimestamp", filterEnabled);
-        filterEnabled = filter;
+        retentionDays = configuration.GetValue("RetainPeriodDays", retentionDays);
+        filterEnabled = configuration.GetValue("AddTimestamp", filterEnabled);
         enableSplitting = configuration.GetValue("FullMessage", enableSplitting);
         IncludedEventIds = configuration.GetSection("IncludeEventIds").Get<int[]>() ?? Array.Empty<int>();
         ExcludedEventIds = configuration.GetSection("IgnoreEventIds").Get<int[]>() ?? Array.Empty<int>();
@@ -184,8 +182,7 @@ public class FileLoggerProvider : ILoggerProvider, IDisposable {
 
     protected string BuildDatedFileName(DateTime date) {
         var name = Path.GetFileNameWithoutExtension(ResolvedFilePath) + date.ToString("-yyyy-MM-dd") + Path.GetExtension(ResolvedFilePath);
-        var result = Path.Combine(Path.GetDirectoryName(ResolvedFilePath), name);
-        return result;
+        return Path.Combine(Path.GetDirectoryName(ResolvedFilePath), name);
     }
 
     protected void DeleteExpiredFiles(DateTime date) {

@@ -214,8 +214,7 @@ namespace ElreZa.Controllers
 		[HttpGet("extendedtoleranceeanbled")]
 		public ActionResult<bool> GetExtendedToleranceEanbled([FromQuery(Name = "value")] bool value)
 		{
-			var b = _LicenseServer.Modules.Any(licenseProvider => licenseProvider.IsTolerancePeriodExtended);
-			return b;
+			return _LicenseServer.Modules.Any(licenseProvider => licenseProvider.IsTolerancePeriodExtended);
 		}
 	}
 }

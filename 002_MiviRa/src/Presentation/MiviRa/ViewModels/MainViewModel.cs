@@ -627,8 +627,7 @@ namespace MiviRa
 
         internal static string GetLicenseGroupKey(LicenseRule li)
         {
-            var foo = li.Resource.DetailKeyType.ToString() + " - " + li.Resource.DetailText3;
-            return foo;
+            return li.Resource.DetailKeyType.ToString() + " - " + li.Resource.DetailText3;
         }
 
         protected void ReportLicenseClients(IEnumerable<LicenseRule> licenseResources)

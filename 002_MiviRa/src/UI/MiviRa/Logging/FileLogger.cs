@@ -79,8 +79,7 @@ public class ScopedLogger : ILogger
     /// <returns>Always true.</returns>
     public bool IsEnabled(LogLevel logLevel)
     {
-        bool result = true;
-        return result;
+        return true;
     }
 
     /// <summary>

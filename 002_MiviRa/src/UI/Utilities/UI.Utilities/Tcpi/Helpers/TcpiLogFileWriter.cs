@@ -210,8 +210,7 @@ public class DailyFileLogger
     protected string GetFilePath(DateTime dateTime)
     {
         var logFileName = BuildFileName(dateTime);
-        var logFilePath = Path.Combine(LogDirectory, logFileName);
-        return logFilePath;
+        return Path.Combine(LogDirectory, logFileName);
     }
     
     protected string BuildFileName(DateTime dateTime)
