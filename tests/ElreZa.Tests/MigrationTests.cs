@@ -27,7 +27,16 @@ public class MigrationTests
 			["Admin 管理员 0 1 0", "TestingEngineer 测试工程师 128 0 0"],
 			Query(connection, "SELECT CONCAT_WS(' ', IdNumber, Name, CHAR_LENGTH(Password), EnableWebLogin, AnyIpCanConnectToServer) FROM Account ORDER BY IdNumber"));
 		Assert.Equal(["测试组"], Query(connection, "SELECT Name FROM `Group`"));
+
+		// The test account's password is not the same on every database
+		var password = TestingEngineerPassword(connection);
+		new Database(connection).Execute("DROP TABLE Account, `Group`, License");
+		MigrationExample.ApplyAll(connectionString);
+		Assert.NotEqual(password, TestingEngineerPassword(connection));
 	}
+
+	private static string TestingEngineerPassword(MySqlConnection connection) =>
+		Assert.Single(Query(connection, "SELECT Password FROM Account WHERE IdNumber = 'TestingEngineer'"));
 
 	private static List<string> Query(MySqlConnection connection, string sql)
 	{

@@ -9,7 +9,7 @@ public class V2_Account_Insert_Default_Data : Migration
 			"Guid", GetRandomString(32),
 			"IdNumber", "TestingEngineer",
 			"Name", "测试工程师",
-			"Password", Sha512(NumberFormat.Format09(new Date(new DateTime(2024, 03, 03)))),
+			"Password", Sha512(GetRandomString(32)),
 			"Email", null,
 			"Mobile", null,
 			"Telephone", null,
