@@ -4,6 +4,9 @@ using Microsoft.Extensions.Logging.Abstractions;
 using PellaRix;
 using Xunit;
 
+// LicenseManager writes the machine's one dongle.ini (common application data folder) at every start: the test classes run one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class DongleTests
 {
     private static readonly DateTime Time = new DateTime(2026, 3, 1, 12, 0, 0, DateTimeKind.Utc);
